@@ -1,5 +1,5 @@
 using MelsaRa.Shared.Localization;
-using MelsaRa.Shared.Lib.Base;
+using Config = MelsaRa.Shared.Lib.Base.Config;
 using System;
 
 namespace MelsaRa.DiskImage.Resources.Properties

@@ -16,7 +16,7 @@ namespace MelsaRa.DiskImage.Resources.Properties {
         /// starts out null and is filled by the ResourceManager getter the first time any string is
         /// read.
         /// </summary>
-        private static global::MelsaRa.Shared.Lib.Base.Localization.CustomResourceManager resourceMan;
+        private static global::MelsaRa.Shared.Localization.CustomResourceManager resourceMan;
         
         /// <summary>
         /// This culture is used for every lookup made through Errors. It is static, so a value set
@@ -38,7 +38,7 @@ namespace MelsaRa.DiskImage.Resources.Properties {
         ///   Returns the cached CustomResourceManager instance used by this class.
         /// </summary>
         [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
-        public static global::MelsaRa.Shared.Lib.Base.Localization.CustomResourceManager ResourceManager {
+        public static global::MelsaRa.Shared.Localization.CustomResourceManager ResourceManager {
             get {
                 // The manager is built lazily: nothing is constructed until the first string is
                 // requested. After that, the same instance is returned on every call.
@@ -47,7 +47,7 @@ namespace MelsaRa.DiskImage.Resources.Properties {
                     // namespace and class name included. Renaming the namespace, the class or the
                     // .resx file without the others makes every lookup below miss. Passing this
                     // class's own assembly ties the search to the assembly that holds Errors.
-                    global::MelsaRa.Shared.Lib.Base.Localization.CustomResourceManager temp = new global::MelsaRa.Shared.Lib.Base.Localization.CustomResourceManager("MelsaRa.DiskImage.Resources.Properties.Errors", typeof(Errors).Assembly);
+                    global::MelsaRa.Shared.Localization.CustomResourceManager temp = new global::MelsaRa.Shared.Localization.CustomResourceManager("MelsaRa.DiskImage.Resources.Properties.Errors", typeof(Errors).Assembly);
                     resourceMan = temp;
                 }
                 // Callers receive the shared instance, so anything they change on it affects every

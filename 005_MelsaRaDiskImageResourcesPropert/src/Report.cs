@@ -15,7 +15,7 @@ namespace MelsaRa.DiskImage.Resources.Properties {
         /// This field plays the same part as the one in Errors but is a different field. Report and
         /// Errors never share a manager, even though both use the CustomResourceManager type.
         /// </summary>
-        private static global::MelsaRa.Shared.Lib.Base.Localization.CustomResourceManager resourceMan;
+        private static global::MelsaRa.Shared.Localization.CustomResourceManager resourceMan;
         
         /// <summary>
         /// This culture applies only to lookups made through Report. Errors keeps its own, so
@@ -36,7 +36,7 @@ namespace MelsaRa.DiskImage.Resources.Properties {
         ///   Returns the cached CustomResourceManager instance used by this class.
         /// </summary>
         [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
-        public static global::MelsaRa.Shared.Lib.Base.Localization.CustomResourceManager ResourceManager {
+        public static global::MelsaRa.Shared.Localization.CustomResourceManager ResourceManager {
             get {
                 // The manager is built on first use and then returned unchanged on every later
                 // call.
@@ -44,7 +44,7 @@ namespace MelsaRa.DiskImage.Resources.Properties {
                     // The base name ends in Report, not Errors, so this manager reads a different
                     // resource set. It must match the embedded resource name exactly, namespace
                     // included, or every lookup below misses.
-                    global::MelsaRa.Shared.Lib.Base.Localization.CustomResourceManager temp = new global::MelsaRa.Shared.Lib.Base.Localization.CustomResourceManager("MelsaRa.DiskImage.Resources.Properties.Report", typeof(Report).Assembly);
+                    global::MelsaRa.Shared.Localization.CustomResourceManager temp = new global::MelsaRa.Shared.Localization.CustomResourceManager("MelsaRa.DiskImage.Resources.Properties.Report", typeof(Report).Assembly);
                     resourceMan = temp;
                 }
                 // Callers receive the shared instance, so anything they change on it affects every

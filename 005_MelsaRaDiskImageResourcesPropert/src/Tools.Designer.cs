@@ -1,6 +1,6 @@
 namespace MelsaRa.DiskImage.Resources.Properties {
     using System;
-    using MelsaRa.Shared.Lib.Base.Localization;
+    using MelsaRa.Shared.Localization;
     
     
     /// <summary>

@@ -1,5 +1,5 @@
 namespace MelsaRa.DiskImage.Resources.Properties {
-    using MelsaRa.Shared.Lib.Base.Localization;
+    using MelsaRa.Shared.Localization;
     
     
     /// <summary>

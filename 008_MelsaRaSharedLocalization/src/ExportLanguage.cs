@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Globalization;
 using System.Resources;
-using System.Resources.NetStandard;
 using MelsaRa.Shared.Lib.Base.Logging;
 
 namespace MelsaRa.Shared.Localization;

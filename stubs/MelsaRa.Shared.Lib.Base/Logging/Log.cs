@@ -1,0 +1,80 @@
+// Stand-in for the maker's base library: a plain text log written to one file.
+using System.IO;
+namespace MelsaRa.Shared.Lib.Base.Logging;
+
+public static class Internals
+{
+    /// <summary>The process-wide log; null while logging is off.</summary>
+    public static Log? Log { get; set; }
+}
+
+public class Log
+{
+    private readonly object sync = new();
+
+    public string? Filename { get; private set; }
+
+    public string Prefix { get; private set; } = string.Empty;
+
+    public int Level { get; private set; }
+
+    public void Initialize(string filename, string prefix, int level, bool append = true, bool unused1 = false, bool unused2 = false)
+    {
+        Filename = filename;
+        Prefix = prefix;
+        Level = level;
+        string? folder = Path.GetDirectoryName(filename);
+        if (!string.IsNullOrEmpty(folder))
+        {
+            Directory.CreateDirectory(folder);
+        }
+        if (!append && File.Exists(filename))
+        {
+            File.Delete(filename);
+        }
+        Info($"{prefix} log started");
+    }
+
+    public void DeInitialize()
+    {
+        Info($"{Prefix} log stopped");
+        Filename = null;
+    }
+
+    public void Debug(string text) => Write("Debug", text);
+
+    public void Info(string text) => Write("Info", text);
+
+    public void Warning(string text) => Write("Warning", text);
+
+    public void Warning(string text, Exception e) => Write("Warning", $"{text}: {e}");
+
+    public void Error(string text) => Write("Error", text);
+
+    public void Error(Exception e) => Write("Error", e.ToString());
+
+    public void Error(string text, Exception e) => Write("Error", $"{text}: {e}");
+
+    public void Error(Exception e, string text) => Write("Error", $"{text}: {e}");
+
+    public void Error(string text, string detail) => Write("Error", $"{text}: {detail}");
+
+    private void Write(string kind, string text)
+    {
+        if (Filename == null)
+        {
+            return;
+        }
+        lock (sync)
+        {
+            try
+            {
+                File.AppendAllText(Filename, $"{DateTime.Now:yyyy-MM-dd HH:mm:ss.fff} [{kind}] {text}{Environment.NewLine}");
+            }
+            catch (IOException)
+            {
+                // A log that can't be written must not stop the program.
+            }
+        }
+    }
+}
