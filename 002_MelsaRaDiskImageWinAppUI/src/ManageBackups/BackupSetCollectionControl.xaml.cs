@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 using MelsaRa.DiskImage.Resources.Properties;
 using MelsaRa.DiskImage.Shared.Configuration;
-using MelsaRa.DiskImage.Shared.Enums;
 using MelsaRa.DiskImage.Shared.Logic.Backup;
 using MelsaRa.DiskImage.Shared.UI.Support;
 using MelsaRa.DiskImage.Shared.ViewModel;

@@ -5,7 +5,7 @@ using MelsaRa.DiskImage.Shared.Configuration;
 using MelsaRa.DiskImage.Shared.ViewModel;
 using MelsaRa.DiskImage.WinApp.Main;
 using MelsaRa.DiskImage.WinApp.UI.Backup.Controls;
-using BackupSetEventCallback = System.Action<MelsaRa.DiskImage.Shared.Enums.BackupSetEventEnum,
+using BackupSetEventCallback = System.Action<MelsaRa.DiskImage.WinApp.UI.ManageBackups.BackupSetEventEnum,
     object>;
 
 namespace MelsaRa.DiskImage.WinApp.UI.ManageBackups
@@ -63,7 +63,7 @@ namespace MelsaRa.DiskImage.WinApp.UI.ManageBackups
         #region Callback
 
         //============================================================================
-        private void Button_Click(Shared.Enums.BackupSetEventEnum backupSetEventEnum)
+        private void Button_Click(BackupSetEventEnum backupSetEventEnum)
         {
             BackupSetViewModel? backupSetVm = (BackupSetViewModel?)DataContext;
             if (backupSetVm != null)
@@ -79,7 +79,7 @@ namespace MelsaRa.DiskImage.WinApp.UI.ManageBackups
             // once.
             if (!IsReadOnly && !ClickHandled)
             {
-                Button_Click(Shared.Enums.BackupSetEventEnum.Manage);
+                Button_Click(BackupSetEventEnum.Manage);
 
                 e.Handled = true;
             }

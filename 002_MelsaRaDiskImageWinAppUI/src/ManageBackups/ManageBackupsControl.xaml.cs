@@ -2,7 +2,7 @@ using MelsaRa.DiskImage.Resources.Properties;
 using MelsaRa.DiskImage.Shared.Base;
 using MelsaRa.DiskImage.Shared.ViewModel;
 using MelsaRa.DiskImage.WinApp.Main;
-using BackupSetEventCallback = System.Action<MelsaRa.DiskImage.Shared.Enums.BackupSetEventEnum,
+using BackupSetEventCallback = System.Action<MelsaRa.DiskImage.WinApp.UI.ManageBackups.BackupSetEventEnum,
     object>;
 
 namespace MelsaRa.DiskImage.WinApp.UI.ManageBackups
@@ -87,12 +87,12 @@ namespace MelsaRa.DiskImage.WinApp.UI.ManageBackups
         #region Callback
 
         //============================================================================
-        public void BackupSetSelectedCallback(Shared.Enums.BackupSetEventEnum
+        public void BackupSetSelectedCallback(BackupSetEventEnum
                                                   backupSetEventEnum, object obj)
         {
             // Only Manage with a view model switches stage here. All other events, and Manage with
             // null or another object, go to ActionClickEventCallback.
-            if (backupSetEventEnum == Shared.Enums.BackupSetEventEnum.Manage &&
+            if (backupSetEventEnum == BackupSetEventEnum.Manage &&
                 obj is BackupSetViewModel backupSetViewModel)
             {
                 // Set before SetStage so the child's Init works on this set.
@@ -161,7 +161,7 @@ namespace MelsaRa.DiskImage.WinApp.UI.ManageBackups
         {
             // The child's Next runs a backup of the managed set. The cast assumes a Manage event
             // has set DataContext.
-            ActionClickEventCallback?.Invoke(Shared.Enums.BackupSetEventEnum.Backup,
+            ActionClickEventCallback?.Invoke(BackupSetEventEnum.Backup,
                 ((BackupSetViewModel)ManageBackupSetControl.DataContext).BackupSet);
         }
 
