@@ -24,6 +24,11 @@ namespace MelsaRa.DiskImage.Resources.Properties
             Replacements = names;
         }
 
+        public void SetReplacements(ReplacementTexts replacements)
+        {
+            SetNames(replacements);
+        }
+
         public void UpdateFortressMode(string fortressMode)
         {
             Replacements.FortressMode = fortressMode;
@@ -46,6 +51,25 @@ namespace MelsaRa.DiskImage.Resources.Properties
             public string HomeURI { get; set; }
             public string FortressMode { get; set; }
 
+            private readonly Dictionary<string, string> _replacements = new Dictionary<string, string>();
+
+            public void AddReplacement(string placeholder, string text)
+            {
+                _replacements[placeholder] = text;
+            }
+
+            /// <summary>
+            /// Resolves the placeholders that the added texts hold themselves (e.g. #APPNAME# in a
+            /// text read before the replacements were set).
+            /// </summary>
+            public void Finish()
+            {
+                foreach (string placeholder in _replacements.Keys.ToList())
+                {
+                    _replacements[placeholder] = ReplacePlaceholders(_replacements[placeholder]);
+                }
+            }
+
             public string ReplacePlaceholders(string textWithPlaceholders)
             {
                 if (textWithPlaceholders == null)
@@ -58,6 +82,10 @@ namespace MelsaRa.DiskImage.Resources.Properties
                 textWithPlaceholders = Replace(textWithPlaceholders, "#HOMEURI#", HomeURI);
                 textWithPlaceholders = Replace(textWithPlaceholders, "#FORTRESSMODE#", FortressMode);
                 textWithPlaceholders = Replace(textWithPlaceholders, "#COMPANY#", Company);
+                foreach (KeyValuePair<string, string> replacement in _replacements)
+                {
+                    textWithPlaceholders = Replace(textWithPlaceholders, replacement.Key, replacement.Value);
+                }
                 return textWithPlaceholders;
             }
 

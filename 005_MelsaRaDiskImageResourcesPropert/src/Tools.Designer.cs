@@ -79,7 +79,7 @@ namespace MelsaRa.DiskImage.Resources.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Preparing the application with the data of RalleTor for the startup failed..
+        ///   Looks up a localized string similar to Preparing the boot medium builder for the start failed..
         /// </summary>
         public static string BuildPE_Error {
             get {
@@ -187,7 +187,7 @@ namespace MelsaRa.DiskImage.Resources.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Netzlaufwerk wurde verbunden.
+        ///   Looks up a localized string similar to The network drive was connected..
         /// </summary>
         public static string ConnectNetworkDrive_Connect_Success {
             get {
@@ -196,7 +196,7 @@ namespace MelsaRa.DiskImage.Resources.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Vedindung erfolgreich.
+        ///   Looks up a localized string similar to Connection successful.
         /// </summary>
         public static string ConnectNetworkDrive_Connect_Success_Title {
             get {
@@ -259,8 +259,7 @@ namespace MelsaRa.DiskImage.Resources.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to 
-        ///Please check your entered information..
+        ///   Looks up a localized string similar to Please check your entered information..
         /// </summary>
         public static string ConnectNetworkDrive_Error_Hint {
             get {
@@ -404,7 +403,7 @@ namespace MelsaRa.DiskImage.Resources.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Conversion failed..
+        ///   Looks up a localized string similar to Conversion of {0} failed..
         /// </summary>
         public static string ConvertToVirtualDiskDialog_Msg_ConversionFailed {
             get {
@@ -422,7 +421,7 @@ namespace MelsaRa.DiskImage.Resources.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Image was converted..
+        ///   Looks up a localized string similar to Image {0} was converted to {1}..
         /// </summary>
         public static string ConvertToVirtualDiskDialog_Msg_ConversionSucceeded {
             get {
@@ -755,7 +754,7 @@ namespace MelsaRa.DiskImage.Resources.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Validation failed..
+        ///   Looks up a localized string similar to Validation of {0} failed..
         /// </summary>
         public static string ValidateDialog_Msg_ValidationFailed {
             get {
@@ -773,7 +772,7 @@ namespace MelsaRa.DiskImage.Resources.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Image is valid..
+        ///   Looks up a localized string similar to Image {0} is valid..
         /// </summary>
         public static string ValidateDialog_Msg_ValidationSucceeded {
             get {

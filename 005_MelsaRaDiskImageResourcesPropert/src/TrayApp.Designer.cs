@@ -69,7 +69,9 @@ namespace MelsaRa.DiskImage.Resources.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Starting the app with the passed parameters failed..
+        ///   Looks up a localized string similar to Starting the app with the passed parameters failed.
+        ///
+        ///{0}.
         /// </summary>
         public static string Error_ApplicationStartupFailed {
             get {
@@ -105,7 +107,7 @@ namespace MelsaRa.DiskImage.Resources.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Device plugged in:.
+        ///   Looks up a localized string similar to Device plugged in: {0}.
         /// </summary>
         public static string HotplugDialog_DriveInfo {
             get {
@@ -114,7 +116,7 @@ namespace MelsaRa.DiskImage.Resources.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to The following device is plugged in and TorvaNor Server Edition can make an automatic backup.
+        ///   Looks up a localized string similar to The following device is plugged in and #APPNAME# can make an automatic backup.
         ///Please confirm to continue automatic backup.
         ///
         ///If you continue, please ensure that the removable device remains connected during the entire process. Otherwise the process is aborted..
@@ -135,7 +137,7 @@ namespace MelsaRa.DiskImage.Resources.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Do you really want to exit TorvaNor Server Edition?.
+        ///   Looks up a localized string similar to Do you really want to exit #APPNAME#?.
         /// </summary>
         public static string MsgBox_ExitApp {
             get {
@@ -144,7 +146,7 @@ namespace MelsaRa.DiskImage.Resources.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Exit TorvaNor Server Edition.
+        ///   Looks up a localized string similar to Exit #APPNAME#.
         /// </summary>
         public static string MsgBox_ExitApp_Title {
             get {

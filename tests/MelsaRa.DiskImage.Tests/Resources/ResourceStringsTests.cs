@@ -1,0 +1,91 @@
+using System.Reflection;
+using System.Text.RegularExpressions;
+using MelsaRa.DiskImage.Resources.Properties;
+using MelsaRa.Shared.Lib.Base.Localization.Resources;
+using MelsaRa.Shared.Localization;
+using DiskImageResources = MelsaRa.DiskImage.Resources.Properties.Resources;
+using UIResources = MelsaRa.Shared.Lib.UI.Properties.Resources;
+
+namespace MelsaRa.DiskImage.Tests.Resources;
+
+/// <summary>L2: every resource class reads its strings, with the placeholders the apps add replaced.</summary>
+[Collection("Resources")]
+public class ResourceStringsTests : IDisposable
+{
+    private readonly AppResourceManager appResourceManager = new();
+
+    public void Dispose() => CustomResourceManager.ReplacePlaceholdersCallback = null;
+
+    /// <summary>As 002's App.InitLanguage, plus the names only 001 adds.</summary>
+    private void SetReplacementsAsTheApps()
+    {
+        var replacements = new AppResourceManager.ReplacementTexts();
+        replacements.AddReplacement("#APPNAME#", ResourceAppNames.ApplicationName);
+        replacements.AddReplacement("#APPNAMEFULL#", "#APPNAME# 1 Professional Edition");
+        replacements.AddReplacement("#REGWIZARD#", ResourceAppNames.ApplicationName_RegWizard);
+        replacements.AddReplacement("#BLUECON#", ResourceAppNames.ApplicationName_BlueCon);
+        replacements.AddReplacement("#HOMEURI#", "https://www.northwind.example/");
+        replacements.AddReplacement("#FORTRESSMODE#", DiskImageResources.FortressMode);
+        replacements.AddReplacement("#COMPANY#", ResourceAppNames.Company);
+        replacements.AddReplacement("#DISKCOMMANDER#", ResourceAppNames.ApplicationName_DiskCommander);
+        replacements.AddReplacement("#SYSPECTRNAME#", "Northwind Syspectr");
+        replacements.AddReplacement("#PRODUCTNAME#", "Northwind BuildPE");
+        replacements.Finish();
+        appResourceManager.SetReplacements(replacements);
+    }
+
+    [Fact]
+    public void EveryKeyOfEveryResourceClassReadsWithPlaceholdersReplaced()
+    {
+        SetReplacementsAsTheApps();
+        Type[] classes = [typeof(DiskImageResources), typeof(Errors), typeof(Report), typeof(Tools), typeof(TrayApp),
+            typeof(Scheduling), typeof(ResourceAppNames), typeof(UIResources)];
+        var faults = new List<string>();
+        foreach (Type type in classes)
+        {
+            foreach (PropertyInfo property in type.GetProperties(BindingFlags.Public | BindingFlags.Static)
+                         .Where(p => p.PropertyType == typeof(string)))
+            {
+                string? text = (string?)property.GetValue(null);
+                if (string.IsNullOrWhiteSpace(text) || Regex.IsMatch(text, "#[A-Z]+#"))
+                {
+                    faults.Add($"{type.Name}.{property.Name}: '{text}'");
+                }
+            }
+        }
+
+        Assert.Empty(faults);
+        Assert.Equal("Exit Northwind DiskImage", TrayApp.MsgBox_ExitApp_Title);
+    }
+
+    [Fact]
+    public void NamesTheAppsAddAreReplacedAlsoInsideEachOther()
+    {
+        SetReplacementsAsTheApps();
+
+        Assert.Equal("Northwind DiskImage 1 Professional Edition, Northwind DiskCommander, Northwind Syspectr, Northwind BuildPE",
+            appResourceManager.ReplacePlaceholders("#APPNAMEFULL#, #DISKCOMMANDER#, #SYSPECTRNAME#, #PRODUCTNAME#"));
+    }
+
+    /// <summary>Texts the callers pass to string.Format hold every argument they fill.</summary>
+    [Theory]
+    [InlineData(typeof(TrayApp), nameof(TrayApp.HotplugDialog_DriveInfo), 1)]
+    [InlineData(typeof(TrayApp), nameof(TrayApp.Error_ApplicationStartupFailed), 1)]
+    [InlineData(typeof(Tools), nameof(Tools.ConvertToVirtualDiskDialog_Msg_ConversionSucceeded), 2)]
+    [InlineData(typeof(Errors), nameof(Errors.FORTRESS_MODE_LOG_PATH_INVALID_MESSAGE), 3)]
+    [InlineData(typeof(Report), nameof(Report.Clipboard_Notice), 2)]
+    [InlineData(typeof(DiskImageResources), nameof(DiskImageResources.ComputerControl_CPUInfo), 3)]
+    [InlineData(typeof(DiskImageResources), nameof(DiskImageResources.ProgressControl_NumberOfBackupEntries), 3)]
+    [InlineData(typeof(DiskImageResources), nameof(DiskImageResources.App_Msg_WrongParameter), 2)]
+    [InlineData(typeof(DiskImageResources), nameof(DiskImageResources.Main_UnhandledException), 2)]
+    [InlineData(typeof(Scheduling), nameof(Scheduling.Interval_Minutes), 1)]
+    public void FormattedTextsHoldTheArgumentsTheirCallersFill(Type type, string key, int arguments)
+    {
+        string text = (string)type.GetProperty(key)!.GetValue(null)!;
+        object[] markers = Enumerable.Range(0, arguments).Select(i => (object)$"<arg{i}>").ToArray();
+
+        string formatted = string.Format(text, markers);
+
+        Assert.All(markers, marker => Assert.Contains((string)marker, formatted));
+    }
+}
