@@ -1341,6 +1341,24 @@ namespace MelsaRa.DiskImage.Resources.Properties {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to {0} backups.
+        /// </summary>
+        public static string StatusBarControl_BackupStats {
+            get {
+                return ResourceManager.GetString("StatusBarControl_BackupStats", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to {1} of {0} backups selected.
+        /// </summary>
+        public static string StatusBarControl_BackupStats_Selected {
+            get {
+                return ResourceManager.GetString("StatusBarControl_BackupStats_Selected", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Cloning disk.
         /// </summary>
         public static string StatusBarControl_Clone {
@@ -1454,6 +1472,24 @@ namespace MelsaRa.DiskImage.Resources.Properties {
         public static string TaskScheduler_Description {
             get {
                 return ResourceManager.GetString("TaskScheduler_Description", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Trial version: {0} days left..
+        /// </summary>
+        public static string TrialBarControl_DaysLeft {
+            get {
+                return ResourceManager.GetString("TrialBarControl_DaysLeft", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to The trial period has expired. Please register #APPNAME# to go on using it..
+        /// </summary>
+        public static string TrialBarControl_Expired {
+            get {
+                return ResourceManager.GetString("TrialBarControl_Expired", resourceCulture);
             }
         }
         
