@@ -87,7 +87,20 @@ public class DiskImageFileSystem
         var node = nodes[(int)objectId];
         var entries = node.Entry?.IsDirectory == false ? [node.Entry] : Below(node).ToList();
         string prefix = node.Parent == null ? string.Empty : PathOf(node.Parent) + "/";
-        return (uint)Archive.Extract(file, info, entries, e => Path.Combine(targetDirectory, e.Path[prefix.Length..].Replace('/', Path.DirectorySeparatorChar)));
+        try
+        {
+            using var reader = new Archive.Reader(file, info);
+            Archive.Extract(reader, entries, e => Path.Combine(targetDirectory, e.Path[prefix.Length..].Replace('/', Path.DirectorySeparatorChar)));
+            return 0;
+        }
+        catch (EngineException exc)
+        {
+            return (uint)exc.Error;
+        }
+        catch (Exception exc) when (exc is IOException or UnauthorizedAccessException or InvalidDataException)
+        {
+            return (uint)DiskImageEAL.EngineErrors.ImageFileTarget;
+        }
     }
 
     internal IntPtr RootEntry() => top.Count == 0 ? IntPtr.Zero : Write(top[0]);
