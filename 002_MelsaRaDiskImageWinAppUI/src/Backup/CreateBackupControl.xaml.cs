@@ -182,7 +182,7 @@ public partial class CreateBackupControl : BaseControl
 
     private void UpdateFinishButton()
     {
-        this.WizardNavigation.SetFinishText(this.BackupSet?.RunImmediately == true ? Resources.Button_StartBackup : Resources.Button_SaveBackup);
+        this.WizardNavigation.SetFinishText(this.BackupSet?.RunImmediately == true ? MelsaRa.DiskImage.Resources.Properties.Resources.Button_StartBackup : MelsaRa.DiskImage.Resources.Properties.Resources.Button_SaveBackup);
     }
 
     public void PrepareBackup(BackupSet backupSet, BackupFile newBackupFile)

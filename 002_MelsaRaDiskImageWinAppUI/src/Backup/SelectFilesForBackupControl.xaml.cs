@@ -243,7 +243,7 @@ namespace MelsaRa.DiskImage.WinApp.UI.Backup
         {
             // With one row, the singular message is shown. Otherwise the count is formatted into
             // the plural message.
-            var result = Shared.Lib.UI.Dialogs.MessageBoxEx.Show(DataGrid.SelectedItems.Count == 1 ? Resources.Properties.Resources.FoldersControl_Remove_1Item_Msg : string.Format(Resources.Properties.Resources.FoldersControl_Remove_nItems_Msg, DataGrid.SelectedItems.Count), Resources.Properties.Resources.FoldersControl_Remove_Items_Title, MessageBoxButton.YesNo, MessageBoxImage.Question);
+            var result = MelsaRa.Shared.Lib.UI.Dialogs.MessageBoxEx.Show(DataGrid.SelectedItems.Count == 1 ? MelsaRa.DiskImage.Resources.Properties.Resources.FoldersControl_Remove_1Item_Msg : string.Format(MelsaRa.DiskImage.Resources.Properties.Resources.FoldersControl_Remove_nItems_Msg, DataGrid.SelectedItems.Count), MelsaRa.DiskImage.Resources.Properties.Resources.FoldersControl_Remove_Items_Title, MessageBoxButton.YesNo, MessageBoxImage.Question);
             if (result == MessageBoxResult.Yes)
             {
                 // ToList takes a snapshot first. Removing items from the grid's source also
@@ -294,13 +294,13 @@ namespace MelsaRa.DiskImage.WinApp.UI.Backup
                     // the original entry in place. The first refused path ends the whole pick.
                     if (DIFOC.FindExistingFileObject(path) != null)
                     {
-                        Shared.Lib.UI.Dialogs.MessageBoxEx.Show(string.Format(Resources.Properties.Resources.FoldersControl_Msg_AddFile_AlreadyExists, path), Resources.Properties.Resources.FoldersControl_Msg_AddFile_AlreadyExists_Title, MessageBoxButton.OK, MessageBoxImage.Information);
+                        MelsaRa.Shared.Lib.UI.Dialogs.MessageBoxEx.Show(string.Format(MelsaRa.DiskImage.Resources.Properties.Resources.FoldersControl_Msg_AddFile_AlreadyExists, path), MelsaRa.DiskImage.Resources.Properties.Resources.FoldersControl_Msg_AddFile_AlreadyExists_Title, MessageBoxButton.OK, MessageBoxImage.Information);
                         return;
                     }
 
                     if (path.IsNetworkPath() || FileOps.IsNetworkDrive(path))
                     {
-                        Shared.Lib.UI.Dialogs.MessageBoxEx.Show(string.Format(Resources.Properties.Resources.FoldersControl_Msg_AddFile_NetworkPath, path), Resources.Properties.Resources.FoldersControl_Msg_AddFile_NetworkPath_Title, MessageBoxButton.OK, MessageBoxImage.Information);
+                        MelsaRa.Shared.Lib.UI.Dialogs.MessageBoxEx.Show(string.Format(MelsaRa.DiskImage.Resources.Properties.Resources.FoldersControl_Msg_AddFile_NetworkPath, path), MelsaRa.DiskImage.Resources.Properties.Resources.FoldersControl_Msg_AddFile_NetworkPath_Title, MessageBoxButton.OK, MessageBoxImage.Information);
                         return;
                     }
 
@@ -335,13 +335,13 @@ namespace MelsaRa.DiskImage.WinApp.UI.Backup
 
             if (DIFOC.FindExistingFileObject(path) != null)
             {
-                Shared.Lib.UI.Dialogs.MessageBoxEx.Show(string.Format(Resources.Properties.Resources.FoldersControl_Msg_AddFolder_AlreadyExists, path), Resources.Properties.Resources.FoldersControl_Msg_AddFolder_AlreadyExists_Title, MessageBoxButton.OK, MessageBoxImage.Information);
+                MelsaRa.Shared.Lib.UI.Dialogs.MessageBoxEx.Show(string.Format(MelsaRa.DiskImage.Resources.Properties.Resources.FoldersControl_Msg_AddFolder_AlreadyExists, path), MelsaRa.DiskImage.Resources.Properties.Resources.FoldersControl_Msg_AddFolder_AlreadyExists_Title, MessageBoxButton.OK, MessageBoxImage.Information);
                 return;
             }
 
             if (path.IsNetworkPath() || FileOps.IsNetworkDrive(path))
             {
-                Shared.Lib.UI.Dialogs.MessageBoxEx.Show(string.Format(Resources.Properties.Resources.FoldersControl_Msg_AddFolder_NetworkPath, path), Resources.Properties.Resources.FoldersControl_Msg_AddFolder_NetworkPath_Title, MessageBoxButton.OK, MessageBoxImage.Information);
+                MelsaRa.Shared.Lib.UI.Dialogs.MessageBoxEx.Show(string.Format(MelsaRa.DiskImage.Resources.Properties.Resources.FoldersControl_Msg_AddFolder_NetworkPath, path), MelsaRa.DiskImage.Resources.Properties.Resources.FoldersControl_Msg_AddFolder_NetworkPath_Title, MessageBoxButton.OK, MessageBoxImage.Information);
                 return;
             }
 
@@ -359,7 +359,7 @@ namespace MelsaRa.DiskImage.WinApp.UI.Backup
 
         private void Reset_Click(object sender, RoutedEventArgs e)
         {
-            var result = Shared.Lib.UI.Dialogs.MessageBoxEx.Show(Resources.Properties.Resources.SelectFilesForBackupControl_Reset_Msg, Resources.Properties.Resources.SelectFilesForBackupControl_Reset_Title, MessageBoxButton.YesNo, MessageBoxImage.Question);
+            var result = MelsaRa.Shared.Lib.UI.Dialogs.MessageBoxEx.Show(MelsaRa.DiskImage.Resources.Properties.Resources.SelectFilesForBackupControl_Reset_Msg, MelsaRa.DiskImage.Resources.Properties.Resources.SelectFilesForBackupControl_Reset_Title, MessageBoxButton.YesNo, MessageBoxImage.Question);
             if (result == MessageBoxResult.Yes)
             {
                 using (new WaitCursor())

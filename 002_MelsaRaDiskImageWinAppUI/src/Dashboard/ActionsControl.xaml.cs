@@ -25,7 +25,7 @@ namespace MelsaRa.DiskImage.WinApp.UI.Dashboard
         {
             // Recomputed on every call, so the Clone button only reflects a licence change once
             // this runs. DashboardControl calls it each time the Start stage is shown.
-            this.Clone.SetAvailability(SharedConfig.IsTrial ? DashboardButton.AvailabilityEnum.NotAvailable : DashboardButton.AvailabilityEnum.Available);
+            this.Clone.SetAvailability(!SharedConfig.IsTrial);
         }
 
         #region Buttons
@@ -66,7 +66,7 @@ namespace MelsaRa.DiskImage.WinApp.UI.Dashboard
             // raises CloneDisks and gets the purchase dialog instead.
             if (SharedConfig.IsTrial)
             {
-                var trialDlg = new NotAvailableInTrialDialog(SharedGlobals.OpenBuyNow, null, null, null);
+                var trialDlg = new NotAvailableInTrialDialog(SharedGlobals.OpenBuyNow);
                 trialDlg.ShowDialog();
                 return;
             }

@@ -324,7 +324,7 @@ namespace MelsaRa.DiskImage.WinApp.UI.Dialogs
             this.ExecutionPolicy_IncrementalBackup_ComboBox_Label.IsEnabled = this.ExecutionPolicy_IncrementalBackup_ComboBox.IsEnabled = this.ExecutionPolicy_IncrementalBackup.IsChecked == true;
         }
 
-        private void InitExecutionPolicy(Shared.Configuration.Settings.ExecutionPolicy retentionPolicy)
+        private void InitExecutionPolicy(DiskImage.Shared.Configuration.Settings.ExecutionPolicy retentionPolicy)
         {
             // Index i holds the value i + 1, so the choices are 1 to 100.
             for (int i = 0; i < 100; i++) { this.ExecutionPolicy_IncrementalBackup_ComboBox.Items.Add(i + 1); }

@@ -154,13 +154,13 @@ public partial class ToolsListControl : BaseControl
     {
         string langCode = (System.Windows.Application.Current as App).LangCode;
 
-        string fileName = "alravio.exe";
+        string fileName = SharedGlobals.BuildPEFileName;
         // A null ExecutableFolder becomes an empty working directory, and the language argument is
         // passed only when a language code is set.
         var parameters = new ProcessManager.Parameters()
         {
             WorkingDirectory = MelsaRa.Shared.Lib.Base.Config.Product.ExecutableFolder ?? string.Empty,
-            Args = langCode != null ? new string[] { BaseParameters.CreateLanguageParameter(langCode) } : null
+            Args = !string.IsNullOrEmpty(langCode) ? new string[] { BaseParameters.CreateLanguageParameter(langCode) } : null
         };
 
         if (ProcessManager.StartProcess(fileName, parameters) == null)

@@ -16,7 +16,12 @@ public class CheckBoxControl : UserControl
         Content = _checkBox;
         _checkBox.Checked += (s, e) => RaiseEvent(new RoutedEventArgs(CheckBoxChangedEvent, this));
         _checkBox.Unchecked += (s, e) => RaiseEvent(new RoutedEventArgs(CheckBoxChangedEvent, this));
-        Loaded += (s, e) => _checkBox.Content ??= Name;
+    }
+
+    public string Text
+    {
+        get => _checkBox.Content as string;
+        set => _checkBox.Content = value;
     }
 
     public event RoutedEventHandler CheckBoxChanged

@@ -6,6 +6,8 @@ using MelsaRa.Shared.Lib.UI.Dialogs;
 
 namespace MelsaRa.DiskImage.WinApp.UI.Backup.Controls
 {
+    using Resources = MelsaRa.DiskImage.Resources.Properties.Resources;
+
     /// <summary>
     /// Writes a backup set's schedule as a system task and returns whether it was written. Only the
     /// logon-right and invalid-operation failures are handled here; any other exception reaches the

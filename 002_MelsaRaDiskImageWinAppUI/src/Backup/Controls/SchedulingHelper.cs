@@ -11,6 +11,8 @@ using MelsaRa.Shared.Lib.UI.Support;
 
 namespace MelsaRa.DiskImage.WinApp.UI.Backup.Controls
 {
+    using Resources = MelsaRa.DiskImage.Resources.Properties.Resources;
+
     internal class SchedulingHelper
     {
         /// <summary>

@@ -11,6 +11,8 @@ using System.Windows.Controls;
 
 namespace MelsaRa.DiskImage.WinApp.UI.Tools.ConnectNetworkDrive
 {
+    using Properties = MelsaRa.DiskImage.Resources.Properties;
+
     /// <summary>
     /// Interaction logic for ConnectNetworkDriveDialog.xaml
     /// </summary>

@@ -17,6 +17,8 @@ using System.Windows.Controls;
 
 namespace MelsaRa.DiskImage.WinApp.UI.Tools.ConvertToVirtualDisk
 {
+    using Properties = MelsaRa.DiskImage.Resources.Properties;
+
     /// <summary>
     /// Interaction logic for ConvertToVirtualDiskDialog.xaml
     /// </summary>
@@ -312,7 +314,7 @@ namespace MelsaRa.DiskImage.WinApp.UI.Tools.ConvertToVirtualDisk
 
                     // Cancellation is checked first, so a cancelled run shows the cancelled
                     // message instead of a success or failure message.
-                    if (CancellationToken?.IsCancellationRequested == true)
+                    if (progressState.validationResult != null && CancellationToken?.IsCancellationRequested == true)
                     {
                         // - Confirm outcome with a message-box
                         MessageBoxEx.Show(Properties.Tools.ConvertToVirtualDiskDialog_Msg_ConversionCancelled, Properties.Tools.ConvertToVirtualDiskDialog_Msg_ConversionCancelled_Title, MessageBoxButton.OK, MessageBoxImage.Information);

@@ -21,6 +21,9 @@ public partial class MountImageDialog : Window
 
     private const int MountOperationTimeoutSeconds = 300; // 5 minutes
 
+    // Set by the report that closes the dialog; reports queued behind it find the window closed.
+    private bool _closing;
+
     /// <summary>
     /// Only checks that the path exists, not that it is a readable backup image.
     /// </summary>
@@ -99,7 +102,7 @@ public partial class MountImageDialog : Window
                     // invalid?
                     if (backupFile == null)
                     {
-                        Shared.Lib.UI.Dialogs.MessageBoxEx.Show(MelsaRa.DiskImage.Resources.Properties.Resources.MountImageDialog_Msg_InvalidFile, MelsaRa.DiskImage.Resources.Properties.Resources.MountImageDialog_Msg_InvalidFile_Title, MessageBoxButton.OK, MessageBoxImage.Error);
+                        MelsaRa.Shared.Lib.UI.Dialogs.MessageBoxEx.Show(MelsaRa.DiskImage.Resources.Properties.Resources.MountImageDialog_Msg_InvalidFile, MelsaRa.DiskImage.Resources.Properties.Resources.MountImageDialog_Msg_InvalidFile_Title, MessageBoxButton.OK, MessageBoxImage.Error);
 
                         // An unreadable backup file closes the whole dialog rather than leaving it
                         // open for another path.
@@ -222,7 +225,7 @@ public partial class MountImageDialog : Window
 
             await Dispatcher.InvokeAsync(() =>
             {
-                Shared.Lib.UI.Dialogs.MessageBoxEx.Show(MelsaRa.DiskImage.Resources.Properties.Resources.MountImageDialog_Msg_NoVolumeSelected, MelsaRa.DiskImage.Resources.Properties.Resources.MountImageDialog_Msg_MountingFailed_Title, MessageBoxButton.OK, MessageBoxImage.Error);
+                MelsaRa.Shared.Lib.UI.Dialogs.MessageBoxEx.Show(MelsaRa.DiskImage.Resources.Properties.Resources.MountImageDialog_Msg_NoVolumeSelected, MelsaRa.DiskImage.Resources.Properties.Resources.MountImageDialog_Msg_MountingFailed_Title, MessageBoxButton.OK, MessageBoxImage.Error);
 
                 // Restore UI state
                 RestoreUIState(false);
@@ -260,14 +263,19 @@ public partial class MountImageDialog : Window
         // allowed.
         var progress = new Progress<(int percentage, bool? ok, string? description)>(state =>
         {
+            if (_closing)
+            {
+                return;
+            }
             ProgressBar.Value = state.percentage;
             ProgressBarText.Text = $"{state.percentage}%";
 
             // check if we have been cancelled
             if (_cancellationTokenSource?.IsCancellationRequested == true)
             {
+                _closing = true;
                 // notify user for operation cancelled
-                Shared.Lib.UI.Dialogs.MessageBoxEx.Show(MelsaRa.DiskImage.Resources.Properties.Resources.MountImageDialog_Msg_MountingCancelled, MelsaRa.DiskImage.Resources.Properties.Resources.MountImageDialog_Msg_MountingCancelled_Title, MessageBoxButton.OK, MessageBoxImage.Information);
+                MelsaRa.Shared.Lib.UI.Dialogs.MessageBoxEx.Show(MelsaRa.DiskImage.Resources.Properties.Resources.MountImageDialog_Msg_MountingCancelled, MelsaRa.DiskImage.Resources.Properties.Resources.MountImageDialog_Msg_MountingCancelled_Title, MessageBoxButton.OK, MessageBoxImage.Information);
 
                 DialogResult = false;
                 Close();
@@ -277,6 +285,7 @@ public partial class MountImageDialog : Window
             // did we succeed or did we fail?
             if (state.ok != null)
             {
+                _closing = true;
                 var ok = state.ok.Value;
 
                 // On failure, a non-empty description from the processing step replaces the
@@ -284,7 +293,7 @@ public partial class MountImageDialog : Window
                 var message = ok ? string.Format(MelsaRa.DiskImage.Resources.Properties.Resources.MountImageDialog_Msg_MountingSucceeded, PathTextBox.Text) : string.IsNullOrEmpty(state.description) ? string.Format(MelsaRa.DiskImage.Resources.Properties.Resources.MountImageDialog_Msg_MountingFailed, PathTextBox.Text) : state.description;
                 var title = ok ? MelsaRa.DiskImage.Resources.Properties.Resources.MountImageDialog_Msg_MountingSucceeded_Title : MelsaRa.DiskImage.Resources.Properties.Resources.MountImageDialog_Msg_MountingFailed_Title;
                 // Display final status update and indicate completion
-                Shared.Lib.UI.Dialogs.MessageBoxEx.Show(message, title, MessageBoxButton.OK, ok ? MessageBoxImage.Information : MessageBoxImage.Error);
+                MelsaRa.Shared.Lib.UI.Dialogs.MessageBoxEx.Show(message, title, MessageBoxButton.OK, ok ? MessageBoxImage.Information : MessageBoxImage.Error);
 
                 // Setting DialogResult requires the window to have been shown with ShowDialog.
                 DialogResult = ok;
@@ -315,7 +324,7 @@ public partial class MountImageDialog : Window
 
             await Dispatcher.InvokeAsync(() =>
             {
-                Shared.Lib.UI.Dialogs.MessageBoxEx.Show(MelsaRa.DiskImage.Resources.Properties.Resources.MountImageDialog_Msg_MountingTimeout, MelsaRa.DiskImage.Resources.Properties.Resources.MountImageDialog_Msg_MountingFailed_Title, MessageBoxButton.OK, MessageBoxImage.Error);
+                MelsaRa.Shared.Lib.UI.Dialogs.MessageBoxEx.Show(MelsaRa.DiskImage.Resources.Properties.Resources.MountImageDialog_Msg_MountingTimeout, MelsaRa.DiskImage.Resources.Properties.Resources.MountImageDialog_Msg_MountingFailed_Title, MessageBoxButton.OK, MessageBoxImage.Error);
 
                 // Restore UI state
                 RestoreUIState(false);
@@ -327,7 +336,7 @@ public partial class MountImageDialog : Window
 
             await Dispatcher.InvokeAsync(() =>
             {
-                Shared.Lib.UI.Dialogs.MessageBoxEx.Show(string.Format(MelsaRa.DiskImage.Resources.Properties.Resources.MountImageDialog_Msg_MountingFailed, filename) + "\n\n" + ex.Message,
+                MelsaRa.Shared.Lib.UI.Dialogs.MessageBoxEx.Show(string.Format(MelsaRa.DiskImage.Resources.Properties.Resources.MountImageDialog_Msg_MountingFailed, filename) + "\n\n" + ex.Message,
                                 MelsaRa.DiskImage.Resources.Properties.Resources.MountImageDialog_Msg_MountingFailed_Title,
                                 MessageBoxButton.OK,
                                 MessageBoxImage.Error);
@@ -354,7 +363,7 @@ public partial class MountImageDialog : Window
         }
 
         CancelButton.IsEnabled = true;
-        CancelButton.Content = Shared.Lib.UI.Properties.Resources.Button_Cancel;
+        CancelButton.Content = MelsaRa.Shared.Lib.UI.Properties.Resources.Button_Cancel;
     }
 
     /// <summary>
@@ -416,10 +425,8 @@ public partial class MountImageDialog : Window
                 if (cancellationToken.IsCancellationRequested)
                 {
                     Log?.Info($"Mount operation cancelled before mounting volume {processedCount}/{volumesToMount.Count}");
-                    // Ends the run without a result; the progress callback treats this as a cancel
-                    // only when the user requested it.
-                    progress.Report((100, null, null));
-                    return;
+                    // MountImageAsync tells a user cancel from the timeout.
+                    cancellationToken.ThrowIfCancellationRequested();
                 }
 
                 bool success = false;

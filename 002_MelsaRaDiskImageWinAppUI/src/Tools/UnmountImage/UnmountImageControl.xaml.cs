@@ -4,7 +4,6 @@ using System;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
-using TreeGridView;
 
 namespace MelsaRa.DiskImage.WinApp.UI.Tools.UnmountImage
 {

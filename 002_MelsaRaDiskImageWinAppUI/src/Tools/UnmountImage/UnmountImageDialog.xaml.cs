@@ -6,8 +6,8 @@ using MelsaRa.DiskImage.Shared.Configuration;
 using MelsaRa.DiskImage.Shared.Logic.Backup;
 using MelsaRa.DiskImage.Shared.ViewModel;
 using MelsaRa.DiskImage.WinApp.UI.Main;
-using MelsaRa.DiskImage.WinApp.UI.Tools.CopyMemoryDump;
 using MelsaRa.Shared.Lib.Base.Logging;
+using Logging = MelsaRa.Shared.Lib.Base.Logging;
 using MelsaRa.Shared.Lib.UI.Dialogs;
 using MelsaRa.Shared.Lib.UI.Support;
 
@@ -112,6 +112,7 @@ namespace MelsaRa.DiskImage.WinApp.UI.Tools.UnmountImage
                 if (App.DiskImageEAL is null)
                 {
                     Logging.Internals.Log?.Error("DiskImageEAL invalid");
+                    progress.Report(false);
                     return;
                 }
 
@@ -119,6 +120,7 @@ namespace MelsaRa.DiskImage.WinApp.UI.Tools.UnmountImage
                 if (drivesToUnmount is null || drivesToUnmount.Count == 0)
                 {
                     Logging.Internals.Log?.Error("No drives selected for unmounting");
+                    progress.Report(false);
                     return;
                 }
 

@@ -163,7 +163,7 @@ public partial class ValidateDialog
 
             // A cancel request takes precedence over any result in this report, so once cancelled
             // the user sees only the cancelled message, never success or failure.
-            if (CancellationToken?.IsCancellationRequested == true)
+            if (progressState.resultState.HasValue && CancellationToken?.IsCancellationRequested == true)
             {
                 MessageBoxEx.Show(DiskImageResources.Tools.ValidateDialog_Msg_ValidationCancelled,
                     DiskImageResources.Tools.ValidateDialog_Msg_ValidationCancelled_Title,

@@ -3,7 +3,6 @@ using System.Windows;
 using MelsaRa.DiskImage.Resources.Properties;
 using MelsaRa.DiskImage.Shared.Configuration;
 using MelsaRa.DiskImage.Shared.Licensing;
-using MelsaRa.DiskImage.WinApp.BackupAndRestore;
 using MelsaRa.DiskImage.WinApp.Main;
 using MelsaRa.DiskImage.WinApp.UI.Main.Controls;
 using MelsaRa.License.ClientLib;
@@ -11,6 +10,7 @@ using MelsaRa.License.RegWizardLib.Logic;
 using MelsaRa.License.SharedLib;
 using MelsaRa.Shared.Lib.Base;
 using MelsaRa.Shared.Lib.Base.Logging;
+using Logging = MelsaRa.Shared.Lib.Base.Logging;
 using MelsaRa.Shared.Lib.Base.Support;
 using MelsaRa.Shared.Lib.UI.Dialogs;
 using MelsaRa.Shared.Lib.UI.Support;
@@ -19,6 +19,8 @@ using System.Windows.Threading;
 
 namespace MelsaRa.DiskImage.WinApp.Licensing
 {
+    using Resources = MelsaRa.DiskImage.Resources.Properties.Resources;
+
     /// <summary>
     /// Validates the license at startup, keeps the trial flags in SharedConfig in step, and updates
     /// the trial bar, window title and enabled state.
@@ -75,6 +77,11 @@ namespace MelsaRa.DiskImage.WinApp.Licensing
                     {
                         SharedConfig.IsTrial = false;
                         SharedConfig.IsTrialExpired = false;
+                    }
+                    // No license at all counts as an expired trial, as in _LicenseUpdate.
+                    else
+                    {
+                        SharedConfig.IsTrial = SharedConfig.IsTrialExpired = true;
                     }
                     
                     UpdateLicenseInMainWindow();

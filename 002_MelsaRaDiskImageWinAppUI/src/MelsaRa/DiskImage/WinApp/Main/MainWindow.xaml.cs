@@ -1,0 +1,473 @@
+using System;
+using System.ComponentModel;
+using System.Diagnostics;
+using System.IO;
+using System.Windows;
+using System.Windows.Threading;
+using MelsaRa.DiskImage.Shared.Base;
+using MelsaRa.DiskImage.Shared.Configuration;
+using MelsaRa.DiskImage.Shared.Logic.Backup;
+using MelsaRa.DiskImage.Shared.Logic.Status;
+using MelsaRa.DiskImage.Shared.ViewModel;
+using MelsaRa.DiskImage.WinApp.Licensing;
+using MelsaRa.DiskImage.WinApp.UI.Dashboard;
+using MelsaRa.DiskImage.WinApp.UI.Dialogs;
+using MelsaRa.DiskImage.WinApp.UI.ManageBackups;
+using MelsaRa.DiskImage.WinApp.UI.Main.Support;
+using MelsaRa.DiskImage.WinApp.UI.Shared;
+using MelsaRa.DiskImage.WinApp.UI.Tools;
+using MelsaRa.DiskImage.WinApp.UI.Tools.MountImage;
+using MelsaRa.Shared.Lib.UI.Dialogs;
+using MelsaRa.Shared.Lib.UI.Support;
+using MelsaRa.Shared.Lib.UI.Support.Icons;
+using Logging = MelsaRa.Shared.Lib.Base.Logging;
+
+namespace MelsaRa.DiskImage.WinApp.Main
+{
+    using Resources = MelsaRa.DiskImage.Resources.Properties.Resources;
+    using Tools = MelsaRa.DiskImage.Resources.Properties.Tools;
+
+    /// <summary>
+    /// The main window: hosts the dashboard and switches to the screen each dashboard, toolbar or
+    /// backup-set event asks for. The wizard screens are in MainWindow.Wizards.cs.
+    /// </summary>
+    public partial class MainWindow : Window
+    {
+        public static MainWindow Instance { get; private set; }
+
+        private AppLicensing _appLicensing;
+        private Action _cancelCallback;
+        private DashboardControl _dashboard;
+        private ToolsControl _tools;
+
+        public MainWindow()
+        {
+            InitializeComponent();
+            Instance = this;
+            Title = SharedGlobals.ApplicationNameFull;
+            Icon = ImageConvert.PathToBitmapFrame(SharedGlobals.ApplicationIcon);
+
+            // The toolbar's Back button is the Previous button all wizard pages share.
+            WizardNavigation.PreviousButton = MainToolbarControl.PreviousButton;
+            MainToolbarControl.ToolbarEventCallback = DashboardEvent;
+        }
+
+        /// <summary>
+        /// Runs the scheduled backup of /BACKUP:&lt;guid&gt; without a window, or shows the dashboard
+        /// and acts on a file given on the command line; the licence check runs in both cases.
+        /// </summary>
+        public void Start()
+        {
+            App app = (App)Application.Current;
+            _appLicensing = new AppLicensing(this, TrialBarControl, RefreshLicense);
+
+            if (App.Params.RunBackupInBackground)
+            {
+                app.CloseSplashScreen();
+                _appLicensing.Init();
+                RunBackupInBackground(App.Params.BackupID);
+                return;
+            }
+
+            ShowDashboard();
+            Show();
+            app.CloseSplashScreen();
+            _appLicensing.Init();
+
+            // Queued behind the licence check, which AppLicensing defers to Background priority.
+            if (!string.IsNullOrEmpty(App.Params.Filename))
+            {
+                Dispatcher.BeginInvoke(DispatcherPriority.ApplicationIdle, new Action(OpenFileFromCommandLine));
+            }
+        }
+
+        #region Screens
+
+        private void ShowScreen(BaseControl screen)
+        {
+            screen.SetTitleCallback = SetTitle;
+            ScreenHost.Content = screen;
+        }
+
+        private void SetTitle(string title, string explanation)
+        {
+            ScreenTitle.Text = title;
+            ScreenExplanation.Text = explanation;
+            ScreenExplanation.Visibility = string.IsNullOrEmpty(explanation) ? Visibility.Collapsed : Visibility.Visible;
+        }
+
+        /// <summary>
+        /// The dashboard is made once and kept; returning to it shows its start page again.
+        /// </summary>
+        private void ShowDashboard()
+        {
+            _cancelCallback = null;
+            if (_dashboard == null)
+            {
+                _dashboard = new DashboardControl
+                {
+                    DashboardEventCallback = DashboardEvent,
+                    ActionClickEventCallback = BackupSetEvent
+                };
+                ShowScreen(_dashboard);
+                _dashboard.Init();
+            }
+            else
+            {
+                ShowScreen(_dashboard);
+                _dashboard.Refresh(false, true);
+            }
+        }
+
+        private void ShowTools()
+        {
+            _tools ??= new ToolsControl();
+            _tools.MovePreviousCallback = ShowDashboard;
+            ShowScreen(_tools);
+            _tools.Init();
+        }
+
+        private void DashboardEvent(ActionEventEnum actionEvent)
+        {
+            Logging.Internals.Log?.Info("Main window action: " + actionEvent);
+            switch (actionEvent)
+            {
+                case ActionEventEnum.Tools:
+                    ShowTools();
+                    break;
+                case ActionEventEnum.FortressMode:
+                    StartFortressMode();
+                    break;
+                case ActionEventEnum.Settings:
+                    ShowSettings();
+                    break;
+                case ActionEventEnum.About:
+                    ShowAbout();
+                    break;
+                case ActionEventEnum.LogViewer:
+                    ShowLog();
+                    break;
+                default:
+                    ShowWizard(actionEvent);
+                    break;
+            }
+        }
+
+        #endregion
+
+        #region Members the screens call
+
+        public void SetCancelCallback(Action cancelCallback)
+        {
+            _cancelCallback = cancelCallback;
+        }
+
+        public void UpdateStats(ProgressEnum progress)
+        {
+            if (progress == ProgressEnum.DoneOverview)
+            {
+                StatusBarControl.ResetStatus();
+                StatusBarControl.UpdateBackupStats((int)SharedConfig.GlobalSettings.CountOfBackupFiles, null);
+            }
+            else
+            {
+                StatusBarControl.UpdateStatus(new ActionStatus { Status = progress });
+            }
+        }
+
+        /// <summary>
+        /// Sets were added, changed or deleted: the lists on the dashboard and the manage screen are
+        /// read again.
+        /// </summary>
+        public void BackupsChanged()
+        {
+            _dashboard?.Refresh(true, false);
+            RefreshManageBackups();
+        }
+
+        /// <summary>
+        /// The backup wizard ended: saved without running, closed or cancelled.
+        /// </summary>
+        public void CreateBackupFinished(bool cancelled)
+        {
+            Logging.Internals.Log?.Info($"Backup wizard finished (cancelled: {cancelled})");
+            ShowDashboard();
+        }
+
+        public void ManageOneBackupSet(BackupSet backupSet, BackupFile backupFile)
+        {
+            ShowDashboard();
+            _dashboard.ManageOneBackupSet(new BackupSetViewModel(backupSet), backupFile?.ID);
+        }
+
+        /// <summary>
+        /// The set that holds the file, or a new set made for it and added to the settings; null
+        /// when the file is no backup. With refreshBackups the backup lists are read again.
+        /// </summary>
+        public (BackupSet, BackupFile)? LoadOrImportBackupFile(string fileName, bool refreshBackups)
+        {
+            Logging.Internals.Log?.Info("Load or import backup file: " + fileName);
+            BackupSet backupSet;
+            BackupFile backupFile;
+            using (new WaitCursor())
+            {
+                backupFile = SharedConfig.GlobalSettings.BackupSets?.FindBackupFile(fileName);
+                backupSet = backupFile?.ParentBackupSet;
+                if (backupSet == null)
+                {
+                    backupFile = BackupSet.CreateNewBackupFileFromFile(fileName);
+                    if (backupFile != null)
+                    {
+                        backupSet = BackupSet.CreateFromBackupFile(backupFile);
+                        SharedConfig.GlobalSettings.AddBackupSet(backupSet);
+                    }
+                }
+            }
+            if (backupSet == null)
+            {
+                Logging.Internals.Log?.Error("Not a backup file: " + fileName);
+                MessageBoxEx.Show(string.Format(Resources.MainWindow_ImportBackup_Failed, fileName), Resources.MainWindow_ImportBackup_Failed_Title,
+                    MessageBoxButton.OK, MessageBoxImage.Error);
+                return null;
+            }
+            if (refreshBackups)
+            {
+                BackupsChanged();
+            }
+            return (backupSet, backupFile);
+        }
+
+        /// <summary>
+        /// Mounting needs the virtual disk driver: it is installed first when missing.
+        /// </summary>
+        public void MountOneBackupFile()
+        {
+            MountBackupFile(null);
+        }
+
+        private void MountBackupFile(BackupFile backupFile)
+        {
+            if (!App.IsVirtualDiskDriverInstalled())
+            {
+                if (MessageBoxEx.Show(Tools.MountImage_VirtualDiskDriverNotInstalled, Tools.MountImage_VirtualDiskDriverNotInstalled_Title,
+                        MessageBoxButton.OKCancel, MessageBoxImage.Warning) != MessageBoxResult.OK)
+                {
+                    return;
+                }
+                uint result;
+                using (new WaitCursor())
+                {
+                    result = App.InstallVirtualDiskDriver();
+                }
+                Logging.Internals.Log?.Info($"Virtual disk driver installation returned {result}");
+                if (result != 0)
+                {
+                    MessageBoxEx.Show(Tools.MountImage_InstallVirtualDiskDriver_Failed, Tools.MountImage_InstallVirtualDiskDriver_Failed_Title,
+                        MessageBoxButton.OK, MessageBoxImage.Error);
+                    return;
+                }
+                MessageBoxEx.Show(Tools.MountImage_InstallVirtualDiskDriver_Succeeded, Tools.MountImage_InstallVirtualDiskDriver_Succeeded_Title,
+                    MessageBoxButton.OK, MessageBoxImage.Information);
+            }
+
+            var dialog = new MountImageDialog(backupFile) { Owner = this };
+            if (dialog.ShowDialog() == true)
+            {
+                // The mounted drives join the partition list, which Unmount reads.
+                using (new WaitCursor())
+                {
+                    ((App)Application.Current).RescanDisks();
+                }
+            }
+        }
+
+        /// <summary>
+        /// Fortress mode is the program started in the Windows recovery environment: the next start
+        /// of the computer goes there (reagentc /boottore), and the computer restarts.
+        /// </summary>
+        public void StartFortressMode()
+        {
+            if (MessageBoxEx.Show(Resources.MainWindow_StartFortressMode_Msg, Tools.FortressMode_Title,
+                    MessageBoxButton.YesNo, MessageBoxImage.Question) != MessageBoxResult.Yes)
+            {
+                return;
+            }
+
+            int exitCode = -1;
+            try
+            {
+                using Process process = Process.Start(new ProcessStartInfo("reagentc.exe", "/boottore") { UseShellExecute = false, CreateNoWindow = true });
+                process.WaitForExit();
+                exitCode = process.ExitCode;
+            }
+            catch (Exception ex) when (ex is Win32Exception || ex is InvalidOperationException)
+            {
+                Logging.Internals.Log?.Error("reagentc /boottore could not be run", ex);
+            }
+            Logging.Internals.Log?.Info($"reagentc /boottore returned {exitCode}");
+
+            if (exitCode != 0)
+            {
+                MessageBoxEx.Show(Resources.MainWindow_StartFortressMode_Failed, Tools.FortressMode_Title, MessageBoxButton.OK, MessageBoxImage.Error);
+                return;
+            }
+            App.RequestPowerAction(true);
+        }
+
+        public void DoUpdateCheck(bool force)
+        {
+            _appLicensing?.DoUpdateCheck(force);
+        }
+
+        private void RefreshLicense()
+        {
+            _dashboard?.RefreshLicense();
+            _tools?.RefreshLicense();
+        }
+
+        #endregion
+
+        #region Toolbar actions
+
+        private void ShowSettings()
+        {
+            var dialog = new SettingsDialog(new SettingsDialog.SettingsParameter
+            {
+                UserSettings = SharedConfig.UserSettings,
+                BackupSettings = SharedConfig.UserSettings.BackupSettings
+            })
+            { Owner = this };
+
+            if (dialog.ShowDialog() != true)
+            {
+                return;
+            }
+
+            if (dialog.HaveSettingsChanged)
+            {
+                dialog.NewUserSettings.BackupSettings = dialog.NewBackupSettings;
+                SharedConfig.UserSettings = dialog.NewUserSettings;
+                SharedConfig.UserSettings.Save(false);
+            }
+            // The log switch lives in the global settings.
+            SharedConfig.GlobalSettings.Save(false);
+
+            if (dialog.RestartApp)
+            {
+                ((App)Application.Current).RestartApp();
+            }
+        }
+
+        private void ShowAbout()
+        {
+            var dialog = new AboutDialog(_appLicensing?.LicenseResult)
+            {
+                Owner = this,
+                RevokeLicenseCallback = () => _appLicensing?.RevokeLicense()
+            };
+            dialog.ShowDialog();
+
+            if (dialog.ShowRegWizard)
+            {
+                _appLicensing?.ShowRegWizardForced();
+            }
+        }
+
+        /// <summary>
+        /// The program's log file, opened with the program Windows has for it.
+        /// </summary>
+        private void ShowLog()
+        {
+            string logFile = SharedConfig.WinAppLoggingFilename;
+            if (!File.Exists(logFile))
+            {
+                MessageBoxEx.Show(Resources.MainWindow_LogNotFound, Resources.ApplicationName, MessageBoxButton.OK, MessageBoxImage.Information);
+                return;
+            }
+            try
+            {
+                Process.Start(new ProcessStartInfo(logFile) { UseShellExecute = true });
+            }
+            catch (Win32Exception ex)
+            {
+                Logging.Internals.Log?.Error("Log file could not be opened", ex);
+            }
+        }
+
+        #endregion
+
+        #region Command line file
+
+        private void OpenFileFromCommandLine()
+        {
+            string fileName = App.Params.Filename;
+            Logging.Internals.Log?.Info($"Open {fileName}: {App.Params.OpenAction}");
+            switch (App.Params.OpenAction)
+            {
+                case AppParameters.FileOpenAction.CreateVirtualDrive:
+                    BackupFile backupFile = BackupSet.CreateNewBackupFileFromFile(fileName);
+                    if (backupFile == null)
+                    {
+                        MessageBoxEx.Show(Resources.MountImageDialog_Msg_InvalidFile, Resources.MountImageDialog_Msg_InvalidFile_Title,
+                            MessageBoxButton.OK, MessageBoxImage.Error);
+                        return;
+                    }
+                    MountBackupFile(backupFile);
+                    break;
+
+                case AppParameters.FileOpenAction.OpenFindSehuerDevicesDialog:
+                    var toRestore = LoadOrImportBackupFile(fileName, true);
+                    if (toRestore != null)
+                    {
+                        BackupSetEvent(toRestore.Value.Item2.IsFileBackup ? BackupSetEventEnum.RestoreFiles : BackupSetEventEnum.RestoreDrives,
+                            toRestore.Value.Item2);
+                    }
+                    break;
+
+                default:
+                    var toManage = LoadOrImportBackupFile(fileName, true);
+                    if (toManage != null)
+                    {
+                        ManageOneBackupSet(toManage.Value.Item1, toManage.Value.Item2);
+                    }
+                    break;
+            }
+        }
+
+        #endregion
+
+        #region Window
+
+        private void Window_SourceInitialized(object sender, EventArgs e)
+        {
+            this.SetPlacement(SharedConfig.UserSettings.WindowPosition, false);
+        }
+
+        /// <summary>
+        /// While the engine works, closing asks the running wizard to cancel instead.
+        /// </summary>
+        private void Window_Closing(object sender, CancelEventArgs e)
+        {
+            if (IsJobRunning && _cancelCallback != null)
+            {
+                e.Cancel = true;
+                _cancelCallback();
+                return;
+            }
+
+            if (IsVisible)
+            {
+                SharedConfig.UserSettings.WindowPosition = this.GetPlacement();
+                SharedConfig.UserSettings.Save(false);
+            }
+        }
+
+        private void Window_Closed(object sender, EventArgs e)
+        {
+            _appLicensing?.CheckForLiveUpdateAfterExit();
+            ((App)Application.Current).ShutdownApp();
+        }
+
+        #endregion
+    }
+}
