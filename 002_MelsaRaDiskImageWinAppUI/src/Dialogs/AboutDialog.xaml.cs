@@ -11,7 +11,7 @@ using MelsaRa.License.SharedLib;
 using MelsaRa.Shared.Lib.Base;
 using MelsaRa.Shared.Lib.Base.Config;
 using MelsaRa.Shared.Lib.Base.Help;
-using MelsaRa.Shared.Lib.Base.Logging.Internals;
+using static MelsaRa.Shared.Lib.Base.Logging.Internals;
 using MelsaRa.Shared.Lib.Base.SystemInfo;
 using MelsaRa.Shared.Lib.Base.Support;
 using MelsaRa.Shared.Lib.Base.Updates;

@@ -128,6 +128,83 @@ namespace MelsaRa.DiskImage.WinApp.UI.Dialogs
             WindowEx.CenterWindow(this);
         }
 
+        /// <summary>
+        /// Copies the settings into the controls; the tabs of settings that were not given stay
+        /// hidden.
+        /// </summary>
+        private void LoadSettings()
+        {
+            if (this.NewUserSettings != null)
+            {
+                this.InitLanguages();
+                this.LanguageCode = this.NewUserSettings.Language;
+                foreach (SettingsBase.AppViewModeEnum viewMode in Enum.GetValues<SettingsBase.AppViewModeEnum>())
+                {
+                    this.Settings_AppViewMode.Items.Add(viewMode);
+                }
+                this.Settings_AppViewMode.SelectedItem = this.NewUserSettings.AppViewMode;
+                // Fortress mode always logs, so the switch shows on and cannot be changed there.
+                this.Settings_AppLogEnabled.IsChecked = SharedConfig.GlobalSettings.LogEnabled || SharedConfig.IsFortressMode;
+                this.Settings_AppLogEnabled.IsEnabled = !SharedConfig.IsFortressMode;
+                this.InitAdvancedSettings();
+            }
+            else
+            {
+                this.Settings_Tab_General.Visibility = Visibility.Collapsed;
+                this.Settings_Tab_Log.Visibility = Visibility.Collapsed;
+            }
+
+            if (this.NewBackupSettings != null)
+            {
+                this.Settings_BackupStrategy_Full.IsChecked = this.NewBackupSettings.BackupStrategy == BackupStrategy.Full;
+                this.Settings_BackupStrategy_Incremental.IsChecked = this.NewBackupSettings.BackupStrategy == BackupStrategy.Incremental;
+                this.Settings_BackupStrategy_Differential.IsChecked = this.NewBackupSettings.BackupStrategy == BackupStrategy.Differential;
+                this.Settings_ValidateBackups.IsChecked = this.NewBackupSettings.ValidateBackups;
+                this.Settings_SkipValidationForRecoveryPartitions.IsChecked = this.NewBackupSettings.SkipValidationForRecoveryPartitions;
+                this.Settings_ImageType_UsedSectors.IsChecked = this.NewBackupSettings.ImageType == DiskImageEAL.ImageTypes.UsedSectorsOnly;
+                this.Settings_ImageType_Forensic.IsChecked = this.NewBackupSettings.ImageType == DiskImageEAL.ImageTypes.ForensicShadowy;
+                this.Settings_ImageType_DirectForensic.IsChecked = this.NewBackupSettings.ImageType == DiskImageEAL.ImageTypes.ForensicDirect;
+                this.Settings_ImageFormat_DiskImage.IsChecked = this.NewBackupSettings.ImageFormat == DiskImageEAL.ImageFormat.DiskImage;
+                this.Settings_ImageFormat_VHD.IsChecked = this.NewBackupSettings.ImageFormat == DiskImageEAL.ImageFormat.VHD;
+                this.Settings_ImageFormat_VHDX.IsChecked = this.NewBackupSettings.ImageFormat == DiskImageEAL.ImageFormat.VHDX;
+                this.InitExecutionPolicy(this.NewBackupSettings.ExecutionPolicy);
+                this.InitRetentionPolicy(this.NewBackupSettings.RetentionPolicy);
+
+                // No compression keeps the list on Normal for when it is switched on again.
+                int compressionIndex = this.MapCompressionTypeToIndex.IndexOf(this.NewBackupSettings.Compression);
+                this.CompressionType_Enabled.IsChecked = compressionIndex >= 0;
+                this.CompressionTypeComboBox.SelectedIndex = compressionIndex >= 0 ? compressionIndex : this.MapCompressionTypeToIndex.IndexOf(DiskImageEAL.CompressionTypes.Normal);
+
+                this.Settings_TargetFolders_FolderControl.TargetPathList.Copy(this.NewBackupSettings.TargetFolders);
+                this.Settings_TargetFolders_FolderControl.Update();
+                this.Settings_ExcludedFolders.FileFolderList.Copy(this.NewBackupSettings.ExcludedFileObjects);
+                this.Settings_ExcludedFolders.Update();
+                this.Settings_FileNameTemplateControl.TemplatePath = this.NewBackupSettings.TemplatePath;
+                this.Settings_FileNameTemplateControl.TemplateFileName = this.NewBackupSettings.TemplateFileName;
+                this.Settings_ReportEnabled.IsChecked = this.NewBackupSettings.ReportEnabled;
+
+                this.UpdateCompression();
+                this.UpdateBackupTechnology();
+                this.UpdateCompressionType();
+
+                // A file backup has no image type, format or compression of its own.
+                if (this.SettingsParam.IsFileBackup)
+                {
+                    this.Settings_Tab_ImageType.Visibility = Visibility.Collapsed;
+                    this.Settings_Tab_ImageFormat.Visibility = Visibility.Collapsed;
+                }
+            }
+            else
+            {
+                foreach (TabItem tab in new[] { Settings_Tab_BackupStrategy, Settings_Tab_ExecutionPolicy, Settings_Tab_RetentionPolicy, Settings_Tab_ImageType,
+                             Settings_Tab_CompressionType, Settings_Tab_ImageFormat, Settings_Tab_Validation, Settings_Tab_Report, Settings_Tab_TargetFolders,
+                             Settings_Tab_FileNameTemplate, Settings_Tab_ExcludedFilesAndFolders })
+                {
+                    tab.Visibility = Visibility.Collapsed;
+                }
+            }
+        }
+
         private void SetControlsToReadOnly()
         {
             this.Settings_ImageType_UsedSectors.IsEnabled = false;
