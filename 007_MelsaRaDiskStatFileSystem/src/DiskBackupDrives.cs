@@ -1,4 +1,5 @@
 using MelsaRa.DiskImage.EAL.Lib;
+using MelsaRa.DiskStat.FileSystem.Security;
 using MelsaRa.Shared.Lib.Base.Logging;
 using System;
 using System.Collections.Generic;
@@ -72,6 +73,9 @@ namespace MelsaRa.DiskStat.FileSystem
                 // The engine has to be running before BackupInformation.Create. Start blocks until
                 // its initialization has finished, and it runs again for every file loaded.
                 DiskImageEngine.Start();
+
+                // A file opened without a password uses the one stored for it when it was opened.
+                password ??= DiskImagePasswordManager.Instance.GetPassword(fullPath);
 
                 BackupInformation? backupInformation = BackupInformation.Create(fullPath);
 

@@ -1,4 +1,5 @@
 using MelsaRa.DiskImage.EAL.Lib;
+using MelsaRa.DiskStat.FileSystem.Security;
 using MelsaRa.Shared.Lib.Base.Logging;
 using System;
 using System.Collections.Generic;
@@ -73,6 +74,9 @@ namespace MelsaRa.DiskStat.FileSystem
                 // The engine has to be running before ImageInformation.Create, and Start blocks
                 // until it is.
                 DiskImageEngine.Start();
+
+                // A file opened without a password uses the one stored for it when it was opened.
+                password ??= DiskImagePasswordManager.Instance.GetPassword(fullPath);
 
                 ImageInformation? imageInformation = ImageInformation.Create(fullPath);
 

@@ -2,6 +2,7 @@ using MelsaRa.DiskStat.FileSystem.DiskImage;
 using MelsaRa.Shared.Lib.Base.Logging;
 using System;
 using System.Collections.Generic;
+using System.IO;
 
 namespace MelsaRa.DiskStat.FileSystem
 {
@@ -69,7 +70,7 @@ namespace MelsaRa.DiskStat.FileSystem
                 // container. Otherwise the folder is read without exclusions.
                 var processing = new DiskImageProcessing(Parent.RootVolume.VolumeFilesystem, 
                     Parent.IsImageDriveOrContainer ? Parent?.RootVolume?.ExclusionList : null);
-                DiskImageFileList = processing.ReadFolder(Parent.ObjectID);
+                DiskImageFileList = processing.ReadFolder(Parent.ObjectID, Parent.IsVolume ? string.Empty : Path.GetRelativePath(Parent.RootVolume.FullPath, Parent.FullPath));
             }
 
             DiskImageFile? diskImageFile = null;

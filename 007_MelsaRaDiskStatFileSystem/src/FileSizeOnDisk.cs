@@ -11,7 +11,7 @@ namespace MelsaRa.DiskStat.FileSystem
     {
         /// <summary>
         /// Holds the cluster size per root path, filled on first request. A failed lookup is cached
-        /// as 0 as well, so that path is not queried again.
+        /// as 1 (sizes are then not rounded), so that path is not queried again.
         /// </summary>
         private static ConcurrentDictionary<string, uint> CluserSizeMapping = new ConcurrentDictionary<string, uint>();
         //======================================================================
@@ -30,7 +30,7 @@ namespace MelsaRa.DiskStat.FileSystem
                 int result = GetDiskFreeSpaceW(drive, out uint sectorsPerCluster, out uint bytesPerSector, out _, out _);
                 // Cluster size is sectors per cluster times bytes per sector, for example 8 × 512
                 // = 4096.
-                clusterSize = result == 0 ? 0 : sectorsPerCluster * bytesPerSector;
+                clusterSize = result == 0 ? 1 : sectorsPerCluster * bytesPerSector;
 
                 // If another thread added the path first, its value is kept and this one is only
                 // returned to the current caller.
@@ -85,7 +85,7 @@ namespace MelsaRa.DiskStat.FileSystem
                             size = 0;
 
                             if (GetFileInformationByHandleEx(shareFileHandle.DangerousGetHandle(), FILE_INFO_BY_HANDLE_CLASS.FileStandardInfo,
-                                out FILE_STANDARD_INFO fileStandard, (uint)Marshal.SizeOf(fileStandard)))
+                                out FILE_STANDARD_INFO fileStandard, (uint)Marshal.SizeOf<FILE_STANDARD_INFO>()))
                             {
                                 // 900 Byte files will return 0 size when they definently occupy at least one cluster.
                                 // You can also create a huge empty file which occupies no space (sparse files).

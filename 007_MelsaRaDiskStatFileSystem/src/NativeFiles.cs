@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel;
 using System.IO;
 using MelsaRa.Shared.Lib.Base.FileEx;
-using MelsaRa.Shared.Lib.Base.Validation;
 
 namespace MelsaRa.DiskStat.FileSystem;
 
@@ -100,7 +99,7 @@ public class NativeFiles : IDisposable
 
         if (findHandle != NativeMethods.INVALID_HANDLE_VALUE)
         {
-            var file = new NativeFile(in findData, fullPath, useGetFileInformationByHandleEx);
+            var file = new NativeFile(in findData, System.IO.Path.GetDirectoryName(fullPath), useGetFileInformationByHandleEx);
             NativeMethods.FindClose(findHandle);
             return file;
         }

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using MelsaRa.Shared.Lib.Base.FileEx;
-using MelsaRa.Shared.Lib.Base.Validation;
 
 namespace MelsaRa.DiskStat.FileSystem;
 

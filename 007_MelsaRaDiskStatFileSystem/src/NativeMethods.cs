@@ -4,7 +4,6 @@ using System.Runtime.InteropServices;
 using System.Runtime.InteropServices.ComTypes;
 using System.Text;
 using Microsoft.Win32.SafeHandles;
-using MelsaRa.Shared.Lib.Base.Validation;
 
 namespace MelsaRa.DiskStat.FileSystem;
 

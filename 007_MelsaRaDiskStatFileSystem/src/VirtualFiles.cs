@@ -2,7 +2,6 @@ using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using MelsaRa.DiskStat.FileSystem.Database;
-using MelsaRa.Shared.Lib.Base.Validation;
 
 namespace MelsaRa.DiskStat.FileSystem;
 

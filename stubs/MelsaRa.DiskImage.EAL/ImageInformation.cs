@@ -40,7 +40,10 @@ public class ImageInformation
 
     public DiskImageEAL.ImageTypes GetImageType() => Info.Type;
 
-    public IEnumerable<string> GetExcludedEntries() => Info.Excluded;
+    /// <summary>The exclusions, each relative to the volume it lies on ("C:\Temp\" gives "\Temp\").</summary>
+    public IEnumerable<string> GetExcludedEntries() => Info.Excluded.Select(e => Info.Volumes
+        .Where(v => e.StartsWith(v.Name, StringComparison.OrdinalIgnoreCase))
+        .Select(v => "\\" + e[v.Name.Length..].TrimStart('\\', '/').Replace('/', '\\')).FirstOrDefault() ?? e);
 
     public bool IsIncrementalImage() => Info.Parents.Count > 0;
 

@@ -1,5 +1,5 @@
 // Stand-in for the imaging engine: gathers the files and folders of a volume or a backup selection.
-using System.IO.Enumeration;
+using System.Text.RegularExpressions;
 
 namespace MelsaRa.DiskImage.EAL.Lib;
 
@@ -64,7 +64,7 @@ internal class SourceScan(IReadOnlyCollection<string> excluded, string archiveFi
     {
         foreach (string pattern in excluded)
         {
-            if (pattern.IndexOfAny(['*', '?']) >= 0 ? FileSystemName.MatchesSimpleExpression(pattern, full, true)
+            if (pattern.IndexOfAny(['*', '?']) >= 0 ? Regex.IsMatch(full, "^" + Regex.Escape(pattern).Replace(@"\*", ".*").Replace(@"\?", ".") + "$", RegexOptions.IgnoreCase)
                 : pattern.EndsWith('\\') || pattern.EndsWith('/') ? (full + Path.DirectorySeparatorChar).StartsWith(pattern, StringComparison.OrdinalIgnoreCase)
                 : string.Equals(full, pattern, StringComparison.OrdinalIgnoreCase))
             {

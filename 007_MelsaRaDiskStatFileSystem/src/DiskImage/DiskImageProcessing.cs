@@ -17,6 +17,8 @@ namespace MelsaRa.DiskStat.FileSystem.DiskImage
 
         private List<string> ExclusionList { get; set; } = null;
 
+        private string ParentFolder { get; set; } = string.Empty;
+
         /// <summary>
         /// NTFS metadata entries are always excluded, whatever the caller passes. "\$Extend\" ends
         /// in a backslash, so it is a folder pattern.
@@ -35,9 +37,11 @@ namespace MelsaRa.DiskStat.FileSystem.DiskImage
             ExclusionList = exclusionList;
         }
 
-        public Stack<DiskImageFile> ReadFolder(long parentObjectID)
+        public Stack<DiskImageFile> ReadFolder(long parentObjectID, string parentFolder = "")
         {
             Stack<DiskImageFile> fileTree = new Stack<DiskImageFile>();
+            // Exclusion patterns are paths, so each entry is matched with its folder in the volume.
+            ParentFolder = parentFolder;
 
             if (VolumeFilesystem == null) return fileTree;
 
@@ -50,11 +54,12 @@ namespace MelsaRa.DiskStat.FileSystem.DiskImage
                 IntPtr namePtr = new IntPtr(rootEntryPtr.ToInt64() + entry.ulNameOffset);
                 string name = Marshal.PtrToStringUni(namePtr, entry.usNameLength / 2);
                 // Freed only after the name is copied, because namePtr points into this buffer.
-                Marshal.FreeHGlobal(rootEntryPtr);
+                MelsaRa.DiskImage.EAL.Lib.DiskImageEAL.FreeEalPointer(rootEntryPtr);
 
                 DiskImageFile file = new DiskImageFile()
                 {
                     Name = name,
+                    ParentFolderFullname = ParentFolder,
                     ObjectID = entry.llObjectID,
                     CreationTime = DateTime.FromFileTime(entry.llCreationTime),
                     LastWriteTime = DateTime.FromFileTime(entry.llWriteTime),
@@ -143,6 +148,7 @@ namespace MelsaRa.DiskStat.FileSystem.DiskImage
             DiskImageFile file = new DiskImageFile()
             {
                 Name = name,
+                ParentFolderFullname = ParentFolder,
                 ObjectID = entry.llObjectID,
                 CreationTime = DateTime.FromFileTime(entry.llCreationTime),
                 LastWriteTime = DateTime.FromFileTime(entry.llWriteTime),
@@ -177,6 +183,7 @@ namespace MelsaRa.DiskStat.FileSystem.DiskImage
                 DiskImageFile file = new DiskImageFile()
                 {
                     Name = name,
+                    ParentFolderFullname = ParentFolder,
                     ObjectID = entry.llObjectID,
                     CreationTime = DateTime.FromFileTime(entry.llCreationTime),
                     LastWriteTime = DateTime.FromFileTime(entry.llWriteTime),

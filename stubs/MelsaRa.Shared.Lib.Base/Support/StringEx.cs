@@ -1,0 +1,18 @@
+// Stand-in for the maker's base library: string helpers (only the members the product calls).
+using System.Text.RegularExpressions;
+
+namespace MelsaRa.Shared.Lib.Base.Support;
+
+public static class StringEx
+{
+    /// <summary>Whole-text wildcard match ('*' any run, '?' one character), case-insensitive; '\' is a plain character.</summary>
+    public static bool IsMatch(this string? text, string? wildcard)
+    {
+        if (text == null || wildcard == null)
+        {
+            return false;
+        }
+        string pattern = "^" + Regex.Escape(wildcard).Replace(@"\*", ".*").Replace(@"\?", ".") + "$";
+        return Regex.IsMatch(text, pattern, RegexOptions.IgnoreCase | RegexOptions.Singleline);
+    }
+}
