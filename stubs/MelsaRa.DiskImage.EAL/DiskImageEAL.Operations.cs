@@ -282,7 +282,7 @@ public partial class DiskImageEAL
 
     private SourceScan ScanVolumes(ArchiveInfo info, string file)
     {
-        var scan = new SourceScan(info.Excluded, file);
+        var scan = new SourceScan(info.Excluded, file, true);
         for (int i = 0; i < info.Volumes.Count; i++)
         {
             scan.AddFolder(info.Volumes[i].Id, info.Volumes[i].Name, info.Volumes[i].Name);
@@ -294,7 +294,7 @@ public partial class DiskImageEAL
     /// <summary>One volume per drive root of the selection; a "folder\*" criterion takes all below the folder.</summary>
     private SourceScan ScanCriteria(ArchiveInfo info, string file)
     {
-        var scan = new SourceScan(info.Excluded, file);
+        var scan = new SourceScan(info.Excluded, file, false);
         info.Volumes = [];
         for (int i = 0; i < info.Criteria.Count; i++)
         {

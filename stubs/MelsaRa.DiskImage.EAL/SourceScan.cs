@@ -3,7 +3,11 @@ using System.Text.RegularExpressions;
 
 namespace MelsaRa.DiskImage.EAL.Lib;
 
-internal class SourceScan(IReadOnlyCollection<string> excluded, string archiveFile)
+/// <remarks>
+/// For an image (<paramref name="keepExcludedFolders"/>) an excluded folder stays listed, empty, as the file system
+/// of a sector image still lists it; a file backup leaves it out.
+/// </remarks>
+internal class SourceScan(IReadOnlyCollection<string> excluded, string archiveFile, bool keepExcludedFolders)
 {
     private static readonly StringComparer PathComparer = OperatingSystem.IsWindows() ? StringComparer.OrdinalIgnoreCase : StringComparer.Ordinal;
 
@@ -41,7 +45,8 @@ internal class SourceScan(IReadOnlyCollection<string> excluded, string archiveFi
     private void Add(int volume, string root, FileSystemInfo item)
     {
         string full = item.FullName;
-        if (IsExcluded(full) || full.StartsWith(archive, StringComparison.OrdinalIgnoreCase))
+        bool keep = keepExcludedFolders && item is DirectoryInfo && excluded.Contains(full + Path.DirectorySeparatorChar, StringComparer.OrdinalIgnoreCase);
+        if ((IsExcluded(full) && !keep) || full.StartsWith(archive, StringComparison.OrdinalIgnoreCase))
         {
             return;
         }
