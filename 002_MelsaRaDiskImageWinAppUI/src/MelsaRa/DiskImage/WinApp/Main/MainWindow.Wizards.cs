@@ -1,0 +1,265 @@
+using System;
+using System.Windows;
+using MelsaRa.DiskImage.EAL.Lib;
+using MelsaRa.DiskImage.Shared.Configuration;
+using MelsaRa.DiskImage.Shared.Logic;
+using MelsaRa.DiskImage.Shared.Logic.Backup;
+using MelsaRa.DiskImage.Shared.Logic.FileObjects;
+using MelsaRa.DiskImage.Shared.Logic.Status;
+using MelsaRa.DiskImage.Shared.ViewModel;
+using MelsaRa.DiskImage.WinApp.UI.Backup;
+using MelsaRa.DiskImage.WinApp.UI.Clone;
+using MelsaRa.DiskImage.WinApp.UI.ManageBackups;
+using MelsaRa.DiskImage.WinApp.UI.Main.Support;
+using MelsaRa.DiskImage.WinApp.UI.Restore;
+using Logging = MelsaRa.Shared.Lib.Base.Logging;
+using BackupSet = MelsaRa.DiskImage.Shared.Logic.Backup.BackupSet;
+
+namespace MelsaRa.DiskImage.WinApp.Main
+{
+    /// <summary>
+    /// The wizard screens (backup, clone, restore, manage backups) and their jobs in DiskImageControl.
+    /// </summary>
+    public partial class MainWindow
+    {
+        private ManageBackupsControl _manageBackups;
+
+        /// <summary>
+        /// Set while DiskImageControl runs a job for a wizard; the job's end clears it.
+        /// </summary>
+        private bool IsJobRunning { get; set; }
+
+        private void ShowWizard(ActionEventEnum actionEvent)
+        {
+            switch (actionEvent)
+            {
+                case ActionEventEnum.ManageBackups:
+                    ShowManageBackups();
+                    break;
+                case ActionEventEnum.CreatePCBackup:
+                    ShowCreateBackup(new BackupSet { BackupScope = BackupScope.CombinedDisksAndFolders }, CreateBackupControl.RunTypeEnum.CreateBackup);
+                    break;
+                case ActionEventEnum.CreateDrivesBackup:
+                    ShowCreateBackup(new BackupSet { BackupScope = BackupScope.Drives }, CreateBackupControl.RunTypeEnum.CreateBackup);
+                    break;
+                case ActionEventEnum.CreateFilesBackup:
+                    ShowCreateBackup(new BackupSet { BackupScope = BackupScope.Files }, CreateBackupControl.RunTypeEnum.CreateBackup);
+                    break;
+                case ActionEventEnum.CloneDisks:
+                    ShowCreateClone();
+                    break;
+            }
+        }
+
+        /// <summary>
+        /// The events of the backup-set screens: Manage and Backup carry the set (or its view model),
+        /// the restore events the backup file.
+        /// </summary>
+        private void BackupSetEvent(BackupSetEventEnum backupSetEvent, object obj)
+        {
+            Logging.Internals.Log?.Info("Backup set event: " + backupSetEvent);
+            BackupSet backupSet = obj as BackupSet ?? (obj as BackupSetViewModel)?.BackupSet;
+            switch (backupSetEvent)
+            {
+                case BackupSetEventEnum.Manage:
+                    if (backupSet != null)
+                    {
+                        ManageOneBackupSet(backupSet, null);
+                    }
+                    break;
+                case BackupSetEventEnum.Backup:
+                    if (backupSet != null)
+                    {
+                        ShowCreateBackup(backupSet, CreateBackupControl.RunTypeEnum.RunBackup);
+                    }
+                    break;
+                case BackupSetEventEnum.RestorePC:
+                case BackupSetEventEnum.RestoreDrives:
+                case BackupSetEventEnum.RestoreFiles:
+                    if (obj is BackupFile backupFile && backupFile.ParentBackupSet != null)
+                    {
+                        ShowCreateRestore(backupFile.ParentBackupSet, backupFile, backupSetEvent);
+                    }
+                    break;
+                case BackupSetEventEnum.HasBeenDeleted:
+                    _dashboard?.ManagedBackupWasDeleted();
+                    BackupsChanged();
+                    break;
+                case BackupSetEventEnum.ManageOneBackupCancelled:
+                    if (ScreenHost.Content == _manageBackups)
+                    {
+                        _manageBackups.Refresh(false, true);
+                    }
+                    else
+                    {
+                        ShowDashboard();
+                    }
+                    break;
+                case BackupSetEventEnum.ManageBackupListCancelled:
+                    ShowDashboard();
+                    break;
+            }
+        }
+
+        private void ShowManageBackups()
+        {
+            _cancelCallback = null;
+            if (_manageBackups == null)
+            {
+                _manageBackups = new ManageBackupsControl
+                {
+                    ActionClickEventCallback = BackupSetEvent,
+                    MovePreviousCallback = ShowDashboard
+                };
+                ShowScreen(_manageBackups);
+                _manageBackups.Init();
+            }
+            else
+            {
+                ShowScreen(_manageBackups);
+                _manageBackups.Refresh(false, true);
+            }
+        }
+
+        private void RefreshManageBackups()
+        {
+            _manageBackups?.Refresh(true, false);
+        }
+
+        #region Backup
+
+        private void ShowCreateBackup(BackupSet backupSet, CreateBackupControl.RunTypeEnum runType)
+        {
+            var control = new CreateBackupControl(backupSet, runType) { MovePreviousCallback = ShowDashboard };
+            control.StartBackupCallback = (set, file) => StartBackup(control, set, file);
+            control.FinishedCallback = cancelled => WizardFinished(cancelled);
+            ShowScreen(control);
+            control.Init();
+        }
+
+        /// <summary>
+        /// The scheduled run of /BACKUP:&lt;guid&gt;: the set's backup without a window, then the
+        /// program ends. Without a licence nothing runs.
+        /// </summary>
+        private void RunBackupInBackground(Guid backupID)
+        {
+            BackupSet backupSet = SharedConfig.GlobalSettings.BackupSets?.FindByID(backupID);
+            if (backupSet == null || SharedConfig.IsTrialExpired)
+            {
+                Logging.Internals.Log?.Error(backupSet == null ? $"Backup set {backupID} not found" : "No valid licence: scheduled backup not run");
+                ((App)Application.Current).ShutdownApp();
+                return;
+            }
+            Logging.Internals.Log?.Info("Scheduled backup of " + backupSet.Description);
+            var control = new CreateBackupControl(backupSet, CreateBackupControl.RunTypeEnum.RunBackup);
+            control.StartBackupCallback = (set, file) => StartBackup(control, set, file);
+            ShowScreen(control);
+            control.Init();
+            control.RunBackupImmediately();
+        }
+
+        private void StartBackup(CreateBackupControl control, BackupSet backupSet, BackupFile newBackupFile)
+        {
+            var parameters = CreateParameters(taskResult =>
+            {
+                control.FinishRun(taskResult);
+                BackupsChanged();
+            });
+            parameters.StartOperation = operation => Dispatcher.Invoke(() => control.StartOperation(operation));
+            parameters.FinishOperation = result => Dispatcher.Invoke(() => control.FinishOperation(result));
+            parameters.PrepareBackupProcess = (set, file) => Dispatcher.Invoke(() => control.PrepareBackup(set, file));
+            IsJobRunning = true;
+            SharedGlobals.DiskImageControl.StartBackup(parameters, backupSet, newBackupFile, App.Params.RunBackupInBackground);
+        }
+
+        #endregion
+
+        #region Clone and restore
+
+        private void ShowCreateClone()
+        {
+            var control = new CreateCloneControl { MovePreviousCallback = ShowDashboard };
+            control.StartCloneCallback = (linkage, size) =>
+            {
+                var parameters = CreateParameters(taskResult => control.FinishRun(taskResult));
+                parameters.PrepareCloneProcess = sizeOfSourceDisks => Dispatcher.Invoke(() => control.PrepareClone(sizeOfSourceDisks));
+                IsJobRunning = true;
+                SharedGlobals.DiskImageControl.StartClone(parameters, linkage, size);
+            };
+            control.FinishedCallback = cancelled => WizardFinished(cancelled);
+            ShowScreen(control);
+            control.Init();
+        }
+
+        /// <summary>
+        /// A whole-PC restore is a restore of the image's drives.
+        /// </summary>
+        private void ShowCreateRestore(BackupSet backupSet, BackupFile backupFile, BackupSetEventEnum restoreEvent)
+        {
+            var control = new CreateRestoreControl(backupSet, backupFile) { MovePreviousCallback = ShowDashboard };
+            control.RestoreImageCallback = (set, file, linkage) =>
+            {
+                var parameters = CreateParameters(taskResult => control.FinishRun(taskResult));
+                parameters.PrepareRestoreProcess = (s, f, size, target) => Dispatcher.Invoke(() => control.PrepareRestore(s, f, size, target));
+                IsJobRunning = true;
+                SharedGlobals.DiskImageControl.RestoreImage(parameters, set, file, linkage);
+            };
+            control.RestoreBackupCallback = (set, file, root, target, all) =>
+            {
+                var parameters = CreateParameters(taskResult => control.FinishRun(taskResult));
+                parameters.PrepareRestoreProcess = (s, f, size, folder) => Dispatcher.Invoke(() => control.PrepareRestore(s, f, size, folder));
+                parameters.UpdateStatusControlRestore = (name, size, count, start) => Dispatcher.Invoke(() => control.UpdateStatus(name, size, count, start));
+                IsJobRunning = true;
+                SharedGlobals.DiskImageControl.RestoreBackup(parameters, set, file, root, target, all);
+            };
+            control.FinishedCallback = cancelled => WizardFinished(cancelled);
+            ShowScreen(control);
+            if (!control.Init(restoreEvent == BackupSetEventEnum.RestorePC ? BackupSetEventEnum.RestoreDrives : restoreEvent))
+            {
+                ShowDashboard();
+            }
+        }
+
+        #endregion
+
+        #region Jobs
+
+        /// <summary>
+        /// The callbacks every job shares; finished is run on the UI thread when the engine is done.
+        /// In the scheduled run the program ends then.
+        /// </summary>
+        private DiskImageControlParameters CreateParameters(Action<TaskResult> finished)
+        {
+            return new DiskImageControlParameters
+            {
+                DiskImageEAL = App.DiskImageEAL,
+                UpdateStats = progress => Dispatcher.Invoke(() => UpdateStats(progress)),
+                FinishProcess = taskResult => Dispatcher.Invoke(() =>
+                {
+                    IsJobRunning = false;
+                    StatusBarControl.ResetStatus();
+                    finished(taskResult);
+                    if (App.Params.RunBackupInBackground)
+                    {
+                        ((App)Application.Current).ShutdownApp();
+                    }
+                })
+            };
+        }
+
+        /// <summary>
+        /// A wizard was closed or cancelled; a cancel stops the engine's job first.
+        /// </summary>
+        private void WizardFinished(bool cancelled)
+        {
+            if (cancelled && IsJobRunning)
+            {
+                SharedGlobals.DiskImageControl.Cancel();
+                return;
+            }
+            ShowDashboard();
+        }
+
+        #endregion
+    }
+}
