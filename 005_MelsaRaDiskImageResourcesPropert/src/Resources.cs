@@ -1537,5 +1537,68 @@ namespace MelsaRa.DiskImage.Resources.Properties {
                 return ResourceManager.GetString("Yes", resourceCulture);
             }
         }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Full backup.
+        /// </summary>
+        public static string BackupStrategy_Full {
+            get {
+                return ResourceManager.GetString("BackupStrategy_Full", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Incremental backup.
+        /// </summary>
+        public static string BackupStrategy_Incremental {
+            get {
+                return ResourceManager.GetString("BackupStrategy_Incremental", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Differential backup.
+        /// </summary>
+        public static string BackupStrategy_Differential {
+            get {
+                return ResourceManager.GetString("BackupStrategy_Differential", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to {0} (this one incremental).
+        /// </summary>
+        public static string BackupStrategy_IncrementalOf {
+            get {
+                return ResourceManager.GetString("BackupStrategy_IncrementalOf", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Keep the last {0} backups.
+        /// </summary>
+        public static string RetentionPolicy_Text {
+            get {
+                return ResourceManager.GetString("RetentionPolicy_Text", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Drives.
+        /// </summary>
+        public static string BackupSource_Drives {
+            get {
+                return ResourceManager.GetString("BackupSource_Drives", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Files and folders.
+        /// </summary>
+        public static string BackupSource_Files {
+            get {
+                return ResourceManager.GetString("BackupSource_Files", resourceCulture);
+            }
+        }
     }
 }

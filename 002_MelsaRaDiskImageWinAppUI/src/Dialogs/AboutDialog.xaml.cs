@@ -119,7 +119,7 @@ namespace MelsaRa.DiskImage.WinApp.UI.Dialogs
 
         private void Hyperlink_RequestNavigate_Homepage (object sender, RequestNavigateEventArgs e)
         {
-            Browser.OpenBrowser(SharedGlobals.HomeURI);
+            Browser.OpenBrowser(SharedGlobals.HomePageURI);
             e.Handled           = true;
         }
 

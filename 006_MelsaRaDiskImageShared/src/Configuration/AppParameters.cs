@@ -35,7 +35,11 @@ namespace MelsaRa.DiskImage.Shared.Configuration
             None,
             Manage,
             Mount,
-            Restore
+            Restore,
+            OpenBackupOptions,
+            OpenFindSehuerDevicesDialog,
+            CreateVirtualDrive,
+            ShowOpenDialog
         };
 
         /// <summary>

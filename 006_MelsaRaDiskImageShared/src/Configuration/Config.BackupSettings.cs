@@ -8,6 +8,7 @@ using MelsaRa.DiskImage.Shared.Configuration.Settings;
 using MelsaRa.DiskImage.Shared.Logic.Backup;
 using MelsaRa.DiskImage.Shared.Logic.Info;
 using MelsaRa.DiskImage.Shared.Logic.Support;
+using MelsaRa.DiskImage.Shared.Support;
 using static MelsaRa.DiskImage.EAL.Lib.DiskImageEAL;
 
 namespace MelsaRa.DiskImage.Shared.Configuration

@@ -110,6 +110,14 @@ namespace MelsaRa.DiskImage.Shared.Logic
 				MelsaRa.DiskImage.EAL.Lib.DiskImageEAL.AbortCurrentProcessing();
 			}
 		}
+
+		/// <summary>
+		/// Ends a job that could not start, so the caller is not left waiting.
+		/// </summary>
+		private static void Abort(DiskImageControlParameters diskImageControlParameters)
+		{
+			diskImageControlParameters.FinishProcess?.Invoke(new TaskResult { Result = (int)TaskResult.ErrorCodes.InternalError });
+		}
 		#endregion
 
 		#region StartBackup
@@ -132,6 +140,7 @@ namespace MelsaRa.DiskImage.Shared.Logic
 					break;
 
 				case BackupScope.Drives:
+				case BackupScope.CombinedDisksAndFolders:
 					Log.Internals.Log?.Debug("CreateDriveImage");
 					CreateDriveImage(diskImageControlParameters, backupSet, newBackupFile, isScheduled);
 					break;
@@ -157,12 +166,14 @@ namespace MelsaRa.DiskImage.Shared.Logic
 			if (diskImageControlParameters.DiskImageEAL == null)
 			{
 				Log.Internals.Log?.Error("DiskImageControl.CreateFileBackup: App.DiskImageEAL == null");
+				Abort(diskImageControlParameters);
 				return;
 			}
 
 			if (backupSet.SelectedFoldersAndFiles == null)
 			{
 				Log.Internals.Log?.Error("DiskImageControl.CreateFileBackup: backupSet.FoldersAndFiles == null");
+				Abort(diskImageControlParameters);
 				return;
 			}
 
@@ -328,12 +339,14 @@ namespace MelsaRa.DiskImage.Shared.Logic
 			if (diskImageControlParameters.DiskImageEAL == null)
 			{
 				Log.Internals.Log?.Error("DiskImageControl.CreateClone: App.DiskImageEAL == null");
+				Abort(diskImageControlParameters);
 				return;
 			}
 
 			if (targetSourceLinkageList == null)
 			{
 				Log.Internals.Log?.Error("DiskImageControl.CreateClone: targetSourceLinkageList == null");
+				Abort(diskImageControlParameters);
 				return;
 			}
 
@@ -361,7 +374,7 @@ namespace MelsaRa.DiskImage.Shared.Logic
 					var errorCode = diskImageControlParameters.DiskImageEAL.CloneDrive(FortressMode.MapImageType(SharedConfig.UserSettings.BackupSettings.ImageType), targetSourceLinkageList);
 
 					// process finished
-					var taskResult = new TaskResult(diskImageControlParameters.DiskImageEAL, errorCode, Cancelled);
+					var taskResult = new TaskResult(diskImageControlParameters.DiskImageEAL, errorCode, Cancelled, null);
 					diskImageControlParameters.FinishProcess?.Invoke(taskResult);
 				}   // using
 			}));
@@ -381,6 +394,7 @@ namespace MelsaRa.DiskImage.Shared.Logic
 			if (diskImageControlParameters.DiskImageEAL == null)
 			{
 				Log.Internals.Log?.Error("DiskImageControl.CreateDriveImage: App.DiskImageEAL == null");
+				Abort(diskImageControlParameters);
 				return;
 			}
 
@@ -402,7 +416,7 @@ namespace MelsaRa.DiskImage.Shared.Logic
 			Log.Internals.Log?.Info("Selected DiskImagePartitions");
 			// Reads the partition list of the global SharedGlobals.DiskImageControl instance, not
 			// of this instance.
-			DiskImagePartitionCollection? selectedDiskImagePartitions = SharedGlobals.DiskImageControl.DiskImagePartitionList.GetSelectedPartitions(backupSet.SelectedDrivesAndPartitions);
+			DiskImagePartitionCollection? selectedDiskImagePartitions = DiskImagePartitionList.GetSelectedPartitions(backupSet.SelectedDrivesAndPartitions);
 
 			var validSelectedPartitions = false;
 			if (selectedDiskImagePartitions != null)
@@ -810,6 +824,7 @@ namespace MelsaRa.DiskImage.Shared.Logic
 			if (diskImageControlParameters.DiskImageEAL == null)
 			{
 				Log.Internals.Log?.Error("DiskImageControl.RestoreImage: App.DiskImageEAL == null");
+				Abort(diskImageControlParameters);
 				return;
 			}
 			#endregion
@@ -822,9 +837,11 @@ namespace MelsaRa.DiskImage.Shared.Logic
 			if (WorkerThread?.IsAlive == true)
 			{
 				DiskImageEAL.AbortCurrentProcessing();
+				Abort(diskImageControlParameters);
 				return;
 			}
 
+			StatusImageRestore.DefineTargetVolumeSizeHandler = diskImageControlParameters.OnDefineTargetVolumeSize;
 			WorkerThread = new Thread((ThreadStart)(() =>
 			{
 				// reset Cancelled property
@@ -863,6 +880,7 @@ namespace MelsaRa.DiskImage.Shared.Logic
 			if (diskImageControlParameters.DiskImageEAL == null)
 			{
 				Log.Internals.Log?.Error("DiskImageControl.RestoreBackup: App.DiskImageEAL == null");
+				Abort(diskImageControlParameters);
 				return;
 			}
 			#endregion
@@ -877,6 +895,7 @@ namespace MelsaRa.DiskImage.Shared.Logic
 			if (WorkerThread?.IsAlive == true)
 			{
 				DiskImageEAL.AbortCurrentProcessing();
+				Abort(diskImageControlParameters);
 				return;
 			}
 
@@ -910,7 +929,7 @@ namespace MelsaRa.DiskImage.Shared.Logic
 
 						// The entry count is set only around the single EAL call so the meter has
 						// a total, then it is reset to ulong.MaxValue.
-						TotalNumberOfBackupEntries = (ulong)rootObject.ChildrenCount;
+						TotalNumberOfBackupEntries = backupFileToRestore.FileAndFolderCount ?? ulong.MaxValue;
 						string targetAndRoot = target;
 
 						// add root to target, then restore

@@ -2,6 +2,7 @@ using MelsaRa.DiskImage.Resources.Properties;
 using MelsaRa.DiskImage.Shared.Logic.Status;
 using MelsaRa.Shared.Lib.UI.Converter;
 using MelsaRa.Shared.Lib.Base;
+using Logging = MelsaRa.Shared.Lib.Base.Logging;
 using static MelsaRa.DiskImage.EAL.Lib.DiskImageEALStatus;
 using System;
 using System.Collections.Generic;

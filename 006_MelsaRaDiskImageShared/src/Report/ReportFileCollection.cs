@@ -34,14 +34,14 @@ namespace MelsaRa.DiskImage.Shared.Report
         /// </summary>
         public bool Delete()
         {
-            // Only the first entry's folder is used, on the assumption that every report in the
-            // collection shares that folder; the list is cleared only when DeleteEmptyFolder
-            // succeeds.
+            // Every report file is deleted, then the first entry's folder if that leaves it empty.
             if (this.Count > 0)
             {
                 var filename = this[0].Filename;
-                if (filename != null && FileOps.DeleteEmptyFolder(FileOps.GetDirectoryName(filename)))
+                if (this.All(p => p.Delete()))
                 {
+                    if (filename != null)
+                        FileOps.DeleteEmptyFolder(FileOps.GetDirectoryName(filename));
                     this.Clear();
                     return true;
                 }

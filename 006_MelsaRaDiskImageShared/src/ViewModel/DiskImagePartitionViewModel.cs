@@ -1,7 +1,7 @@
 using MelsaRa.DiskImage.Resources.Properties;
 using MelsaRa.DiskImage.Shared.Configuration;
 using MelsaRa.DiskImage.Shared.Logic.Backup;
-using MelsaRa.DiskImage.Shared.Logic.DiskImageControl;
+using static MelsaRa.DiskImage.Shared.Logic.DiskImageControl;
 using MelsaRa.DiskImage.Shared.Logic.Support;
 using MelsaRa.DiskImage.Shared.Support;
 using MelsaRa.Shared.Lib.UI.Converter;
@@ -17,7 +17,9 @@ using MelsaRa.DiskImage.Shared.Logic.Status;
 using MelsaRa.DiskImage.Shared.Report;
 using MelsaRa.Shared.Lib.Support;
 using MelsaRa.DiskImage.EAL.Lib;
-using MelsaRa.DiskImage.EAL.Lib.Region;
+using static MelsaRa.DiskImage.EAL.Lib.Region;
+using MelsaRa.DiskImage.Shared.Configuration.Settings;
+using BackupSet = MelsaRa.DiskImage.Shared.Logic.Backup.BackupSet;
 
 namespace MelsaRa.DiskImage.Shared.ViewModel
 {

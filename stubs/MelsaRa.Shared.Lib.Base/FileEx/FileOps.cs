@@ -1,4 +1,4 @@
-// Stand-in for the maker's base library: path helpers (only the members the product calls).
+// Stand-in for the maker's base library: path, file and folder helpers that report failure instead of throwing.
 using System.IO;
 
 namespace MelsaRa.Shared.Lib.Base.FileEx;
@@ -22,4 +22,85 @@ public static class FileOps
         }
         return path.StartsWith(@"\\") ? @"\\?\UNC\" + path[2..] : @"\\?\" + path;
     }
+
+    public static bool Exists(string? path) => !string.IsNullOrEmpty(path) && File.Exists(path);
+
+    public static bool DirectoryExists(string? path) => !string.IsNullOrEmpty(path) && Directory.Exists(path);
+
+    public static bool CreateDirectory(string? path)
+    {
+        try
+        {
+            Directory.CreateDirectory(path!);
+            return true;
+        }
+        catch (Exception exc) when (exc is IOException or UnauthorizedAccessException or ArgumentException or NotSupportedException)
+        {
+            return false;
+        }
+    }
+
+    /// <summary>True when the folder of <paramref name="path"/> (a file path) exists or could be made below an existing, writable folder.</summary>
+    public static bool? CanDirectoryBeCreated(string path)
+    {
+        try
+        {
+            string? folder = Path.GetDirectoryName(Path.GetFullPath(path));
+            while (!string.IsNullOrEmpty(folder) && !Directory.Exists(folder))
+            {
+                folder = Path.GetDirectoryName(folder);
+            }
+            if (string.IsNullOrEmpty(folder))
+            {
+                return false;
+            }
+            string probe = Path.Combine(folder, Path.GetRandomFileName());
+            Directory.CreateDirectory(probe);
+            Directory.Delete(probe);
+            return true;
+        }
+        catch (Exception exc) when (exc is IOException or UnauthorizedAccessException or ArgumentException or NotSupportedException)
+        {
+            return false;
+        }
+    }
+
+    public static bool Delete(string? path)
+    {
+        try
+        {
+            if (File.Exists(path))
+            {
+                File.Delete(path);
+            }
+            return true;
+        }
+        catch (Exception exc) when (exc is IOException or UnauthorizedAccessException or ArgumentException)
+        {
+            return false;
+        }
+    }
+
+    /// <summary>Deletes a folder only if it holds nothing.</summary>
+    public static bool DeleteEmptyFolder(string? path)
+    {
+        try
+        {
+            if (!Directory.Exists(path) || Directory.EnumerateFileSystemEntries(path).Any())
+            {
+                return false;
+            }
+            Directory.Delete(path);
+            return true;
+        }
+        catch (Exception exc) when (exc is IOException or UnauthorizedAccessException or ArgumentException)
+        {
+            return false;
+        }
+    }
+
+    public static string? GetDirectoryName(string? path) => string.IsNullOrEmpty(path) ? null : Path.GetDirectoryName(path);
+
+    public static string? RemoveMaxPathPrefix(string? path) =>
+        path != null && path.StartsWith(@"\\?\", StringComparison.Ordinal) ? path[4..] : path;
 }

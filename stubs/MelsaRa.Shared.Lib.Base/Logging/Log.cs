@@ -43,6 +43,10 @@ public class Log
 
     public void Debug(string text) => Write("Debug", text);
 
+    public void Debug(string format, params object?[] args) => Write("Debug", string.Format(format, args));
+
+    public void Debug(Exception e) => Write("Debug", e.ToString());
+
     public void Info(string text) => Write("Info", text);
 
     public void Warning(string text) => Write("Warning", text);

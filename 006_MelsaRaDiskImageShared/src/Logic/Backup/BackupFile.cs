@@ -12,6 +12,7 @@ using MelsaRa.DiskImage.Shared.Logic.Status;
 using MelsaRa.DiskImage.Shared.Report;
 using MelsaRa.Shared.Lib.Base.FileEx;
 using MelsaRa.Shared.Lib.Base.Logging;
+using Logging = MelsaRa.Shared.Lib.Base.Logging;
 
 namespace MelsaRa.DiskImage.Shared.Logic.Backup
 {
@@ -962,7 +963,7 @@ namespace MelsaRa.DiskImage.Shared.Logic.Backup
                 Logging.Internals.Log?.Debug("Saving updated information to file");
                 // The updated metadata is persisted at once. Every forced update, including one
                 // triggered by relocation, writes the global settings.
-                SharedConfig.GlobalSettings.Save(updateGlobalVariable: false);
+                SharedConfig.GlobalSettings.Save(force: false);
 
                 Logging.Internals.Log?.Debug("Backup file information were updated successfully");
             }

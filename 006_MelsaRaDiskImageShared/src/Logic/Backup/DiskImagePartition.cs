@@ -166,9 +166,8 @@ namespace MelsaRa.DiskImage.Shared.Logic.Backup
             // Compares only the root of the path with its trailing separator removed, e.g.
             // "D:\Backups\x" becomes "D:".
             var myPath = FileOps.RemoveLastDirectorySeparator(System.IO.Path.GetPathRoot(path));
-            // A drive with exactly one child delegates to that child; other drives are compared by
-            // their own name.
-            if (IsDrive && Children?.Count == 1)
+            // A drive with children delegates to them; other drives are compared by their own name.
+            if (IsDrive && Children?.Count > 0)
             {
                 for (var i = 0; i < Children?.Count; i++)
                 {
@@ -370,9 +369,7 @@ namespace MelsaRa.DiskImage.Shared.Logic.Backup
         {
             if (obj is DiskImagePartition other)
             {
-                // Reference equality on UniqueID, since == is not overloaded; two separately built
-                // identifiers with the same text compare unequal.
-                return UniqueID == other.UniqueID;
+                return UniqueID.Equals(other.UniqueID);
             }
             return false;
         }

@@ -4,8 +4,6 @@ using System.Windows.Media;
 using System.Xml.Serialization;
 
 using MelsaRa.Shared.Lib.Base.FileEx;
-using MelsaRa.Shared.Lib.Base.Logging;
-using MelsaRa.Shared.Lib.Base.Resources;
 using MelsaRa.Shared.Lib.Base.Support;
 using MelsaRa.Shared.Lib.UI.MVVM;
 using MelsaRa.DiskImage.Shared.Logic.Backup;
@@ -13,10 +11,8 @@ using MelsaRa.DiskImage.Shared.Support;
 using MelsaRa.DiskImage.Shared.Logic.Support;
 using MelsaRa.DiskImage.Shared.Logic.Info;
 using MelsaRa.Shared.Lib.Base;
-using MelsaRa.Shared.Lib.Base.Security;
 using MelsaRa.Shared.Lib.UI.Support;
-using MelsaRa.Shared.Lib.UI.Support.Results;
-using MelsaRa.DiskImage.Shared.UI.UserControls;
+using MelsaRa.Shared.Lib.UI.Support.Icons;
 using static MelsaRa.Shared.Lib.Base.Logging.Internals;
 
 namespace MelsaRa.DiskImage.Shared.Logic.FileObjects;

@@ -59,9 +59,8 @@ namespace MelsaRa.DiskImage.Shared.Logic.Scheduling
                 string cfgContent = File.ReadAllText(cfgPath);
                 string userSidEntry = $"*{userSid}";
 
-                // A plain substring match. This branch is taken whenever the name appears anywhere
-                // in the exported text, not only as a key.
-                if (cfgContent.Contains(PrivilegeName))
+                // Taken only when a line has the privilege as its key (not e.g. SeDenyBatchLogonRight).
+                if (cfgContent.Split('\n').Any(l => l.TrimStart().StartsWith(PrivilegeName, StringComparison.OrdinalIgnoreCase)))
                 {
                     // Privilege already defined; check if user is already listed
                     string[] lines = cfgContent.Split('\n');

@@ -1,10 +1,7 @@
 using Microsoft.Win32.TaskScheduler;
-using MelsaRa.DiskImage.EAL.Lib.BackupSets;
 using MelsaRa.DiskImage.Resources.Properties;
 using MelsaRa.DiskImage.Shared.Configuration;
-using MelsaRa.DiskImage.Shared.View.ScheduleEDCControl;
 using MelsaRa.Shared.Lib.Base.Config;
-using MelsaRa.Shared.Lib.Base.IO;
 using static MelsaRa.Shared.Lib.Base.Logging.Internals;
 using System.Collections.Generic;
 using System.Linq;
@@ -294,6 +291,16 @@ namespace MelsaRa.DiskImage.Shared.Logic.Scheduling
 
         #endregion Derived Properties
 
+        /// <summary>
+        /// A copy that the caller can change without touching this schedule.
+        /// </summary>
+        public Schedule Clone()
+        {
+            var clone = (Schedule)MemberwiseClone();
+            clone.ScheduleWeekly = ScheduleWeekly.Clone();
+            return clone;
+        }
+
         public void WriteTask()
         {
             // Read before DeleteTask runs, because DeleteTask clears the cached enabled flag and
@@ -552,10 +559,10 @@ namespace MelsaRa.DiskImage.Shared.Logic.Scheduling
 
                     if (Recurrence == RecurrencePattern.Once)
                     {
-                        // The end boundary is one day after the configured start. The scheduler
+                        // The end boundary is one day after the trigger's start. The scheduler
                         // can only expire the task, and delete it 24 hours later, if the trigger
                         // has an end boundary.
-                        trigger.EndBoundary = StartBoundary.AddDays(1);
+                        trigger.EndBoundary = trigger.StartBoundary.AddDays(1);
                         // Set DeleteExpiredTaskAfter to 24 hours after the task would run
                         td.Settings.DeleteExpiredTaskAfter = TimeSpan.FromHours(DeleteExpiredTaskAfterHours);
                     }

@@ -2,6 +2,8 @@ using MelsaRa.DiskImage.Resources.Properties;
 
 namespace MelsaRa.DiskImage.Shared.Logic.Status;
 
+using Report = MelsaRa.DiskImage.Resources.Properties.Report;
+
 public class Operation
 {
 	private OperationEnum _Operation;

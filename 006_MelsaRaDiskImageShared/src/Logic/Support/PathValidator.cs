@@ -41,11 +41,11 @@ public class PathValidator
 			if (!Directory.Exists(Path.GetDirectoryName(fullPath)))
 			{
 				// PathDoesNotExist is returned only when the missing folder could be created.
-				// Otherwise the path falls through to Okay.
 				if (FileOps.CanDirectoryBeCreated(fullPath) == true)
 				{
 					return PathCheckResult.PathDoesNotExist;
 				}
+				return PathCheckResult.InvalidPath;
 			}
 
 			return PathCheckResult.Okay;

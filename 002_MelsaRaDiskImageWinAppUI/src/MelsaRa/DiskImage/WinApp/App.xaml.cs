@@ -400,7 +400,7 @@ namespace MelsaRa.DiskImage.WinApp
             InitThread();
 
             // init cryptor
-            MelsaRa.License.ClientLib.Crypto.CryptoClient.PK = SharedGlobals.PublicKeyXml;
+            MelsaRa.License.ClientLib.Crypto.CryptoClient.PK = SharedGlobals.PK;
 
             // dispatcher unhandled exception
             Dispatcher.UnhandledException += OnDispatcherUnhandledException;

@@ -1,0 +1,11 @@
+namespace MelsaRa.DiskImage.Shared.Logic.Info;
+
+/// <summary>
+/// How well a target suits backups, best first.
+/// </summary>
+public enum RecommendationType
+{
+    Removable,
+    Network,
+    Fixed,
+}

@@ -1,0 +1,22 @@
+using System.IO;
+
+namespace MelsaRa.DiskImage.Shared.Logic.Network
+{
+    /// <summary>
+    /// File.Exists that does not hang on an unreachable network path.
+    /// </summary>
+    public static class NetworkAwareFile
+    {
+        private static readonly TimeSpan NetworkTimeout = TimeSpan.FromSeconds(5);
+
+        public static bool Exists(string? path)
+        {
+            if (string.IsNullOrWhiteSpace(path))
+                return false;
+            if (!path.StartsWith(@"\\", StringComparison.Ordinal) && !path.StartsWith("//", StringComparison.Ordinal))
+                return File.Exists(path);
+            var check = Task.Run(() => File.Exists(path));
+            return check.Wait(NetworkTimeout) && check.Result;
+        }
+    }
+}

@@ -1,0 +1,41 @@
+namespace MelsaRa.DiskImage.Shared.Logic.Status;
+
+/// <summary>
+/// The phases of an operation as the engine reports them; each has its text Report.Phase_{name}.
+/// </summary>
+public enum PhaseEnum
+{
+	Start,
+	Initializing,
+	StartGlobalProcessing,
+	EndGlobalProcessing,
+	InitializeStorageDisks,
+	InitializeOpticalDisks,
+	InitializeFloppyDisks,
+	InitializeStorageVolumes,
+	ProcessUsedSectors,
+	ProcessForensicSectors,
+	CloneProcessUsedSectors,
+	ReadSectors,
+	ScanForNamedFilesAndFolders,
+	ScanForExcludedFilesAndFolders,
+	ScanForFileRecordEntries,
+	CreateBackup,
+	InitializeBackupFile,
+	BackupCurrentFile,
+	ReadingBackupFile,
+	ReadDataFromBackup,
+	RestoreCurrentFile,
+	StartImageRestore,
+	ProcessImageRestore,
+	ValidateBackupFile,
+	ValidateImagefile,
+	ProcessValidatePartitionSectors,
+	ProcessValidateSystemSectors,
+	Backup,
+	Restore,
+	DeleteBackup,
+	Finished,
+	FinishedWithErrors,
+	Cancelled,
+}
