@@ -665,6 +665,51 @@ namespace MelsaRa.DiskImage.Resources.Properties {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to All backups.
+        /// </summary>
+        public static string FileDialogs_Filter_AllBackups {
+            get {
+                return ResourceManager.GetString("FileDialogs_Filter_AllBackups", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to All files.
+        /// </summary>
+        public static string FileDialogs_Filter_AllFiles {
+            get {
+                return ResourceManager.GetString("FileDialogs_Filter_AllFiles", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Disk images.
+        /// </summary>
+        public static string FileDialogs_Filter_DiskImages {
+            get {
+                return ResourceManager.GetString("FileDialogs_Filter_DiskImages", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to File backups.
+        /// </summary>
+        public static string FileDialogs_Filter_FileBackups {
+            get {
+                return ResourceManager.GetString("FileDialogs_Filter_FileBackups", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Virtual disks.
+        /// </summary>
+        public static string FileDialogs_Filter_VirtualDisks {
+            get {
+                return ResourceManager.GetString("FileDialogs_Filter_VirtualDisks", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to The file {0} is already in the list..
         /// </summary>
         public static string FoldersControl_Msg_AddFile_AlreadyExists {

@@ -6,6 +6,7 @@ using System.Windows.Input;
 using MelsaRa.DiskImage.Shared.Logic.Support;
 using MelsaRa.DiskImage.WinApp.UI.Settings.Dialogs;
 using MelsaRa.DiskImage.Shared.Configuration;
+using MelsaRa.DiskImage.Shared.Configuration.Settings;
 using MelsaRa.Shared.Lib.UI.Dialogs;
 
 using DiskImageResources = MelsaRa.DiskImage.Resources.Properties.Resources;

@@ -14,7 +14,6 @@ using MelsaRa.Shared.Lib.Base.Help;
 using static MelsaRa.Shared.Lib.Base.Logging.Internals;
 using MelsaRa.Shared.Lib.Base.SystemInfo;
 using MelsaRa.Shared.Lib.Base.Support;
-using MelsaRa.Shared.Lib.Base.Updates;
 using MelsaRa.Shared.Lib.UI.Dialogs;
 using MelsaRa.Shared.Lib.UI.Support;
 using MelsaRa.Shared.Lib.UI.Support.Icons;

@@ -9,7 +9,6 @@ using MelsaRa.DiskImage.Shared.Base;
 using MelsaRa.DiskImage.Shared.Configuration;
 using MelsaRa.DiskImage.Shared.Logic.Backup;
 using MelsaRa.DiskImage.Shared.UI.Support;
-using MelsaRa.DiskImage.Shared.UI.WindowsShell;
 using MelsaRa.DiskImage.WinApp.UI.Tools.ConnectNetworkDrive;
 using MelsaRa.DiskImage.WinApp.UI.Tools.UnmountImage;
 using MelsaRa.DiskImage.WinApp.UI.Tools.Validate;

@@ -28,4 +28,17 @@ public abstract class SettingsBase
             return string.Empty;
         }
     }
+
+    /// <summary>The language's name in that language, e.g. "deutsch" for "de"; the code itself when unknown.</summary>
+    public static string GetCultureName(string langCode)
+    {
+        try
+        {
+            return CultureInfo.GetCultureInfo(langCode).NativeName;
+        }
+        catch (CultureNotFoundException)
+        {
+            return langCode;
+        }
+    }
 }

@@ -4,7 +4,6 @@ using System.Windows;
 using MelsaRa.DiskImage.EAL.Lib;
 using MelsaRa.DiskImage.Resources.Properties;
 using MelsaRa.DiskImage.Shared.Logic.Backup;
-using MelsaRa.DiskImage.Shared.Logic.GUI.Tools;
 using MelsaRa.DiskImage.Shared.Logic.Network;
 using MelsaRa.DiskImage.Shared.Logic.Support;
 using MelsaRa.DiskImage.Shared.UI.Support;

@@ -8,9 +8,7 @@ using MelsaRa.DiskImage.Shared.Base;
 using MelsaRa.DiskImage.Shared.Configuration;
 using MelsaRa.DiskImage.Shared.Logic.Backup;
 using MelsaRa.DiskImage.Shared.Logic.Status;
-using MelsaRa.DiskImage.Shared.ViewModel;
 using MelsaRa.DiskImage.WinApp.Licensing;
-using MelsaRa.DiskImage.WinApp.UI.Dashboard;
 using MelsaRa.DiskImage.WinApp.UI.Dialogs;
 using MelsaRa.DiskImage.WinApp.UI.ManageBackups;
 using MelsaRa.DiskImage.WinApp.UI.Main.Support;
@@ -37,8 +35,12 @@ namespace MelsaRa.DiskImage.WinApp.Main
 
         private AppLicensing _appLicensing;
         private Action _cancelCallback;
-        private DashboardControl _dashboard;
         private ToolsControl _tools;
+
+        /// <summary>
+        /// Set while DiskImageControl runs a job for a wizard; the job's end clears it.
+        /// </summary>
+        private bool IsJobRunning { get; set; }
 
         public MainWindow()
         {
@@ -96,33 +98,25 @@ namespace MelsaRa.DiskImage.WinApp.Main
             ScreenExplanation.Visibility = string.IsNullOrEmpty(explanation) ? Visibility.Collapsed : Visibility.Visible;
         }
 
-        /// <summary>
-        /// The dashboard is made once and kept; returning to it shows its start page again.
-        /// </summary>
-        private void ShowDashboard()
-        {
-            _cancelCallback = null;
-            if (_dashboard == null)
-            {
-                _dashboard = new DashboardControl
-                {
-                    DashboardEventCallback = DashboardEvent,
-                    ActionClickEventCallback = BackupSetEvent
-                };
-                ShowScreen(_dashboard);
-                _dashboard.Init();
-            }
-            else
-            {
-                ShowScreen(_dashboard);
-                _dashboard.Refresh(false, true);
-            }
-        }
+        // The screens of MainWindow.Screens.cs: the dashboard, the backup-set screens and the wizards.
+        partial void ShowDashboard();
+
+        partial void ShowWizard(ActionEventEnum actionEvent);
+
+        partial void BackupSetEvent(BackupSetEventEnum backupSetEvent, object obj);
+
+        partial void ShowManageOneBackupSet(BackupSet backupSet, BackupFile backupFile);
+
+        partial void RefreshScreens();
+
+        partial void RefreshScreensLicense();
+
+        partial void RunBackupInBackground(Guid backupID);
 
         private void ShowTools()
         {
             _tools ??= new ToolsControl();
-            _tools.MovePreviousCallback = ShowDashboard;
+            _tools.MovePreviousCallback = () => ShowDashboard();
             ShowScreen(_tools);
             _tools.Init();
         }
@@ -181,8 +175,7 @@ namespace MelsaRa.DiskImage.WinApp.Main
         /// </summary>
         public void BackupsChanged()
         {
-            _dashboard?.Refresh(true, false);
-            RefreshManageBackups();
+            RefreshScreens();
         }
 
         /// <summary>
@@ -196,8 +189,7 @@ namespace MelsaRa.DiskImage.WinApp.Main
 
         public void ManageOneBackupSet(BackupSet backupSet, BackupFile backupFile)
         {
-            ShowDashboard();
-            _dashboard.ManageOneBackupSet(new BackupSetViewModel(backupSet), backupFile?.ID);
+            ShowManageOneBackupSet(backupSet, backupFile);
         }
 
         /// <summary>
@@ -321,8 +313,8 @@ namespace MelsaRa.DiskImage.WinApp.Main
 
         private void RefreshLicense()
         {
-            _dashboard?.RefreshLicense();
             _tools?.RefreshLicense();
+            RefreshScreensLicense();
         }
 
         #endregion

@@ -9,6 +9,7 @@ using MelsaRa.DiskImage.Shared.Logic.Status;
 using MelsaRa.DiskImage.Shared.ViewModel;
 using MelsaRa.DiskImage.WinApp.UI.Backup;
 using MelsaRa.DiskImage.WinApp.UI.Clone;
+using MelsaRa.DiskImage.WinApp.UI.Dashboard;
 using MelsaRa.DiskImage.WinApp.UI.ManageBackups;
 using MelsaRa.DiskImage.WinApp.UI.Main.Support;
 using MelsaRa.DiskImage.WinApp.UI.Restore;
@@ -22,14 +23,50 @@ namespace MelsaRa.DiskImage.WinApp.Main
     /// </summary>
     public partial class MainWindow
     {
+        private DashboardControl _dashboard;
         private ManageBackupsControl _manageBackups;
 
         /// <summary>
-        /// Set while DiskImageControl runs a job for a wizard; the job's end clears it.
+        /// The dashboard is made once and kept; returning to it shows its start page again.
         /// </summary>
-        private bool IsJobRunning { get; set; }
+        partial void ShowDashboard()
+        {
+            _cancelCallback = null;
+            if (_dashboard == null)
+            {
+                _dashboard = new DashboardControl
+                {
+                    DashboardEventCallback = DashboardEvent,
+                    ActionClickEventCallback = (backupSetEvent, obj) => BackupSetEvent(backupSetEvent, obj)
+                };
+                ShowScreen(_dashboard);
+                _dashboard.Init();
+            }
+            else
+            {
+                ShowScreen(_dashboard);
+                _dashboard.Refresh(false, true);
+            }
+        }
 
-        private void ShowWizard(ActionEventEnum actionEvent)
+        partial void ShowManageOneBackupSet(BackupSet backupSet, BackupFile backupFile)
+        {
+            ShowDashboard();
+            _dashboard.ManageOneBackupSet(new BackupSetViewModel(backupSet), backupFile?.ID);
+        }
+
+        partial void RefreshScreens()
+        {
+            _dashboard?.Refresh(true, false);
+            _manageBackups?.Refresh(true, false);
+        }
+
+        partial void RefreshScreensLicense()
+        {
+            _dashboard?.RefreshLicense();
+        }
+
+        partial void ShowWizard(ActionEventEnum actionEvent)
         {
             switch (actionEvent)
             {
@@ -55,7 +92,7 @@ namespace MelsaRa.DiskImage.WinApp.Main
         /// The events of the backup-set screens: Manage and Backup carry the set (or its view model),
         /// the restore events the backup file.
         /// </summary>
-        private void BackupSetEvent(BackupSetEventEnum backupSetEvent, object obj)
+        partial void BackupSetEvent(BackupSetEventEnum backupSetEvent, object obj)
         {
             Logging.Internals.Log?.Info("Backup set event: " + backupSetEvent);
             BackupSet backupSet = obj as BackupSet ?? (obj as BackupSetViewModel)?.BackupSet;
@@ -108,8 +145,8 @@ namespace MelsaRa.DiskImage.WinApp.Main
             {
                 _manageBackups = new ManageBackupsControl
                 {
-                    ActionClickEventCallback = BackupSetEvent,
-                    MovePreviousCallback = ShowDashboard
+                    ActionClickEventCallback = (backupSetEvent, obj) => BackupSetEvent(backupSetEvent, obj),
+                    MovePreviousCallback = () => ShowDashboard()
                 };
                 ShowScreen(_manageBackups);
                 _manageBackups.Init();
@@ -121,16 +158,11 @@ namespace MelsaRa.DiskImage.WinApp.Main
             }
         }
 
-        private void RefreshManageBackups()
-        {
-            _manageBackups?.Refresh(true, false);
-        }
-
         #region Backup
 
         private void ShowCreateBackup(BackupSet backupSet, CreateBackupControl.RunTypeEnum runType)
         {
-            var control = new CreateBackupControl(backupSet, runType) { MovePreviousCallback = ShowDashboard };
+            var control = new CreateBackupControl(backupSet, runType) { MovePreviousCallback = () => ShowDashboard() };
             control.StartBackupCallback = (set, file) => StartBackup(control, set, file);
             control.FinishedCallback = cancelled => WizardFinished(cancelled);
             ShowScreen(control);
@@ -141,7 +173,7 @@ namespace MelsaRa.DiskImage.WinApp.Main
         /// The scheduled run of /BACKUP:&lt;guid&gt;: the set's backup without a window, then the
         /// program ends. Without a licence nothing runs.
         /// </summary>
-        private void RunBackupInBackground(Guid backupID)
+        partial void RunBackupInBackground(Guid backupID)
         {
             BackupSet backupSet = SharedConfig.GlobalSettings.BackupSets?.FindByID(backupID);
             if (backupSet == null || SharedConfig.IsTrialExpired)
@@ -178,7 +210,7 @@ namespace MelsaRa.DiskImage.WinApp.Main
 
         private void ShowCreateClone()
         {
-            var control = new CreateCloneControl { MovePreviousCallback = ShowDashboard };
+            var control = new CreateCloneControl { MovePreviousCallback = () => ShowDashboard() };
             control.StartCloneCallback = (linkage, size) =>
             {
                 var parameters = CreateParameters(taskResult => control.FinishRun(taskResult));
@@ -196,7 +228,7 @@ namespace MelsaRa.DiskImage.WinApp.Main
         /// </summary>
         private void ShowCreateRestore(BackupSet backupSet, BackupFile backupFile, BackupSetEventEnum restoreEvent)
         {
-            var control = new CreateRestoreControl(backupSet, backupFile) { MovePreviousCallback = ShowDashboard };
+            var control = new CreateRestoreControl(backupSet, backupFile) { MovePreviousCallback = () => ShowDashboard() };
             control.RestoreImageCallback = (set, file, linkage) =>
             {
                 var parameters = CreateParameters(taskResult => control.FinishRun(taskResult));
