@@ -38,6 +38,7 @@ namespace MelsaRa.BuildPE.WinApp
         {
             InitializeComponent();
             WindowEx.CenterWindow(this);
+            Canceled = false;
         }
 
         // Hilfsmethoden

@@ -60,6 +60,7 @@ namespace MelsaRa.BuildPE.WinApp
             Canceled = false;
             Failed = false;
             useWinRE = _useWinRE;
+            IsEnabled = true;
 
             PrepareStep.Foreground = Brushes.Black;
             PrepareStep.FontWeight = System.Windows.FontWeights.Light;
@@ -236,9 +237,8 @@ namespace MelsaRa.BuildPE.WinApp
             PEHelper.CfgLicenses.AddRange(RegMan.ReadCFG(Path.Combine(Constants.EntryAssemblyLocation, "ooregman.cfg")));
             PEHelper.CfgLicenses.AddRange(RegMan.ReadCFG(Path.Combine(Constants.EntryAssemblyLocation, "en", "ooregman.cfg")));
             PEHelper.CfgLicenses.AddRange(RegMan.ReadCFG(Path.Combine(Constants.EntryAssemblyLocation, "de", "ooregman.cfg")));
-            // ClearAll runs after the licences are added and before the vars and steps are filled
-            // from winre.xml, so the step list always comes from this profile.
-            PEHelper.ClearAll();
+            // FillConfigVars and FillAll start from empty vars and steps, so the step list always
+            // comes from this profile, and the packages loaded at startup stay.
             PEHelper.FillConfigVars(Constants.EntryAssemblyLocation, "test.iso");
             PEHelper.FillAll(xmlCFG);
             PEHelper.CreateRegmanCFG(Constants.EntryAssemblyLocation);
@@ -452,7 +452,7 @@ namespace MelsaRa.BuildPE.WinApp
                                 {
                                     // The return value of BurnMedia is dropped; a failed USB write
                                     // is only logged and the build still counts as successful.
-                                    BurnMedia(Path.Combine(PEHelper.Vars["PATH_PE_SOURCE"], "media"), MediaCreationDialog.StartMediaDevice);
+                                    BurnMedia(Path.Combine(PEHelper.Vars[Constants.PATH_PE_SOURCE], "media"), MediaCreationDialog.StartMediaDevice);
                                 }
                             }
                             // The temporary ISO is deleted whatever the media type, once the final

@@ -60,7 +60,7 @@ namespace MelsaRa.BuildPE.WinApp
             foreach (var basename in BaseApplicationNameCandidates)
             {
                 UserSettings = new BasicUserSettings();
-                if (UserSettings.Init(UserSettings.GetConfigFilename()))
+                if (UserSettings.Init(UserSettings.GetConfigFilename(basename)))
                 {
                     break;
                 }

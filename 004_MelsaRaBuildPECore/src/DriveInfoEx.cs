@@ -16,14 +16,17 @@ public class DriveInfoEx
     }
 
     /// <summary>
-    /// Fixed as Removable for every instance, since only USB drives are listed.
+    /// As Windows reports the volume: USB sticks are Removable, USB hard disks Fixed.
     /// </summary>
     public IO.DriveType DriveType
     {
-        get
-        {
-            return IO.DriveType.Removable;
-        }
+        get; set;
+    }
+
+    /// <summary>Number of the disk holding the volume, as diskpart counts them.</summary>
+    public int DiskIndex
+    {
+        get; set;
     }
 
     public string Name
@@ -52,6 +55,8 @@ public class DriveInfoEx
                     DriveInfoEx driveInfo = new DriveInfoEx();
                     driveInfo.Name = l.LogicalDiskVolume;
                     driveInfo.DriveFormat = l.FileSystem;
+                    driveInfo.DriveType = l.DriveType;
+                    driveInfo.DiskIndex = d.Index;
                     // Size comes from the partition, not the volume: block count times block size,
                     // e.g. 1,000,000 blocks of 512 bytes gives 512,000,000. A volume sharing a
                     // partition reports that partition's full size.

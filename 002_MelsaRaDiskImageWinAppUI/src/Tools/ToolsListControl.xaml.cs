@@ -154,7 +154,7 @@ public partial class ToolsListControl : BaseControl
     {
         string langCode = (System.Windows.Application.Current as App).LangCode;
 
-        string fileName = "alravio.exe";
+        string fileName = SharedGlobals.BuildPEFileName;
         // A null ExecutableFolder becomes an empty working directory, and the language argument is
         // passed only when a language code is set.
         var parameters = new ProcessManager.Parameters()

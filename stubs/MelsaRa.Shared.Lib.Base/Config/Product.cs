@@ -28,4 +28,7 @@ public static class Product
     public static string Copyright =>
         MainAssembly.GetCustomAttribute<AssemblyCopyrightAttribute>()?.Copyright
         ?? FileVersionInfo.GetVersionInfo(MainAssembly.Location).LegalCopyright ?? string.Empty;
+
+    /// <summary>A link of the maker's link service, resolved by number on its web site.</summary>
+    public static string GetURI(int linkId) => $"https://www.northwind.example/go/?id={linkId}";
 }
