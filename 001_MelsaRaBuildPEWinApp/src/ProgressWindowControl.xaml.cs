@@ -539,7 +539,7 @@ namespace MelsaRa.BuildPE.WinApp
 
         /// <summary>
         /// The control stays disabled while the question is open so a second click cannot start
-        /// another cancel; it is enabled again only when the user answers No.
+        /// another cancel; it is enabled again when the user answers No, or by the next Start.
         /// </summary>
         private void Cancel_Click(object sender, System.Windows.RoutedEventArgs e)
         {

@@ -434,5 +434,104 @@ namespace MelsaRa.BuildPE.WinApp.Properties {
                 return ResourceManager.GetString("WimImage", resourceCulture);
             }
         }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Create a boot medium (USB drive, ISO or WIM image).
+        /// </summary>
+        public static string CreateUsb {
+            get {
+                return ResourceManager.GetString("CreateUsb", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Add #PRODUCTNAME# to the Windows boot menu.
+        /// </summary>
+        public static string IntegrateInWindows {
+            get {
+                return ResourceManager.GetString("IntegrateInWindows", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to The boot medium was created..
+        /// </summary>
+        public static string MediaSuccess {
+            get {
+                return ResourceManager.GetString("MediaSuccess", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to #PRODUCTNAME# was added to the Windows boot menu..
+        /// </summary>
+        public static string WinRESuccess {
+            get {
+                return ResourceManager.GetString("WinRESuccess", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to The boot medium could not be created. The details are in the log file..
+        /// </summary>
+        public static string MediaFailed {
+            get {
+                return ResourceManager.GetString("MediaFailed", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to #PRODUCTNAME# could not be added to the Windows boot menu. The details are in the log file..
+        /// </summary>
+        public static string WinREFailed {
+            get {
+                return ResourceManager.GetString("WinREFailed", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Start the computer from the boot medium to back up or restore it with #PRODUCTNAME# while Windows is not running..
+        /// </summary>
+        public static string UsageText {
+            get {
+                return ResourceManager.GetString("UsageText", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to USB drive, ISO or WIM image.
+        /// </summary>
+        public static string UsageUsbTitle {
+            get {
+                return ResourceManager.GetString("UsageUsbTitle", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Plug in the USB drive or insert a disc burnt from the ISO image, start the computer and choose the medium in the boot menu of the firmware (often F12, F11 or Esc)..
+        /// </summary>
+        public static string UsageUsbText {
+            get {
+                return ResourceManager.GetString("UsageUsbText", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Windows boot menu.
+        /// </summary>
+        public static string UsageBcdTitle {
+            get {
+                return ResourceManager.GetString("UsageBcdTitle", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Restart the computer and choose #PRODUCTNAME# in the Windows boot menu..
+        /// </summary>
+        public static string UsageBcdText {
+            get {
+                return ResourceManager.GetString("UsageBcdText", resourceCulture);
+            }
+        }
     }
 }
