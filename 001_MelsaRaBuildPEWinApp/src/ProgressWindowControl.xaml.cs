@@ -193,10 +193,8 @@ namespace MelsaRa.BuildPE.WinApp
                 }
             }));
 
-            // BeginInvoke does not wait: the media dialog is shown while the worker goes on
-            // loading the profile and may already start running steps. StartMedia is first read at
-            // the ISO step check, so that read depends on the dialog having been closed by then.
-            this.Dispatcher.BeginInvoke(new Action(() =>
+            // Invoke waits for the media dialog, so StartMedia is set before the ISO step check.
+            this.Dispatcher.Invoke(new Action(() =>
             {
                 if (Canceled)
                 {
