@@ -111,6 +111,7 @@ namespace MelsaRa.DiskImage.Shared.Configuration
         /// <summary>
         /// The target paths, falling back to the user settings and then to the defaults.
         /// </summary>
+        [XmlIgnore]
         public TargetPathCollection GetTargetFoldersSave
         {
             get

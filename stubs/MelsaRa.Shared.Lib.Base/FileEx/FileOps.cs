@@ -48,6 +48,10 @@ public static class FileOps
             string? folder = Path.GetDirectoryName(Path.GetFullPath(path));
             while (!string.IsNullOrEmpty(folder) && !Directory.Exists(folder))
             {
+                if (File.Exists(folder))
+                {
+                    return false;
+                }
                 folder = Path.GetDirectoryName(folder);
             }
             if (string.IsNullOrEmpty(folder))

@@ -80,8 +80,8 @@ public abstract class CommonSettings : SettingsBase
 
     private string Serialize()
     {
-        using var writer = new StringWriter();
-        new XmlSerializer(GetType()).Serialize(writer, this);
-        return writer.ToString();
+        using var stream = new MemoryStream();
+        new XmlSerializer(GetType()).Serialize(stream, this);
+        return System.Text.Encoding.UTF8.GetString(stream.ToArray());
     }
 }
