@@ -1,20 +1,18 @@
-// Stand-in for the maker's base library: what every settings file of the programs shares.
+// Stand-in for the maker's base library: the base of all settings classes (language codes, view modes).
 using System.Globalization;
 
 namespace MelsaRa.Shared.Lib.Base.Settings;
 
 public abstract class SettingsBase
 {
-    /// <summary>Colour scheme of the windows.</summary>
     public enum AppViewModeEnum
     {
         DarkColor,
-        WhiteColor,
-        LessAero,
+        LightColor,
     }
 
-    /// <summary>The specific culture of a language code ("de" gives "de-DE"); empty when unknown.</summary>
-    public static string ConvertLangCodeToCulture(string langCode)
+    /// <summary>"de" gives "de-DE"; a full culture name is kept; empty or unknown codes give "".</summary>
+    public static string ConvertLangCodeToCulture(string? langCode)
     {
         if (string.IsNullOrWhiteSpace(langCode))
         {
@@ -22,7 +20,8 @@ public abstract class SettingsBase
         }
         try
         {
-            return CultureInfo.CreateSpecificCulture(langCode.Trim()).Name;
+            var culture = CultureInfo.GetCultureInfo(langCode.Trim());
+            return culture.IsNeutralCulture ? CultureInfo.CreateSpecificCulture(culture.Name).Name : culture.Name;
         }
         catch (CultureNotFoundException)
         {

@@ -4,6 +4,8 @@ using MelsaRa.BuildPE.Core;
 
 namespace MelsaRa.DiskImage.Tests.BuildPE;
 
+using License = MelsaRa.BuildPE.Core.License;
+
 /// <summary>B1/B2: program packages and cfg licences read at start, the profile filled for a build.</summary>
 [Collection("BuildPE")]
 public class BuildPETests : IDisposable
