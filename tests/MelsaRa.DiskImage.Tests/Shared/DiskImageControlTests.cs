@@ -1,0 +1,136 @@
+using System.IO.Compression;
+using MelsaRa.DiskImage.EAL.Lib;
+using MelsaRa.DiskImage.Shared.Configuration;
+using MelsaRa.DiskImage.Shared.Logic;
+using MelsaRa.DiskImage.Shared.Logic.Backup;
+using MelsaRa.DiskImage.Shared.Logic.FileObjects;
+using MelsaRa.DiskImage.Shared.Logic.Status;
+using BackupSet = MelsaRa.DiskImage.Shared.Logic.Backup.BackupSet;
+
+namespace MelsaRa.DiskImage.Tests.Shared;
+
+/// <summary>W4/W5/W9/W15: file backups made, validated, restored and cancelled through DiskImageControl and the engine stand-in.</summary>
+[Collection(nameof(PortableData))]
+public class DiskImageControlTests : IDisposable
+{
+    private readonly string folder;
+    private readonly string source;
+    private readonly DiskImageControl control = new();
+    private readonly DiskImageEAL engine = new(null, null);
+    private readonly List<ProgressEnum> stages = [];
+
+    public DiskImageControlTests(PortableData data)
+    {
+        folder = Directory.CreateDirectory(Path.Combine(data.Folder, Guid.NewGuid().ToString("N"))).FullName;
+        source = Path.Combine(folder, "src");
+        Directory.CreateDirectory(Path.Combine(source, "sub"));
+        File.WriteAllText(Path.Combine(source, "a.txt"), "hello");
+        File.WriteAllText(Path.Combine(source, "sub", "b.txt"), "world");
+    }
+
+    public void Dispose() => DiskImageEAL.ResetAllCallbacks();
+
+    private BackupSet NewFileBackupSet()
+    {
+        var backupSet = new BackupSet { Description = "Files", BackupScope = BackupScope.Files, SelectedFoldersAndFiles = [new SelectedFileObject(source)] };
+        backupSet.BackupSettings.ValidateBackups = true;
+        backupSet.BackupSettings.TargetFolders.AddPath(folder);
+        return backupSet;
+    }
+
+    private TaskResult Run(Action<DiskImageControlParameters> start)
+    {
+        var finished = new TaskCompletionSource<TaskResult>();
+        start(new DiskImageControlParameters { DiskImageEAL = engine, UpdateStats = stages.Add, FinishProcess = finished.SetResult });
+        Assert.True(finished.Task.Wait(TimeSpan.FromSeconds(30)));
+        return finished.Task.Result;
+    }
+
+    private BackupFile Backup(BackupSet backupSet, string name)
+    {
+        var backupFile = backupSet.CreateNewBackupFile();
+        backupFile.Filename = Path.Combine(folder, name);
+        var result = Run(p => control.StartBackup(p, backupSet, backupFile, false));
+        Assert.True(result.Success, result.ToString());
+        return backupFile;
+    }
+
+    [Fact]
+    public void FileBackupIsMadeValidatedAndKeptInItsSet()
+    {
+        var backupSet = NewFileBackupSet();
+
+        var backupFile = Backup(backupSet, "files.obk");
+
+        Assert.Equal([ProgressEnum.CreateBackup, ProgressEnum.ValidateBackup], stages);
+        Assert.True(SharedConfig.Load(false));
+        var loaded = Assert.Single(SharedConfig.GlobalSettings.BackupSets.FindByID(backupSet.ID)!.BackupFiles);
+        Assert.Equal(backupFile.Filename, loaded.Filename);
+        Assert.True(loaded.IsFileBackup);
+        Assert.False(loaded.IsIncremental);
+        Assert.Equal(StatusEnum.OK, loaded.FileStatus);
+        Assert.True(loaded.FileAndFolderCount >= 4);
+    }
+
+    [Fact]
+    public void FilesAreRestoredIntoTheTargetFolder()
+    {
+        var backupSet = NewFileBackupSet();
+        var backupFile = Backup(backupSet, "restore.obk");
+        var root = new BackupFileObject();
+        root.InitRoot(backupFile.Filename);
+        var target = Path.Combine(folder, "target");
+
+        var result = Run(p => control.RestoreBackup(p, backupSet, backupFile, root, target, true));
+
+        Assert.True(result.Success, result.ToString());
+        var restored = Directory.GetFiles(target, "b.txt", SearchOption.AllDirectories);
+        Assert.Equal("world", File.ReadAllText(Assert.Single(restored)));
+    }
+
+    [Fact]
+    public void IncrementalBackupHoldsOnlyTheChangedFile()
+    {
+        var backupSet = NewFileBackupSet();
+        var full = Backup(backupSet, "full.obk");
+        File.SetLastWriteTime(Path.Combine(source, "a.txt"), DateTime.Now.AddMinutes(1));
+
+        var incremental = Backup(backupSet, "incr.obk");
+
+        Assert.True(incremental.IsIncremental);
+        Assert.Equal(full.Filename, incremental.BaseFilename);
+        using var zip = ZipFile.OpenRead(incremental.Filename);
+        var data = Assert.Single(zip.Entries, e => e.FullName.StartsWith("data/"));
+        Assert.EndsWith("a.txt", data.FullName);
+    }
+
+    [Fact]
+    public void CancelledBackupEndsCancelled()
+    {
+        var backupSet = NewFileBackupSet();
+        var backupFile = backupSet.CreateNewBackupFile();
+        backupFile.Filename = Path.Combine(folder, "cancel.obk");
+        DiskImageEAL.OnProcessCurrentFile = _ =>
+        {
+            control.Cancel();
+            return DiskImageEALStatus.ResultEnum.Success;
+        };
+
+        var result = Run(p => control.StartBackup(p, backupSet, backupFile, false));
+
+        Assert.True(result.Cancelled);
+        Assert.False(result.Success);
+        Assert.DoesNotContain(ProgressEnum.ValidateBackup, stages);
+    }
+
+    [Fact]
+    public void JobWithoutEngineStillFinishes()
+    {
+        var finished = new TaskCompletionSource<TaskResult>();
+
+        control.StartBackup(new DiskImageControlParameters { FinishProcess = finished.SetResult }, NewFileBackupSet(), new BackupFile(), false);
+
+        Assert.True(finished.Task.IsCompleted);
+        Assert.False(finished.Task.Result.Success);
+    }
+}
