@@ -1,4 +1,5 @@
-// Stand-in for the maker's base library: the few user settings a program needs before its own settings are loaded.
+// Stand-in for the maker's base library: the few user settings a program needs before its own
+// settings are loaded (language and colour scheme), read from a program's user settings file.
 using System.IO;
 using System.Xml;
 using System.Xml.Linq;
@@ -9,26 +10,40 @@ public class BasicUserSettings : SettingsBase
 {
     public string Language { get; private set; } = string.Empty;
 
-    public string LanguageCulture => ConvertLangCodeToCulture(Language);
+    public AppViewModeEnum AppViewMode { get; private set; }
 
     public string WindowPosition { get; private set; } = string.Empty;
 
-    /// <summary>Reads Language and WindowPosition from the user settings file; a missing or broken file leaves them empty.</summary>
-    public void Init(string filename)
+    public string LanguageCulture => ConvertLangCodeToCulture(Language);
+
+    /// <summary>The user settings file of a program, e.g. "DiskImage": %APPDATA%\MelsaRa\OO DiskImage\OODiskImage.cfg.</summary>
+    public string GetConfigFilename(string baseApplicationName)
     {
+        return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "MelsaRa",
+            "OO " + baseApplicationName, "OO" + baseApplicationName + ".cfg");
+    }
+
+    /// <summary>Reads the file; false when it is missing or no settings file.</summary>
+    public bool Init(string filename)
+    {
+        if (!File.Exists(filename))
+        {
+            return false;
+        }
         try
         {
-            if (!File.Exists(filename))
+            XElement root = XDocument.Load(filename).Root!;
+            Language = (string?)root.Element("Language") ?? string.Empty;
+            WindowPosition = (string?)root.Element("WindowPosition") ?? string.Empty;
+            if (Enum.TryParse((string?)root.Element("AppViewMode"), out AppViewModeEnum mode))
             {
-                return;
+                AppViewMode = mode;
             }
-            XElement root = XDocument.Load(filename).Root;
-            Language = root?.Element(nameof(Language))?.Value ?? string.Empty;
-            WindowPosition = root?.Element(nameof(WindowPosition))?.Value ?? string.Empty;
+            return true;
         }
-        catch (Exception exc) when (exc is IOException or UnauthorizedAccessException or XmlException)
+        catch (XmlException)
         {
-            Logging.Internals.Log?.Error($"User settings could not be read: {filename}", exc);
+            return false;
         }
     }
 }

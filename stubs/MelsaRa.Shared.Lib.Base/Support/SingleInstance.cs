@@ -1,53 +1,59 @@
-// Stand-in for the maker's base library: one running instance per user session, held by a named mutex.
-using System.Diagnostics;
+// Stand-in for the maker's base library: one running instance per id, held by a named mutex.
+// A second instance asks the first one's window to come to the front.
 using System.IO;
+using System.Runtime.InteropServices;
+using System.Threading;
 
 namespace MelsaRa.Shared.Lib.Base.Support;
 
 public class SingleInstance
 {
-    private readonly Guid _id;
-    private Mutex? _mutex;
-    private bool _owned;
+    private readonly Guid id;
+    private Mutex? mutex;
+    private string? pidFile;
 
     public SingleInstance(Guid id)
     {
-        _id = id;
+        this.id = id;
+        ActivationMessage = "SingleInstance_" + id.ToString("N");
     }
 
-    private string PidFile => Path.Combine(Path.GetTempPath(), $"{_id:N}.pid");
+    /// <summary>Name of the window message that brings the first instance to the front.</summary>
+    public static string? ActivationMessage { get; private set; }
 
-    /// <summary>True when no other instance holds the mutex; this one then holds it until DeInitialize.</summary>
     public bool IsFirstInstanceOfApplication(bool writePidFile = true)
     {
-        _mutex ??= new Mutex(false, $"Local\\{_id:B}");
-        try
+        mutex = new Mutex(true, @"Local\" + ActivationMessage, out bool created);
+        if (!created)
         {
-            _owned = _mutex.WaitOne(0);
+            mutex.Dispose();
+            mutex = null;
+            PostMessage((IntPtr)0xffff, RegisterWindowMessage(ActivationMessage!), IntPtr.Zero, IntPtr.Zero);
+            return false;
         }
-        catch (AbandonedMutexException)
+        if (writePidFile)
         {
-            _owned = true;
+            pidFile = Path.Combine(Path.GetTempPath(), id.ToString("N") + ".pid");
+            File.WriteAllText(pidFile, Environment.ProcessId.ToString());
         }
-        if (_owned && writePidFile)
-        {
-            File.WriteAllText(PidFile, Environment.ProcessId.ToString());
-        }
-        return _owned;
+        return true;
     }
 
     public void DeInitialize()
     {
-        if (_owned)
+        if (pidFile != null)
         {
-            _mutex?.ReleaseMutex();
-            _owned = false;
-            if (File.Exists(PidFile) && File.ReadAllText(PidFile) == Environment.ProcessId.ToString())
-            {
-                File.Delete(PidFile);
-            }
+            File.Delete(pidFile);
+            pidFile = null;
         }
-        _mutex?.Dispose();
-        _mutex = null;
+        mutex?.ReleaseMutex();
+        mutex?.Dispose();
+        mutex = null;
     }
+
+    [DllImport("user32", CharSet = CharSet.Unicode)]
+    private static extern int RegisterWindowMessage(string message);
+
+    [DllImport("user32")]
+    private static extern bool PostMessage(IntPtr hwnd, int msg, IntPtr wparam, IntPtr lparam);
 }

@@ -1,20 +1,21 @@
-// Stand-in for the maker's UI library: a message box owned by the program's active window.
-using System.Linq;
+// Stand-in for the maker's UI library: the program's message box, over the main window.
 using System.Windows;
 
 namespace MelsaRa.Shared.Lib.UI.Dialogs;
 
 public static class MessageBoxEx
 {
-    /// <summary>Shows the box; with ownedByActiveWindow it is centred on the active window of the program.</summary>
-    public static MessageBoxResult Show(string text, string caption = "", MessageBoxButton buttons = MessageBoxButton.OK,
-        MessageBoxImage icon = MessageBoxImage.None, bool ownedByActiveWindow = true)
+    /// <param name="defaultIsFirstButton">False makes No (or Cancel) the default answer.</param>
+    public static MessageBoxResult Show(string text, string caption, MessageBoxButton buttons, MessageBoxImage icon, bool defaultIsFirstButton = true)
     {
-        Window? owner = ownedByActiveWindow
-            ? Application.Current?.Windows.OfType<Window>().FirstOrDefault(w => w.IsActive && w.IsVisible)
-            : null;
-        return owner != null
-            ? MessageBox.Show(owner, text, caption, buttons, icon)
-            : MessageBox.Show(text, caption, buttons, icon);
+        MessageBoxResult defaultResult = MessageBoxResult.None;
+        if (!defaultIsFirstButton)
+        {
+            defaultResult = buttons is MessageBoxButton.YesNo or MessageBoxButton.YesNoCancel ? MessageBoxResult.No : MessageBoxResult.Cancel;
+        }
+        Window? owner = Application.Current?.MainWindow;
+        return owner != null && owner.IsVisible
+            ? MessageBox.Show(owner, text, caption, buttons, icon, defaultResult)
+            : MessageBox.Show(text, caption, buttons, icon, defaultResult);
     }
 }

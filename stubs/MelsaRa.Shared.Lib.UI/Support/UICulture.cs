@@ -8,21 +8,22 @@ public static class UICulture
     /// <summary>The language tag in use, e.g. "en" or "de-AT".</summary>
     public static string CurrentLangCode => CultureInfo.CurrentUICulture.Name;
 
-    /// <summary>Sets the UI culture of this and every later thread; an empty or unknown name keeps the system's.</summary>
+    /// <summary>
+    /// Uses the culture for this thread and every thread started later; an empty or unknown name
+    /// keeps the system's culture.
+    /// </summary>
     public static void SetCurrentCulture(string cultureName)
     {
-        if (string.IsNullOrEmpty(cultureName))
+        CultureInfo culture = CultureInfo.CurrentUICulture;
+        if (!string.IsNullOrWhiteSpace(cultureName))
         {
-            return;
-        }
-        CultureInfo culture;
-        try
-        {
-            culture = CultureInfo.GetCultureInfo(cultureName);
-        }
-        catch (CultureNotFoundException)
-        {
-            return;
+            try
+            {
+                culture = CultureInfo.GetCultureInfo(cultureName);
+            }
+            catch (CultureNotFoundException)
+            {
+            }
         }
         CultureInfo.CurrentUICulture = culture;
         CultureInfo.DefaultThreadCurrentUICulture = culture;

@@ -5,13 +5,13 @@ namespace MelsaRa.Shared.Lib.UI.Support;
 
 public static class WindowEx
 {
-    /// <summary>Centres the window on the program's main window, or on the screen when there is none.</summary>
+    /// <summary>Opens the window centred on the program's main window, or on the screen.</summary>
     public static void CenterWindow(this Window window)
     {
-        Window? owner = Application.Current?.MainWindow;
-        if (owner != null && owner != window && owner.IsVisible)
+        Window? main = Application.Current?.MainWindow;
+        if (main != null && main != window && main.IsVisible)
         {
-            window.Owner = owner;
+            window.Owner = main;
             window.WindowStartupLocation = WindowStartupLocation.CenterOwner;
         }
         else
