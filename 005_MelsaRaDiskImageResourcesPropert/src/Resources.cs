@@ -881,6 +881,24 @@ namespace MelsaRa.DiskImage.Resources.Properties {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to The file {0} is no backup of #APPNAME# or can't be read..
+        /// </summary>
+        public static string MainWindow_ImportBackup_Failed {
+            get {
+                return ResourceManager.GetString("MainWindow_ImportBackup_Failed", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Backup not opened.
+        /// </summary>
+        public static string MainWindow_ImportBackup_Failed_Title {
+            get {
+                return ResourceManager.GetString("MainWindow_ImportBackup_Failed_Title", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to The license could not be checked because there is no connection to the internet. Please connect to the internet and start #APPNAME# again..
         /// </summary>
         public static string MainWindow_InvalidLicenseNoInternet_Text {
@@ -895,6 +913,33 @@ namespace MelsaRa.DiskImage.Resources.Properties {
         public static string MainWindow_InvalidLicenseNoInternet_Title {
             get {
                 return ResourceManager.GetString("MainWindow_InvalidLicenseNoInternet_Title", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to There is no log file yet. Logging can be switched on in the settings..
+        /// </summary>
+        public static string MainWindow_LogNotFound {
+            get {
+                return ResourceManager.GetString("MainWindow_LogNotFound", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to The recovery environment could not be set as the next start. Is Windows RE enabled on this computer?.
+        /// </summary>
+        public static string MainWindow_StartFortressMode_Failed {
+            get {
+                return ResourceManager.GetString("MainWindow_StartFortressMode_Failed", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to The computer restarts into the Windows recovery environment, where #APPNAME# runs in #FORTRESSMODE#. Save your work first. Restart now?.
+        /// </summary>
+        public static string MainWindow_StartFortressMode_Msg {
+            get {
+                return ResourceManager.GetString("MainWindow_StartFortressMode_Msg", resourceCulture);
             }
         }
         

@@ -27,6 +27,9 @@ public abstract class ClientLicense
 
     public bool IsTrial => result?.IsTrial == true;
 
+    /// <summary>What the server said about the stored licence; null when there is none.</summary>
+    public OOLicenseResult? LicenseResult => result;
+
     protected abstract void SaveEncryptedLicense(string license);
 
     protected abstract string LoadEncryptedLicense();

@@ -9,6 +9,17 @@ public static class FileOps
     public static string? RemoveLastDirectorySeparator(this string? path)
         => path is { Length: > 1 } && (path.EndsWith('\\') || path.EndsWith('/')) ? path[..^1] : path;
 
+    /// <summary>True for a full or relative path whose folder and file name hold no invalid characters.</summary>
+    public static bool IsValidPathOrFilename(string? path)
+    {
+        if (string.IsNullOrWhiteSpace(path) || path.IndexOfAny(Path.GetInvalidPathChars()) >= 0)
+        {
+            return false;
+        }
+        string name = Path.GetFileName(path);
+        return name.Length > 0 && name.IndexOfAny(Path.GetInvalidFileNameChars()) < 0;
+    }
+
     /// <summary>"C:\Data" gives "C:\Data\"; null stays null.</summary>
     public static string? AddMissingDirectorySeparator(string? path)
         => path == null || path.EndsWith('\\') || path.EndsWith('/') ? path : path + Path.DirectorySeparatorChar;

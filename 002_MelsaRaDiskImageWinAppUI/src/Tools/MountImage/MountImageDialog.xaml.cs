@@ -4,6 +4,7 @@ using System.Windows;
 using MelsaRa.DiskImage.EAL.Lib;
 using MelsaRa.DiskImage.Resources.Properties;
 using MelsaRa.DiskImage.Shared.Logic.Backup;
+using BackupSet = MelsaRa.DiskImage.Shared.Logic.Backup.BackupSet;
 using MelsaRa.DiskImage.Shared.Logic.Network;
 using MelsaRa.DiskImage.Shared.Logic.Support;
 using MelsaRa.DiskImage.Shared.UI.Support;

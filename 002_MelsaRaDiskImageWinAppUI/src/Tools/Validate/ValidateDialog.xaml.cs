@@ -6,6 +6,7 @@ using System.Windows.Controls;
 using MelsaRa.DiskImage.EAL.Lib;
 using MelsaRa.DiskImage.Resources.Properties;
 using MelsaRa.DiskImage.Shared.Logic.Backup;
+using BackupSet = MelsaRa.DiskImage.Shared.Logic.Backup.BackupSet;
 using MelsaRa.DiskImage.Shared.UI.Support;
 using MelsaRa.DiskImage.WinApp.UI.Dialogs;
 using Logging = MelsaRa.Shared.Lib.Base.Logging;

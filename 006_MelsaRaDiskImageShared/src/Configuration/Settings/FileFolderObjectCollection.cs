@@ -13,6 +13,11 @@ namespace MelsaRa.DiskImage.Shared.Configuration.Settings
         public List<string> AsStringList => this.Select(p => p.Path).ToList();
 
         /// <summary>
+        /// Removes the entries with this path, whatever its case.
+        /// </summary>
+        public void RemoveFolder(string path) => RemoveAll(p => string.Equals(p.Path, path, StringComparison.OrdinalIgnoreCase));
+
+        /// <summary>
         /// Replaces the entries by copies of <paramref name="other"/>'s.
         /// </summary>
         public void Copy(FileFolderObjectCollection other)

@@ -18,7 +18,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Threading;
-using System.Configuration;
 using System.IO;
 using MelsaRa.DiskImage.Shared.Support;
 using MelsaRa.DiskImage.Shared.Logic.Scheduling;

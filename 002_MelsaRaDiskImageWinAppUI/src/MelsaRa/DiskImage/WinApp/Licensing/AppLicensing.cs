@@ -308,5 +308,7 @@ namespace MelsaRa.DiskImage.WinApp.Licensing
         public DateTime? GetLicenseEndTimeUtc => _license.GetLicenseEndTimeUtc();
 
         public string GetSerialNoWithDashes => _license.GetSerialNoWithDashes();
+
+        public OOLicenseResult LicenseResult => _license.LicenseResult;
     }
 }

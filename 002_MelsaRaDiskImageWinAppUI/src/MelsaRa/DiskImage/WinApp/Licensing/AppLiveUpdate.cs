@@ -1,5 +1,6 @@
 using System;
 using MelsaRa.DiskImage.Shared.Configuration;
+using MelsaRa.DiskImage.Shared.Licensing;
 using MelsaRa.License.LiveUpdateLib.Logic;
 using MelsaRa.License.SharedLib;
 
@@ -10,6 +11,10 @@ namespace MelsaRa.DiskImage.WinApp.Licensing
     /// </summary>
     internal class AppLiveUpdate : LiveUpdate
     {
+        internal AppLiveUpdate(AppClientLicense license) : base(license)
+        {
+        }
+
         internal Boolean DoUpdateCheck(Boolean force)
         {
             // Fortress and ValnoLio editions never check for updates; false tells the caller no

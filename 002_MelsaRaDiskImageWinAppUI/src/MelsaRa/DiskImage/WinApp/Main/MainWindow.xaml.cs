@@ -22,8 +22,8 @@ using Logging = MelsaRa.Shared.Lib.Base.Logging;
 
 namespace MelsaRa.DiskImage.WinApp.Main
 {
-    using Resources = MelsaRa.DiskImage.Resources.Properties.Resources;
-    using Tools = MelsaRa.DiskImage.Resources.Properties.Tools;
+    using DiskImageResources = MelsaRa.DiskImage.Resources.Properties.Resources;
+    using ToolsResources = MelsaRa.DiskImage.Resources.Properties.Tools;
 
     /// <summary>
     /// The main window: hosts the dashboard and switches to the screen each dashboard, toolbar or
@@ -203,22 +203,27 @@ namespace MelsaRa.DiskImage.WinApp.Main
             BackupFile backupFile;
             using (new WaitCursor())
             {
-                backupFile = SharedConfig.GlobalSettings.BackupSets?.FindBackupFile(fileName);
-                backupSet = backupFile?.ParentBackupSet;
+                backupSet = SharedConfig.GlobalSettings.BackupSets.Find(set => set.BackupFiles.FindFile(fileName) != null);
+                backupFile = backupSet?.BackupFiles.FindFile(fileName);
                 if (backupSet == null)
                 {
                     backupFile = BackupSet.CreateNewBackupFileFromFile(fileName);
                     if (backupFile != null)
                     {
-                        backupSet = BackupSet.CreateFromBackupFile(backupFile);
+                        backupSet = new BackupSet
+                        {
+                            Description = string.IsNullOrEmpty(backupFile.Description) ? Path.GetFileNameWithoutExtension(fileName) : backupFile.Description,
+                            BackupScope = backupFile.IsFileBackup ? BackupScope.Files : BackupScope.Drives
+                        };
                         SharedConfig.GlobalSettings.AddBackupSet(backupSet);
+                        backupSet.AddBackupFile(backupFile);
                     }
                 }
             }
             if (backupSet == null)
             {
                 Logging.Internals.Log?.Error("Not a backup file: " + fileName);
-                MessageBoxEx.Show(string.Format(Resources.MainWindow_ImportBackup_Failed, fileName), Resources.MainWindow_ImportBackup_Failed_Title,
+                MessageBoxEx.Show(string.Format(DiskImageResources.MainWindow_ImportBackup_Failed, fileName), DiskImageResources.MainWindow_ImportBackup_Failed_Title,
                     MessageBoxButton.OK, MessageBoxImage.Error);
                 return null;
             }
@@ -241,7 +246,7 @@ namespace MelsaRa.DiskImage.WinApp.Main
         {
             if (!App.IsVirtualDiskDriverInstalled())
             {
-                if (MessageBoxEx.Show(Tools.MountImage_VirtualDiskDriverNotInstalled, Tools.MountImage_VirtualDiskDriverNotInstalled_Title,
+                if (MessageBoxEx.Show(ToolsResources.MountImage_VirtualDiskDriverNotInstalled, ToolsResources.MountImage_VirtualDiskDriverNotInstalled_Title,
                         MessageBoxButton.OKCancel, MessageBoxImage.Warning) != MessageBoxResult.OK)
                 {
                     return;
@@ -254,11 +259,11 @@ namespace MelsaRa.DiskImage.WinApp.Main
                 Logging.Internals.Log?.Info($"Virtual disk driver installation returned {result}");
                 if (result != 0)
                 {
-                    MessageBoxEx.Show(Tools.MountImage_InstallVirtualDiskDriver_Failed, Tools.MountImage_InstallVirtualDiskDriver_Failed_Title,
+                    MessageBoxEx.Show(ToolsResources.MountImage_InstallVirtualDiskDriver_Failed, ToolsResources.MountImage_InstallVirtualDiskDriver_Failed_Title,
                         MessageBoxButton.OK, MessageBoxImage.Error);
                     return;
                 }
-                MessageBoxEx.Show(Tools.MountImage_InstallVirtualDiskDriver_Succeeded, Tools.MountImage_InstallVirtualDiskDriver_Succeeded_Title,
+                MessageBoxEx.Show(ToolsResources.MountImage_InstallVirtualDiskDriver_Succeeded, ToolsResources.MountImage_InstallVirtualDiskDriver_Succeeded_Title,
                     MessageBoxButton.OK, MessageBoxImage.Information);
             }
 
@@ -279,7 +284,7 @@ namespace MelsaRa.DiskImage.WinApp.Main
         /// </summary>
         public void StartFortressMode()
         {
-            if (MessageBoxEx.Show(Resources.MainWindow_StartFortressMode_Msg, Tools.FortressMode_Title,
+            if (MessageBoxEx.Show(DiskImageResources.MainWindow_StartFortressMode_Msg, ToolsResources.FortressMode_Title,
                     MessageBoxButton.YesNo, MessageBoxImage.Question) != MessageBoxResult.Yes)
             {
                 return;
@@ -300,7 +305,7 @@ namespace MelsaRa.DiskImage.WinApp.Main
 
             if (exitCode != 0)
             {
-                MessageBoxEx.Show(Resources.MainWindow_StartFortressMode_Failed, Tools.FortressMode_Title, MessageBoxButton.OK, MessageBoxImage.Error);
+                MessageBoxEx.Show(DiskImageResources.MainWindow_StartFortressMode_Failed, ToolsResources.FortressMode_Title, MessageBoxButton.OK, MessageBoxImage.Error);
                 return;
             }
             App.RequestPowerAction(true);
@@ -337,8 +342,9 @@ namespace MelsaRa.DiskImage.WinApp.Main
 
             if (dialog.HaveSettingsChanged)
             {
-                dialog.NewUserSettings.BackupSettings = dialog.NewBackupSettings;
-                SharedConfig.UserSettings = dialog.NewUserSettings;
+                SharedConfig.UserSettings.Language = dialog.NewUserSettings.Language;
+                SharedConfig.UserSettings.AppViewMode = dialog.NewUserSettings.AppViewMode;
+                SharedConfig.UserSettings.BackupSettings = dialog.NewBackupSettings;
                 SharedConfig.UserSettings.Save(false);
             }
             // The log switch lives in the global settings.
@@ -373,7 +379,7 @@ namespace MelsaRa.DiskImage.WinApp.Main
             string logFile = SharedConfig.WinAppLoggingFilename;
             if (!File.Exists(logFile))
             {
-                MessageBoxEx.Show(Resources.MainWindow_LogNotFound, Resources.ApplicationName, MessageBoxButton.OK, MessageBoxImage.Information);
+                MessageBoxEx.Show(DiskImageResources.MainWindow_LogNotFound, DiskImageResources.ApplicationName, MessageBoxButton.OK, MessageBoxImage.Information);
                 return;
             }
             try
@@ -400,7 +406,7 @@ namespace MelsaRa.DiskImage.WinApp.Main
                     BackupFile backupFile = BackupSet.CreateNewBackupFileFromFile(fileName);
                     if (backupFile == null)
                     {
-                        MessageBoxEx.Show(Resources.MountImageDialog_Msg_InvalidFile, Resources.MountImageDialog_Msg_InvalidFile_Title,
+                        MessageBoxEx.Show(DiskImageResources.MountImageDialog_Msg_InvalidFile, DiskImageResources.MountImageDialog_Msg_InvalidFile_Title,
                             MessageBoxButton.OK, MessageBoxImage.Error);
                         return;
                     }
