@@ -169,25 +169,19 @@ namespace MelsaRa.DiskImage.WinApp.Main
             control.Init();
         }
 
-        /// <summary>
-        /// The scheduled run of /BACKUP:&lt;guid&gt;: the set's backup without a window, then the
-        /// program ends. Without a licence nothing runs.
-        /// </summary>
-        partial void RunBackupInBackground(Guid backupID)
+        partial void StartScheduledBackup(BackupSet backupSet, ref bool started)
         {
-            BackupSet backupSet = SharedConfig.GlobalSettings.BackupSets?.FindByID(backupID);
-            if (backupSet == null || SharedConfig.IsTrialExpired)
-            {
-                Logging.Internals.Log?.Error(backupSet == null ? $"Backup set {backupID} not found" : "No valid licence: scheduled backup not run");
-                ((App)Application.Current).ShutdownApp();
-                return;
-            }
-            Logging.Internals.Log?.Info("Scheduled backup of " + backupSet.Description);
+            bool backupStarted = false;
             var control = new CreateBackupControl(backupSet, CreateBackupControl.RunTypeEnum.RunBackup);
-            control.StartBackupCallback = (set, file) => StartBackup(control, set, file);
+            control.StartBackupCallback = (set, file) =>
+            {
+                backupStarted = true;
+                StartBackup(control, set, file);
+            };
             ShowScreen(control);
             control.Init();
             control.RunBackupImmediately();
+            started = backupStarted;
         }
 
         private void StartBackup(CreateBackupControl control, BackupSet backupSet, BackupFile newBackupFile)

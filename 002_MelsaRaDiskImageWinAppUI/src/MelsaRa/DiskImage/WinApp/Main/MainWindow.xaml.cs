@@ -111,7 +111,30 @@ namespace MelsaRa.DiskImage.WinApp.Main
 
         partial void RefreshScreensLicense();
 
-        partial void RunBackupInBackground(Guid backupID);
+        partial void StartScheduledBackup(BackupSet backupSet, ref bool started);
+
+        /// <summary>
+        /// The scheduled run of /BACKUP:&lt;guid&gt;: the set's backup without a window; the program
+        /// ends when it is done, or at once when it can't start. Without a licence nothing runs.
+        /// </summary>
+        private void RunBackupInBackground(Guid backupID)
+        {
+            BackupSet backupSet = SharedConfig.GlobalSettings.BackupSets?.FindByID(backupID);
+            bool started = false;
+            if (backupSet == null || SharedConfig.IsTrialExpired)
+            {
+                Logging.Internals.Log?.Error(backupSet == null ? $"Backup set {backupID} not found" : "No valid licence: scheduled backup not run");
+            }
+            else
+            {
+                Logging.Internals.Log?.Info("Scheduled backup of " + backupSet.Description);
+                StartScheduledBackup(backupSet, ref started);
+            }
+            if (!started)
+            {
+                ((App)Application.Current).ShutdownApp();
+            }
+        }
 
         private void ShowTools()
         {
