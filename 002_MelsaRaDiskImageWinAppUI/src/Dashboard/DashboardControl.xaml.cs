@@ -1,6 +1,5 @@
 using MelsaRa.DiskImage.Shared.Base;
 using MelsaRa.DiskImage.Shared.ViewModel;
-using MelsaRa.DiskImage.WinApp.UI.Backup.Wizard;
 using MelsaRa.DiskImage.WinApp.UI.ManageBackups;
 using MelsaRa.DiskImage.WinApp.UI.Main.Support;
 using MelsaRa.DiskImage.WinApp.UI.Shared;
