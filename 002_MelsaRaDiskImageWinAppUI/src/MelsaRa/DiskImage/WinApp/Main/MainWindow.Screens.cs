@@ -4,6 +4,7 @@ using MelsaRa.DiskImage.EAL.Lib;
 using MelsaRa.DiskImage.Shared.Configuration;
 using MelsaRa.DiskImage.Shared.Logic;
 using MelsaRa.DiskImage.Shared.Logic.Backup;
+using MelsaRa.DiskImage.Shared.Logic.Communication;
 using MelsaRa.DiskImage.Shared.Logic.FileObjects;
 using MelsaRa.DiskImage.Shared.Logic.Status;
 using MelsaRa.DiskImage.Shared.ViewModel;
@@ -195,6 +196,7 @@ namespace MelsaRa.DiskImage.WinApp.Main
             parameters.FinishOperation = result => Dispatcher.Invoke(() => control.FinishOperation(result));
             parameters.PrepareBackupProcess = (set, file) => Dispatcher.Invoke(() => control.PrepareBackup(set, file));
             IsJobRunning = true;
+            SendStatusToTrayApp(StatusMessage.MessageTypeEnum.Start, backupSet.BackupScope == BackupScope.Files ? ProgressEnum.CreateBackup : ProgressEnum.CreateImage, backupSet.ID);
             SharedGlobals.DiskImageControl.StartBackup(parameters, backupSet, newBackupFile, App.Params.RunBackupInBackground);
         }
 
@@ -263,6 +265,7 @@ namespace MelsaRa.DiskImage.WinApp.Main
                 FinishProcess = taskResult => Dispatcher.Invoke(() =>
                 {
                     IsJobRunning = false;
+                    SendStatusToTrayApp(StatusMessage.MessageTypeEnum.Finish, ProgressEnum.DoneOverview, Guid.Empty);
                     StatusBarControl.ResetStatus();
                     finished(taskResult);
                     if (App.Params.RunBackupInBackground)

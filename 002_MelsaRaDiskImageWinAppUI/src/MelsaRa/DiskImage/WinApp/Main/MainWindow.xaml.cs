@@ -2,11 +2,14 @@ using System;
 using System.ComponentModel;
 using System.Diagnostics;
 using System.IO;
+using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Threading;
 using MelsaRa.DiskImage.Shared.Base;
 using MelsaRa.DiskImage.Shared.Configuration;
 using MelsaRa.DiskImage.Shared.Logic.Backup;
+using MelsaRa.DiskImage.Shared.Logic.Communication;
+using MelsaRa.DiskImage.Shared.Logic.Communication.Pipe;
 using MelsaRa.DiskImage.Shared.Logic.Status;
 using MelsaRa.DiskImage.WinApp.Licensing;
 using MelsaRa.DiskImage.WinApp.UI.Dialogs;
@@ -87,6 +90,7 @@ namespace MelsaRa.DiskImage.WinApp.Main
 
         private void ShowScreen(BaseControl screen)
         {
+            SetTitle(null, null);
             screen.SetTitleCallback = SetTitle;
             ScreenHost.Content = screen;
         }
@@ -189,7 +193,23 @@ namespace MelsaRa.DiskImage.WinApp.Main
             else
             {
                 StatusBarControl.UpdateStatus(new ActionStatus { Status = progress });
+                SendStatusToTrayApp(StatusMessage.MessageTypeEnum.Update, progress, Guid.Empty);
             }
+        }
+
+        /// <summary>
+        /// Tells the tray app, if it runs, about the job; it shows the progress in its icon.
+        /// </summary>
+        private static void SendStatusToTrayApp(StatusMessage.MessageTypeEnum messageType, ProgressEnum progress, Guid backupSetID)
+        {
+            var message = new StatusMessage
+            {
+                MessageType = messageType,
+                BackupSetID = backupSetID,
+                Progress = progress,
+                Text = new ActionStatus { Status = progress }.Text ?? string.Empty
+            };
+            Task.Run(() => PipeClient.SendMessage(message));
         }
 
         /// <summary>
