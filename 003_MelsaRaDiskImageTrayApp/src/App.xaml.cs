@@ -7,10 +7,9 @@ using MelsaRa.DiskImage.Shared.Configuration;
 using MelsaRa.DiskImage.Shared.Logic.Support;
 using MelsaRa.DiskImage.Shared.Support;
 using MelsaRa.Shared.Lib.Base.Config;
-using MelsaRa.Shared.Lib.Base.Folders;
 using MelsaRa.Shared.Lib.Base.Localization;
 using MelsaRa.Shared.Lib.Base.Logging;
-using MelsaRa.Shared.Lib.Base.Security;
+using MelsaRa.Shared.Lib.Base.Support;
 using MelsaRa.Shared.Lib.Base.Settings;
 using MelsaRa.Shared.Lib.UI.Dialogs;
 using MelsaRa.Shared.Lib.UI.Support;
@@ -58,8 +57,8 @@ namespace MelsaRa.DiskImage.TrayApp
                     var defaultLoggingPath = SharedConfig.StartupPath;
                     var validationResult = FortressModeLoggingManager.InitializeForFortressMode(
                         defaultLoggingPath, 
-                        "RalleTor.log", 
-                        "RalleTorEngine.log");
+                        SharedGlobals.TrayAppLogFilename, 
+                        SharedGlobals.EngineLogFilename);
                     
                     if (!validationResult.IsValid)
                     {
@@ -121,7 +120,7 @@ namespace MelsaRa.DiskImage.TrayApp
             // A language code given on the command line overrides the stored setting. A null or
             // empty code falls back to the user settings. This is why parameters are parsed before
             // InitLanguage.
-            UICulture.SetCurrentCulture(!string.IsNullOrEmpty(_params.LangCode) ? SettingsBase.ConvertLangCodeToCulture(_params.LangCode) : _basicUserSettings.LanguageCulture, null);
+            UICulture.SetCurrentCulture(!string.IsNullOrEmpty(_params.LangCode) ? SettingsBase.ConvertLangCodeToCulture(_params.LangCode) : _basicUserSettings.LanguageCulture);
 
             AppResourceManager.ReplacementTexts replacementTexts = new AppResourceManager.ReplacementTexts();
             replacementTexts.AddReplacement("#APPNAME#", "Northwind DiskImage");

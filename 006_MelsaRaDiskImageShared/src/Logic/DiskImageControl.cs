@@ -13,6 +13,7 @@ using MelsaRa.DiskImage.EAL.Lib;
 using MelsaRa.DiskImage.Resources.Properties;
 using MelsaRa.DiskImage.Shared.Configuration;
 using MelsaRa.DiskImage.Shared.Logic.Backup;
+using MelsaRa.DiskImage.Shared.Logic.Communication.Pipe;
 using MelsaRa.DiskImage.Shared.Logic.FileObjects;
 using MelsaRa.DiskImage.Shared.Logic.Status;
 using MelsaRa.DiskImage.Shared.Support;
@@ -126,6 +127,7 @@ namespace MelsaRa.DiskImage.Shared.Logic
 		/// </summary>
 		public void StartBackup(DiskImageControlParameters diskImageControlParameters, BackupSet backupSet, BackupFile newBackupFile, bool isScheduled)
 		{
+			PipeClient.ReportJob(diskImageControlParameters);
 			Log.Internals.Log?.Info($"StartBackup: ID = {backupSet.ID}");
 
 			// The set is registered before the scope switch, so even an unknown scope, which
@@ -324,6 +326,7 @@ namespace MelsaRa.DiskImage.Shared.Logic
 		#region CreateClone
 		public void StartClone(DiskImageControlParameters diskImageControlParameters, TargetSourceLinkageList targetSourceLinkageList, ulong sizeOfSourceDisks)
 		{
+			PipeClient.ReportJob(diskImageControlParameters);
 			if (targetSourceLinkageList != null)
 			{
 				CreateClone(diskImageControlParameters, targetSourceLinkageList, sizeOfSourceDisks);
@@ -820,6 +823,7 @@ namespace MelsaRa.DiskImage.Shared.Logic
 
 		public void RestoreImage(DiskImageControlParameters diskImageControlParameters, BackupSet backupSet, BackupFile backupFileToRestore, TargetSourceLinkageList linkage)
 		{
+			PipeClient.ReportJob(diskImageControlParameters);
 			#region Check input parameters
 			if (diskImageControlParameters.DiskImageEAL == null)
 			{
@@ -876,6 +880,7 @@ namespace MelsaRa.DiskImage.Shared.Logic
 		#region Restore Backup
 		public void RestoreBackup(DiskImageControlParameters diskImageControlParameters, BackupSet backupSet, BackupFile backupFileToRestore, BackupFileObject rootObject, string target, bool restoreAllFiles)
 		{
+			PipeClient.ReportJob(diskImageControlParameters);
 			#region Check input parameters
 			if (diskImageControlParameters.DiskImageEAL == null)
 			{

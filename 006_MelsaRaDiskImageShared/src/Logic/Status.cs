@@ -63,6 +63,7 @@ namespace MelsaRa.DiskImage.Shared.Logic
                 {
                     _AllPhasesProgress = value;
                     RaisePropertyChanged("AllPhasesProgress");
+                    Communication.Pipe.PipeClient.SendUpdate(value ?? 0);
                 }
             }
         }

@@ -49,7 +49,11 @@ public class Log
 
     public void Info(string text) => Write("Info", text);
 
+    public void Info(string format, params object?[] args) => Write("Info", string.Format(format, args));
+
     public void Warning(string text) => Write("Warning", text);
+
+    public void Warning(string format, params object?[] args) => Write("Warning", string.Format(format, args));
 
     public void Warning(string text, Exception e) => Write("Warning", $"{text}: {e}");
 

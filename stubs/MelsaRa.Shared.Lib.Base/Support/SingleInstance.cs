@@ -39,6 +39,26 @@ public class SingleInstance
         return true;
     }
 
+    /// <summary>Waits until the instance holding the id has ended, at most for the timeout; false when it still runs.</summary>
+    public bool IsFirstInstanceOfApplicationWait(TimeSpan timeout)
+    {
+        mutex = new Mutex(false, @"Local\" + ActivationMessage);
+        try
+        {
+            if (mutex.WaitOne(timeout))
+            {
+                return true;
+            }
+        }
+        catch (AbandonedMutexException)
+        {
+            return true;
+        }
+        mutex.Dispose();
+        mutex = null;
+        return false;
+    }
+
     public void DeInitialize()
     {
         if (pidFile != null)

@@ -8,6 +8,8 @@ using UIResources = MelsaRa.Shared.Lib.UI.Properties.Resources;
 
 namespace MelsaRa.DiskImage.Tests.Resources;
 
+using TrayApp = MelsaRa.DiskImage.Resources.Properties.TrayApp;
+
 /// <summary>L2: every resource class reads its strings, with the placeholders the apps add replaced.</summary>
 [Collection("Resources")]
 public class ResourceStringsTests : IDisposable

@@ -6,6 +6,7 @@ using MelsaRa.DiskImage.Shared.Logic.Status;
 namespace MelsaRa.DiskImage.Tests.Shared;
 
 /// <summary>T3: a status message from the main app reaches the tray app's pipe server.</summary>
+[Collection("Pipe")]
 public class PipeTests
 {
     [Fact]

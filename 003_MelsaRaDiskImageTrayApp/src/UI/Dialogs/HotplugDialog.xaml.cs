@@ -1,7 +1,6 @@
 using Microsoft.Win32;
 using MelsaRa.DiskImage.Shared;
 using MelsaRa.DiskImage.Shared.Logic.Backup;
-using MelsaRa.DiskImage.Shared.Logic.Deployment;
 using MelsaRa.DiskImage.Shared.ViewModel;
 using MelsaRa.DiskImage.TrayApp.Logic;
 using MelsaRa.Shared.Lib.UI.Support.Icons;
@@ -20,14 +19,14 @@ namespace MelsaRa.DiskImage.TrayApp.UI.Dialogs
 	public partial class HotplugDialog : Window
 	{
 		private string BackupDescription = string.Empty;
-		private static Task CountdownTask = null!;
+		private Task CountdownTask = null!;
 		private DateTime? EndTime;
 		private BackupSet? BackupSet;
 		private bool UserManuallyStartedBackup = false;
 
 		public bool RunBackup { get; set; }
-		private static IProgress<(int, bool?)>? Progress { get; set; }
-		private static CancellationTokenSource? CancellationToken { get; set; }
+		private IProgress<(int, bool?)>? Progress { get; set; }
+		private CancellationTokenSource? CancellationToken { get; set; }
 
 		public HotplugDialog(BackupSet? backupSet)
 		{
@@ -52,7 +51,7 @@ namespace MelsaRa.DiskImage.TrayApp.UI.Dialogs
 			if (BackupSet != null)
 			{
 				BackupSetViewModel viewModel = new BackupSetViewModel(BackupSet);
-				BackupDescription = viewModel.DisplayName;
+				BackupDescription = viewModel.DisplayBackupTitle;
 			}
 
 			CancellationToken = new CancellationTokenSource();
@@ -68,7 +67,7 @@ namespace MelsaRa.DiskImage.TrayApp.UI.Dialogs
 				else if (progressState.Item1 != ProgressBar.Value)
 				{
 					ProgressBar.Value = progressState.Item1;
-					Status1Text.Text = string.Format(global::MelsaRa.DiskImage.Resources.Properties.TrayApp.StatusText_Template, BackupDescription);
+					Status1Text.Text = global::MelsaRa.DiskImage.Resources.Properties.TrayApp.HotplugDialog_Explanation + Environment.NewLine + Environment.NewLine + BackupDescription;
 					if (BackupSet?.HotplugDriveIdentifier != null)
 					{
 						string driveDescription = string.Format(global::MelsaRa.DiskImage.Resources.Properties.TrayApp.HotplugDialog_DriveInfo, BackupSet.HotplugDriveIdentifier.GetDescription());
@@ -114,6 +113,10 @@ namespace MelsaRa.DiskImage.TrayApp.UI.Dialogs
 
 		private void Window_Closing(object sender, CancelEventArgs e)
 		{
+			// Closed by its title bar the backup is skipped: the countdown stops and reports
+			// nothing more, so it never closes the closed window again.
+			Progress = null;
+			CancellationToken?.Cancel();
 		}
 
 		private void CancelButton_Click(object sender, RoutedEventArgs e)

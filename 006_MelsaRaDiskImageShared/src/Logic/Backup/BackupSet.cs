@@ -16,7 +16,7 @@ namespace MelsaRa.DiskImage.Shared.Logic.Backup
     /// backup.cfg in its own folder, beside its reports.
     /// </summary>
     [Serializable]
-    public class BackupSet
+    public partial class BackupSet
     {
         /// <summary>
         /// What to delete along with backup files.
