@@ -196,7 +196,6 @@ namespace MelsaRa.DiskImage.WinApp.Main
             parameters.FinishOperation = result => Dispatcher.Invoke(() => control.FinishOperation(result));
             parameters.PrepareBackupProcess = (set, file) => Dispatcher.Invoke(() => control.PrepareBackup(set, file));
             IsJobRunning = true;
-            SendStatusToTrayApp(StatusMessage.MessageTypeEnum.Start, backupSet.BackupScope == BackupScope.Files ? ProgressEnum.CreateBackup : ProgressEnum.CreateImage, backupSet.ID);
             SharedGlobals.DiskImageControl.StartBackup(parameters, backupSet, newBackupFile, App.Params.RunBackupInBackground);
         }
 
@@ -265,7 +264,6 @@ namespace MelsaRa.DiskImage.WinApp.Main
                 FinishProcess = taskResult => Dispatcher.Invoke(() =>
                 {
                     IsJobRunning = false;
-                    SendStatusToTrayApp(StatusMessage.MessageTypeEnum.Finish, ProgressEnum.DoneOverview, Guid.Empty);
                     StatusBarControl.ResetStatus();
                     finished(taskResult);
                     if (App.Params.RunBackupInBackground)

@@ -193,23 +193,7 @@ namespace MelsaRa.DiskImage.WinApp.Main
             else
             {
                 StatusBarControl.UpdateStatus(new ActionStatus { Status = progress });
-                SendStatusToTrayApp(StatusMessage.MessageTypeEnum.Update, progress, Guid.Empty);
             }
-        }
-
-        /// <summary>
-        /// Tells the tray app, if it runs, about the job; it shows the progress in its icon.
-        /// </summary>
-        private static void SendStatusToTrayApp(StatusMessage.MessageTypeEnum messageType, ProgressEnum progress, Guid backupSetID)
-        {
-            var message = new StatusMessage
-            {
-                MessageType = messageType,
-                BackupSetID = backupSetID,
-                Progress = progress,
-                Text = new ActionStatus { Status = progress }.Text ?? string.Empty
-            };
-            Task.Run(() => PipeClient.SendMessage(message));
         }
 
         /// <summary>
