@@ -373,6 +373,42 @@ namespace MelsaRa.DiskImage.Resources.Properties {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to No backups.
+        /// </summary>
+        public static string BackupFileCollectionViewModel_Count_0 {
+            get {
+                return ResourceManager.GetString("BackupFileCollectionViewModel_Count_0", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to 1 backup.
+        /// </summary>
+        public static string BackupFileCollectionViewModel_Count_1 {
+            get {
+                return ResourceManager.GetString("BackupFileCollectionViewModel_Count_1", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to {0} backups.
+        /// </summary>
+        public static string BackupFileCollectionViewModel_Count_N {
+            get {
+                return ResourceManager.GetString("BackupFileCollectionViewModel_Count_N", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to {0} files in {1} folders selected ({2}).
+        /// </summary>
+        public static string StatsHelper_Selection {
+            get {
+                return ResourceManager.GetString("StatsHelper_Selection", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to The backup could not be deleted..
         /// </summary>
         public static string BackupSetManageControl_DeleteBackup_Error_Text {

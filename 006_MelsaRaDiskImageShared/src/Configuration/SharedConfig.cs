@@ -16,7 +16,7 @@ namespace MelsaRa.DiskImage.Shared.Configuration
         }
 
         public static GlobalSettings GlobalSettings { get; private set; } = new GlobalSettings();
-        public static UserSettings UserSettings { get; private set; } = new UserSettings();
+        public static UserSettings UserSettings { get; set; } = new UserSettings();
 
         /// <summary>
         /// Started from the recovery environment's boot medium (see SharedGlobals.WinREProductStartPath).

@@ -20,6 +20,16 @@ namespace MelsaRa.DiskImage.Shared.ViewModel
         }
 
         /// <summary>
+        /// Tells the bindings that the set changed.
+        /// </summary>
+        public void Refresh() => RaisePropertyChanged(string.Empty);
+
+        /// <summary>
+        /// Tells the bindings that the set's schedule changed.
+        /// </summary>
+        public void UpdateSchedule() => Refresh();
+
+        /// <summary>
         /// The set's description, else what it backs up.
         /// </summary>
         public string DisplayBackupTitle => !string.IsNullOrEmpty(BackupSet.Description) ? BackupSet.Description : MapBackupSourceText(BackupSet).Replace(Environment.NewLine, ", ");

@@ -48,5 +48,14 @@ namespace MelsaRa.DiskImage.Shared.ViewModel
         public abstract void UpdateProperties();
         public abstract void ResetTarget();
         public abstract void ResetTargetList();
+
+        /// <summary>
+        /// Offers the items of the list as targets (those not Enabled greyed out) and selects "not assigned".
+        /// </summary>
+        public void InitTargetList(DiskImagePartitionBaseCollectionViewModel targetList)
+        {
+            DiskImagePartitionCollectionVM = targetList;
+            ResetTargetList();
+        }
     }
 }

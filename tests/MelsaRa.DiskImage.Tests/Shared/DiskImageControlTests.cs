@@ -124,6 +124,23 @@ public class DiskImageControlTests : IDisposable
     }
 
     [Fact]
+    public void BackupFileOfNoKnownSetIsImportedAsANewSet()
+    {
+        var made = Backup(NewFileBackupSet(), "import.obk");
+        SharedConfig.GlobalSettings.BackupSets.Remove(made.ParentBackupSet!);
+        Assert.Null(SharedConfig.GlobalSettings.BackupSets.FindBackupFile(made.Filename));
+
+        var imported = BackupSet.CreateFromBackupFile(BackupSet.CreateNewBackupFileFromFile(made.Filename)!);
+        SharedConfig.GlobalSettings.AddBackupSet(imported);
+
+        Assert.True(SharedConfig.Load(false));
+        var found = SharedConfig.GlobalSettings.BackupSets.FindBackupFile(made.Filename)!;
+        Assert.Equal(imported.ID, found.ParentBackupSet!.ID);
+        Assert.Equal(BackupScope.Files, found.ParentBackupSet.BackupScope);
+        Assert.Equal("import", found.ParentBackupSet.Description);
+    }
+
+    [Fact]
     public void JobWithoutEngineStillFinishes()
     {
         var finished = new TaskCompletionSource<TaskResult>();

@@ -10,6 +10,11 @@ namespace MelsaRa.DiskImage.Shared.Configuration.Settings
         /// </summary>
         public bool Exists(string path) => this.Any(p => path.IsMatch(p.Path));
 
+        /// <summary>
+        /// Removes the entries with this path (any case).
+        /// </summary>
+        public void RemoveFolder(string path) => RemoveAll(p => string.Equals(p.Path, path, StringComparison.OrdinalIgnoreCase));
+
         public List<string> AsStringList => this.Select(p => p.Path).ToList();
 
         /// <summary>

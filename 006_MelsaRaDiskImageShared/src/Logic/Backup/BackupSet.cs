@@ -146,6 +146,26 @@ namespace MelsaRa.DiskImage.Shared.Logic.Backup
         }
 
         /// <summary>
+        /// A new set for a backup file made elsewhere (an import): its kind, format, compression and
+        /// encryption are the file's, and the file is its first backup.
+        /// </summary>
+        public static BackupSet CreateFromBackupFile(BackupFile backupFile)
+        {
+            var backupSet = new BackupSet
+            {
+                Description = !string.IsNullOrEmpty(backupFile.Description) ? backupFile.Description : Path.GetFileNameWithoutExtension(backupFile.Filename),
+                Comments = backupFile.Comments,
+                BackupScope = backupFile.IsFileBackup ? BackupScope.Files : BackupScope.Drives,
+                Encryption = backupFile.Encryption ?? DiskImageEAL.EncryptionTypes.ENCRYPTION_OFF,
+            };
+            backupSet.BackupSettings.Compression = backupFile.Compression;
+            if (!backupFile.IsFileBackup)
+                backupSet.BackupSettings.ImageFormat = backupFile.ImageFormat;
+            backupSet.BackupFiles.Add(backupFile);
+            return backupSet;
+        }
+
+        /// <summary>
         /// The file the next backup builds on, or null for a full backup: by the set's strategy (or the
         /// schedule's for today), unless the execution policy asks for a full backup now.
         /// </summary>

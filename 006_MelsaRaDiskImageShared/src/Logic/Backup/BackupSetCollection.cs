@@ -15,6 +15,12 @@ namespace MelsaRa.DiskImage.Shared.Logic.Backup
 
         public BackupSet? FindByID(Guid id) => Find(p => p.ID == id);
 
+        /// <summary>
+        /// The backup file of any set with this path, or null.
+        /// </summary>
+        public BackupFile? FindBackupFile(string filename) =>
+            this.Select(p => p.BackupFiles?.FindFile(filename)).FirstOrDefault(p => p != null);
+
         public BackupSet? MostRecentBackupSet => this.Where(p => p.LastBackupDate.HasValue).OrderByDescending(p => p.LastBackupDate).FirstOrDefault();
 
         public DateTime? LastBackupDate => this.Max(p => p.LastBackupDate);

@@ -29,6 +29,12 @@ public class TargetPathCollection : List<TargetPath>
     }
 
     /// <summary>
+    ///     True when <paramref name="other" /> holds the same paths in the same order.
+    /// </summary>
+    public bool IsIdentical(TargetPathCollection? other) =>
+        other != null && Count == other.Count && this.Zip(other).All(p => string.Equals(p.First.Path, p.Second.Path, StringComparison.OrdinalIgnoreCase));
+
+    /// <summary>
     ///     Adds the path.
     /// </summary>
     /// <param name="item">an existing <see cref="TargetPath" /> instance.</param>
