@@ -10,12 +10,12 @@ namespace MelsaRa.DiskImage.Shared.Configuration.Settings
         /// </summary>
         public bool Exists(string path) => this.Any(p => path.IsMatch(p.Path));
 
-        public List<string> AsStringList => this.Select(p => p.Path).ToList();
-
         /// <summary>
-        /// Removes the entries with this path, whatever its case.
+        /// Removes the entries with this path (any case).
         /// </summary>
         public void RemoveFolder(string path) => RemoveAll(p => string.Equals(p.Path, path, StringComparison.OrdinalIgnoreCase));
+
+        public List<string> AsStringList => this.Select(p => p.Path).ToList();
 
         /// <summary>
         /// Replaces the entries by copies of <paramref name="other"/>'s.
