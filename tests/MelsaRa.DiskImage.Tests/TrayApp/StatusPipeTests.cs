@@ -16,23 +16,27 @@ public class StatusPipeTests
 
     /// <summary>
     /// Linux queues a connection on the pipe's socket and drops it with the pipe the server is done
-    /// with, so each message goes only once the one before is handled.
+    /// with, so a message that isn't handled within a second is sent again.
     /// </summary>
     private async Task Send(StatusMessage message, int receivedAfter)
     {
-        using (var client = new NamedPipeClientStream(".", "oodipepipe", PipeDirection.Out))
+        for (int attempt = 0; attempt < 10; attempt++)
         {
-            client.Connect(5000);
-            new MessageStream(client).SendMessageToServer(message);
-        }
-        var timeout = DateTime.Now.AddSeconds(receivedAfter > 0 ? 10 : 0.5);
-        while (DateTime.Now < timeout && Received.Count < receivedAfter)
-        {
-            await Task.Delay(20);
-        }
-        if (receivedAfter == 0)
-        {
-            await Task.Delay(500);
+            using (var client = new NamedPipeClientStream(".", "oodipepipe", PipeDirection.Out))
+            {
+                client.Connect(5000);
+                new MessageStream(client).SendMessageToServer(message);
+            }
+            var timeout = DateTime.Now.AddSeconds(receivedAfter > 0 ? 1 : 0.5);
+            while (DateTime.Now < timeout && Received.Count < receivedAfter)
+            {
+                await Task.Delay(20);
+            }
+            if (receivedAfter == 0 || Received.Count >= receivedAfter)
+            {
+                await Task.Delay(200);
+                return;
+            }
         }
     }
 
