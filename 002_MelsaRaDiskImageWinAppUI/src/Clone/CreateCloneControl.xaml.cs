@@ -10,7 +10,6 @@ using MelsaRa.DiskImage.WinApp.Main;
 using MelsaRa.DiskImage.WinApp.UI.Restore.Controls;
 using MelsaRa.DiskImage.WinApp.UI.Shared;
 using MelsaRa.DiskImage.Shared.Configuration;
-using MelsaRa.DiskImage.Shared.Machine;
 using MelsaRa.Shared.Lib.UI.Support;
 
 // ReSharper disable InconsistentNaming

@@ -9,6 +9,7 @@ using MelsaRa.DiskImage.Shared.ViewModel;
 using MelsaRa.DiskImage.WinApp.Main;
 using System;
 using System.Linq;
+using BackupSet = MelsaRa.DiskImage.Shared.Logic.Backup.BackupSet;
 namespace MelsaRa.DiskImage.WinApp.UI.Restore
 {
   public partial class CreateRestoreControl : BaseControl

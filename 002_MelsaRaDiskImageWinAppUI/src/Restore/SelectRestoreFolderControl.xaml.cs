@@ -7,8 +7,6 @@ using System.Windows.Documents;
 using MelsaRa.Shared.Lib.Support;
 using MelsaRa.DiskImage.Shared.UI.Support;
 using MelsaRa.DiskImage.EAL.Lib;
-using MelsaRa.DiskImage.EAL.Utils;
-using MelsaRa.DiskImage.Shared.DependencyInjection;
 using System.Windows.Threading;
 using System.Threading;
 using System.Threading.Tasks;

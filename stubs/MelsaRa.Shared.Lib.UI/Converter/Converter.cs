@@ -20,4 +20,10 @@ public static class Converter
         string number = value.ToString(unit == 0 ? "0" : "N" + decimals, CultureInfo.CurrentCulture);
         return withUnit ? $"{number} {Units[unit]}" : number;
     }
+
+    /// <summary>A byte count in units with 2 decimals, e.g. "1.50 KB".</summary>
+    public static string ConvertBytes(long bytes) => ConvertBytes((ulong)Math.Max(0, bytes), 2, true);
+
+    /// <summary>The exact byte count, e.g. "1,536 bytes".</summary>
+    public static string ConvertBytesPlain(ulong bytes) => $"{bytes.ToString("N0", CultureInfo.CurrentCulture)} bytes";
 }

@@ -22,6 +22,12 @@ public partial class StatusBarControl : UserControl
             : string.Format(MelsaRa.DiskImage.Resources.Properties.Resources.StatusBarControl_BackupStats, count);
     }
 
+    /// <summary>The count texts of a list (e.g. "3 backups"), the selected one first when given.</summary>
+    public void UpdateBackupStats(string displayCount, string? displaySelectedCount)
+    {
+        StatsText.Text = displaySelectedCount != null ? $"{displaySelectedCount} / {displayCount}" : displayCount;
+    }
+
     public void UpdateStatus(ActionStatus actionStatus)
     {
         StatusText.Text = actionStatus.IsShowStats ? string.Empty : actionStatus.Text;

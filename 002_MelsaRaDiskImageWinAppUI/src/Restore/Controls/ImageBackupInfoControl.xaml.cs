@@ -1,5 +1,5 @@
 using MelsaRa.DiskImage.EAL.Lib;
-using MelsaRa.DiskImage.Resources.Properties;
+using Properties = MelsaRa.DiskImage.Resources.Properties;
 using MelsaRa.DiskImage.Shared.Base;
 using MelsaRa.DiskImage.Shared.Logic.Backup;
 using MelsaRa.DiskImage.Shared.Report;
@@ -12,6 +12,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
+using BackupSet = MelsaRa.DiskImage.Shared.Logic.Backup.BackupSet;
 
 namespace MelsaRa.DiskImage.WinApp.UI.Restore.Controls
 {
@@ -44,9 +45,6 @@ namespace MelsaRa.DiskImage.WinApp.UI.Restore.Controls
         {
             BackupSet = backupSet;
 
-            //Event: DoubleClick
-            ImageListControl.Init(OpenRestoreInfoDialog, UpdateButtons, FilterItemImageListControl, null);
-
             var parentList = backupFileVM.ListOfParentBackupFiles;
 
             // When a backup has no parents, the Parent backups tab is hidden and the list is not
@@ -59,6 +57,9 @@ namespace MelsaRa.DiskImage.WinApp.UI.Restore.Controls
                 ImageListControl.DataContext = parentListViewModel;
                 ImageListControl.UpdateDataContext();
             }
+
+            //Event: DoubleClick
+            ImageListControl.Init(OpenRestoreInfoDialog, UpdateButtons, FilterItemImageListControl, null);
 
             // Without volume data the partition control is left uninitialised. InitTabControl
             // collapses the Content tab under the same condition.
@@ -145,7 +146,7 @@ namespace MelsaRa.DiskImage.WinApp.UI.Restore.Controls
                 if (!backupFileVM.IsIncremental)
                 {
                     //For incremental backups the files order should be displayed and the tab header should be visible.
-                    ControlBase.HideTabControlHeader(TabControl);
+                    TabControlEx.ShowHeader(TabControl, false);
                 }
             }
         }

@@ -8,7 +8,6 @@ using MelsaRa.DiskImage.WinApp.UI.Controls;
 using MelsaRa.DiskImage.WinApp.UI.Restore.Dialogs;
 using MelsaRa.DiskImage.WinApp.UI.Shared;
 using MelsaRa.Shared.Lib.UI.Controls;
-using MelsaRa.Shared.Lib.UI.Model;
 using System;
 using System.Collections;
 using System.ComponentModel;
@@ -16,6 +15,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
+using Properties = MelsaRa.DiskImage.Resources.Properties;
 
 namespace MelsaRa.DiskImage.WinApp.UI.Restore.Controls
 {
@@ -67,7 +67,7 @@ namespace MelsaRa.DiskImage.WinApp.UI.Restore.Controls
                     {
                         if (i is BackupFileViewModel backup)
                         {
-                            if (backup.BackupFile.DeletionReason == BackupFile.DeletionReasonType.NotDeleted)
+                            if (backup.BackupFile.DeletionReason == BackupFile.DeletionReasonType.None)
                             {
                                 nr++;
                             }
@@ -223,7 +223,7 @@ namespace MelsaRa.DiskImage.WinApp.UI.Restore.Controls
             if (fileObjectCollection is not BackupFileCollectionViewModel || (ShowDeletedBackupFiles.IsEnabled && (ShowDeletedBackupFiles.IsChecked ?? false)))
                 return fileObjectCollection;
 
-            return ((BackupFileCollectionViewModel)fileObjectCollection).Where<BackupFileViewModel>(p => p.BackupFile.DeletionReason == BackupFile.DeletionReasonType.NotDeleted);
+            return ((BackupFileCollectionViewModel)fileObjectCollection).Where<BackupFileViewModel>(p => p.BackupFile.DeletionReason == BackupFile.DeletionReasonType.None);
         }
 
         /// <summary>

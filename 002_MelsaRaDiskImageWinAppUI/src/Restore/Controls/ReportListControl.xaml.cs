@@ -1,9 +1,8 @@
 using MelsaRa.DiskImage.WinApp.Main;
 using MelsaRa.DiskImage.WinApp.UI.ManageBackups.Dialogs;
-using MelsaRa.DiskImage.WinApp.UI.Restore.Reports;
 using MelsaRa.DiskImage.Resources.Properties;
 using MelsaRa.DiskImage.Shared.Base;
-using MelsaRa.DiskImage.Shared.Logic.Backup.BackupSet;
+using static MelsaRa.DiskImage.Shared.Logic.Backup.BackupSet;
 using MelsaRa.DiskImage.Shared.UI.Support;
 using MelsaRa.DiskImage.Shared.ViewModel;
 using MelsaRa.DiskImage.Shared.Utils;
@@ -20,6 +19,9 @@ using System.Diagnostics.CodeAnalysis;
 using MelsaRa.DiskImage.Shared.Logic.Status;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
+using MelsaRa.DiskImage.Shared.Configuration;
+using MelsaRa.DiskImage.Shared.Logic.Backup;
 
 namespace MelsaRa.DiskImage.WinApp.UI.Restore.Controls
 {
@@ -268,9 +270,21 @@ namespace MelsaRa.DiskImage.WinApp.UI.Restore.Controls
 
 					foreach (ReportFileViewModel r in reportsToDelete)
 					{
+						// The backups the report tells of go as well when the user chose so.
+						if (deleteOrder.DeleteBackups)
+						{
+							foreach (BackupFile backupFile in r.BackupSetViewModel.BackupSet.BackupFiles.Where(p => string.Equals(p.ReportFile, r.ReportFile.Filename, StringComparison.OrdinalIgnoreCase)))
+							{
+								if (!backupFile.Delete(BackupFile.DeletionReasonType.UserRequest, deleteOrder))
+								{
+									return false;
+								}
+							}
+							SharedConfig.GlobalSettings.Save(false);
+						}
 						// Stops at the first report that fails to delete. Earlier reports stay
 						// deleted and later ones are not tried.
-						if (!r.ReportFile.Delete())
+						if (deleteOrder.DeleteReports && !r.ReportFile.Delete())
 						{
 							return false;
 						}

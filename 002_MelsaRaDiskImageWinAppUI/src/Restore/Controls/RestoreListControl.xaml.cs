@@ -8,7 +8,7 @@ using MelsaRa.DiskImage.Shared;
 using MelsaRa.DiskImage.Shared.Configuration;
 using MelsaRa.DiskImage.Shared.Logic.Backup;
 using MelsaRa.DiskImage.Shared.ViewModel;
-using MelsaRa.Shared.Lib.Base.Logging;
+using Logging = MelsaRa.Shared.Lib.Base.Logging;
 using MelsaRa.DiskImage.WinApp.UI.Shared;
 
 #endregion

@@ -2,9 +2,7 @@ using MelsaRa.DiskImage.Shared.Logic.Backup;
 using MelsaRa.DiskImage.Shared.Report;
 using MelsaRa.DiskImage.Shared.ViewModel;
 using MelsaRa.Shared.Lib.Base.Support;
-using MelsaRa.Shared.Lib.UI.Structs.FortressMode;
 using MelsaRa.Shared.Lib.UI.Support;
-using MelsaRa.Shared.Lib.UI.Support.FortressMode;
 using MelsaRa.Shared.Lib.UI.Windows;
 using System.Windows;
 using MelsaRa.DiskImage.Shared.Configuration;
@@ -19,6 +17,7 @@ using MelsaRa.DiskImage.WinApp.UI.Shared;
 using MelsaRa.DiskImage.WinApp.UI.Restore.Controls;
 using MelsaRa.Shared.Lib.Base.Logging;
 using MelsaRa.Shared.Lib.UI.Dialogs;
+using Properties = MelsaRa.DiskImage.Resources.Properties;
 
 namespace MelsaRa.DiskImage.WinApp.UI.Restore.Dialogs;
 
@@ -120,7 +119,7 @@ public partial class RestoreInfoDialog
                 Internals.Log?.Warning("RestoreInfoDialog.CopyToClipboard_Click: No content to copy");
                 _ = MessageBoxEx.Show(
                     Properties.Resources.RestoreInfoDialog_CopyToClipboard_Failed,
-                    "ALRITRA DiskImage",
+                    Properties.Resources.ApplicationName,
                     MessageBoxButton.OK,
                     MessageBoxImage.Warning);
                 return;
@@ -133,7 +132,7 @@ public partial class RestoreInfoDialog
             Internals.Log?.Error("RestoreInfoDialog.CopyToClipboard_Click: Exception: {0}", ex.Message);
             _ = MessageBoxEx.Show(
                 Properties.Resources.RestoreInfoDialog_CopyToClipboard_Failed,
-                "ALRITRA DiskImage",
+                Properties.Resources.ApplicationName,
                 MessageBoxButton.OK,
                 MessageBoxImage.Error);
         }

@@ -27,6 +27,7 @@ namespace MelsaRa.DiskImage.Shared.Logic.Backup
             public bool DeleteReports { get; set; }
             public bool DeleteTask { get; set; }
             public bool HasScheduledTask { get; set; }
+            public bool AnythingToDelete => DeleteBackups || DeleteReports || DeleteTask;
         }
 
         public Guid ID { get; set; } = Guid.NewGuid();
