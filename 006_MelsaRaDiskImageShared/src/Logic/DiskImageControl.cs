@@ -1004,8 +1004,9 @@ namespace MelsaRa.DiskImage.Shared.Logic
 									// folder, so the target tree mirrors the backup paths.
 									string queryPath = abstractObject.IsFolder ? abstractObject.FullPath : FileOps.GetDirectoryName(abstractObject.FullPath);
 
-									// Append query path to destination folder ("C:\RestoredFilesAndFolders")
-									queryPath = Path.Combine(target, queryPath);
+									// Append query path to destination folder ("C:\RestoredFilesAndFolders"); the
+									// volume "C:\" becomes its folder "C", as in the whole-backup restore above.
+									queryPath = Path.Combine(target, queryPath.Replace(":", string.Empty).TrimStart('\\', '/'));
 
 									// must be directory
 									if (queryPath != null)

@@ -392,8 +392,8 @@ namespace MelsaRa.DiskImage.Shared.Logic.FileObjects
             {
                 foreach (AbstractVolume volume in volumes)
                 {
-                    // Volumes flagged as a backup drive or container are left out of the tree.
-                    if (!volume.IsBackupDriveOrContainer)
+                    // The image or backup file itself (its container) is left out; its drives are the tree.
+                    if (!volume.IsDiskImageContainer)
                     {
                         AddVolume(volume);
                     }
