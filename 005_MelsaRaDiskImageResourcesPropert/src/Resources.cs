@@ -171,6 +171,24 @@ namespace MelsaRa.DiskImage.Resources.Properties {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to Add files....
+        /// </summary>
+        public static string AddBackupItemControl_AddFiles {
+            get {
+                return ResourceManager.GetString("AddBackupItemControl_AddFiles", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Add a folder....
+        /// </summary>
+        public static string AddBackupItemControl_AddFolder {
+            get {
+                return ResourceManager.GetString("AddBackupItemControl_AddFolder", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Do you really want to delete all backup set definitions of #APPNAME#?
         ///The backup files themselves are kept..
         /// </summary>
@@ -396,6 +414,168 @@ namespace MelsaRa.DiskImage.Resources.Properties {
         public static string BackupFileCollectionViewModel_Count_N {
             get {
                 return ResourceManager.GetString("BackupFileCollectionViewModel_Count_N", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to {0} backups, the last made on {1}.
+        /// </summary>
+        public static string BackupSetViewModel_Status {
+            get {
+                return ResourceManager.GetString("BackupSetViewModel_Status", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to No backup made yet.
+        /// </summary>
+        public static string BackupSetViewModel_Status_NoBackup {
+            get {
+                return ResourceManager.GetString("BackupSetViewModel_Status_NoBackup", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to No backup.
+        /// </summary>
+        public static string BackupStrategyControl_NoBackup {
+            get {
+                return ResourceManager.GetString("BackupStrategyControl_NoBackup", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Strategy of the backup set.
+        /// </summary>
+        public static string BackupStrategyControl_UsePredefined {
+            get {
+                return ResourceManager.GetString("BackupStrategyControl_UsePredefined", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Nothing to show yet..
+        /// </summary>
+        public static string HintWhenEmpty_NoItems {
+            get {
+                return ResourceManager.GetString("HintWhenEmpty_NoItems", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Do you really want to cancel the running job?.
+        /// </summary>
+        public static string ProgressControl_Cancel_Msg {
+            get {
+                return ResourceManager.GetString("ProgressControl_Cancel_Msg", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Cancel.
+        /// </summary>
+        public static string ProgressControl_Cancel_Title {
+            get {
+                return ResourceManager.GetString("ProgressControl_Cancel_Title", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Remaining.
+        /// </summary>
+        public static string ProgressControl_RemainingTime {
+            get {
+                return ResourceManager.GetString("ProgressControl_RemainingTime", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Continuously.
+        /// </summary>
+        public static string ScheduleText_Continuous {
+            get {
+                return ResourceManager.GetString("ScheduleText_Continuous", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Daily.
+        /// </summary>
+        public static string ScheduleText_Daily {
+            get {
+                return ResourceManager.GetString("ScheduleText_Daily", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to When the drive of its target is plugged in.
+        /// </summary>
+        public static string ScheduleText_Hotplug {
+            get {
+                return ResourceManager.GetString("ScheduleText_Hotplug", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Hourly.
+        /// </summary>
+        public static string ScheduleText_Hourly {
+            get {
+                return ResourceManager.GetString("ScheduleText_Hourly", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Not scheduled.
+        /// </summary>
+        public static string ScheduleText_None {
+            get {
+                return ResourceManager.GetString("ScheduleText_None", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Once.
+        /// </summary>
+        public static string ScheduleText_Once {
+            get {
+                return ResourceManager.GetString("ScheduleText_Once", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to {0}, from {1}.
+        /// </summary>
+        public static string ScheduleText_Planned {
+            get {
+                return ResourceManager.GetString("ScheduleText_Planned", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Weekly.
+        /// </summary>
+        public static string ScheduleText_Weekly {
+            get {
+                return ResourceManager.GetString("ScheduleText_Weekly", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Last backup: {0}.
+        /// </summary>
+        public static string SchedulingDialog_LastBackup {
+            get {
+                return ResourceManager.GetString("SchedulingDialog_LastBackup", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to none yet.
+        /// </summary>
+        public static string SchedulingDialog_LastBackup_Never {
+            get {
+                return ResourceManager.GetString("SchedulingDialog_LastBackup_Never", resourceCulture);
             }
         }
         

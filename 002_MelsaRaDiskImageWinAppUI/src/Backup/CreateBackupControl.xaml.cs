@@ -11,7 +11,7 @@ using MelsaRa.DiskImage.WinApp.UI.Shared;
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using MelsaRa.Shared.Lib.Base.Logging;
+using Logging = MelsaRa.Shared.Lib.Base.Logging;
 using MelsaRa.Shared.Lib.UI.Support;
 using System.Linq;
 using MelsaRa.Shared.Lib.Base.Settings;

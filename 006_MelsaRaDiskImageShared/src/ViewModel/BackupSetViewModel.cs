@@ -1,6 +1,7 @@
 using DiskImageEAL = MelsaRa.DiskImage.EAL.Lib.DiskImageEAL;
 using MelsaRa.DiskImage.Shared.Configuration.Settings;
 using MelsaRa.DiskImage.Shared.Logic.Backup;
+using MelsaRa.DiskImage.Shared.Logic.Scheduling;
 using MelsaRa.Shared.Lib.UI.MVVM;
 
 namespace MelsaRa.DiskImage.Shared.ViewModel
@@ -38,6 +39,27 @@ namespace MelsaRa.DiskImage.Shared.ViewModel
         /// The file extension of the set's backups, e.g. ".omg".
         /// </summary>
         public string FileType => BackupSet.BackupScope == BackupScope.Files ? Configuration.SharedGlobals.FileExtension_FileBackup : BackupSet.GetImageFormatExtension(BackupSet.BackupSettings.ImageFormat);
+
+        /// <summary>
+        /// The set's schedule in words, e.g. "Daily, from 05/03/2025 18:00".
+        /// </summary>
+        public string RecurrencePattern => GetScheduleText(BackupSet.Schedule);
+
+        /// <summary>
+        /// How many backups the set holds and when the last was made.
+        /// </summary>
+        public string StatusText => BackupSet.LastBackupDate is DateTime lastBackup
+            ? string.Format(Resources.BackupSetViewModel_Status, BackupSet.BackupFiles.CountOfExistingBackups, lastBackup.ToString("g"))
+            : Resources.BackupSetViewModel_Status_NoBackup;
+
+        public static string GetScheduleText(Schedule? schedule) => schedule?.Recurrence switch
+        {
+            null or Schedule.RecurrencePattern.None => Resources.ScheduleText_None,
+            Schedule.RecurrencePattern.Hotplug => Resources.ScheduleText_Hotplug,
+            _ => string.Format(Resources.ScheduleText_Planned,
+                Resources.ResourceManager.GetString("ScheduleText_" + schedule.Recurrence, Resources.Culture) ?? schedule.Recurrence.ToString(),
+                schedule.StartBoundary.ToString("g")),
+        };
 
         public static string GetBackupStrategyDisplayText(BackupStrategy? backupStrategy, bool isIncremental)
         {

@@ -34,6 +34,23 @@ public static class FileOps
         return path.StartsWith(@"\\") ? @"\\?\UNC\" + path[2..] : @"\\?\" + path;
     }
 
+    /// <summary>A UNC path, e.g. "\\server\share\folder".</summary>
+    public static bool IsNetworkPath(this string? path) => path != null && (path.StartsWith(@"\\") || path.StartsWith("//"));
+
+    /// <summary>A path on a mapped network drive (a drive letter the system reports as network).</summary>
+    public static bool IsNetworkDrive(string? path)
+    {
+        try
+        {
+            string? root = string.IsNullOrEmpty(path) || path.IsNetworkPath() ? null : Path.GetPathRoot(path);
+            return !string.IsNullOrEmpty(root) && new DriveInfo(root).DriveType == DriveType.Network;
+        }
+        catch (ArgumentException)
+        {
+            return false;
+        }
+    }
+
     public static bool Exists(string? path) => !string.IsNullOrEmpty(path) && File.Exists(path);
 
     public static bool DirectoryExists(string? path) => !string.IsNullOrEmpty(path) && Directory.Exists(path);

@@ -1,7 +1,7 @@
 using System.Windows;
 using MelsaRa.DiskImage.Resources.Properties;
 using MelsaRa.DiskImage.Shared.Logic.Scheduling;
-using MelsaRa.Shared.Lib.Base.Logging.Internals;
+using static MelsaRa.Shared.Lib.Base.Logging.Internals;
 using MelsaRa.Shared.Lib.UI.Dialogs;
 
 namespace MelsaRa.DiskImage.WinApp.UI.Backup.Controls
@@ -25,7 +25,7 @@ namespace MelsaRa.DiskImage.WinApp.UI.Backup.Controls
             }
             catch (TaskSchedulerLogonException ex)
             {
-                Log.Error($"{callerContext}: Logon policy error for backup set {backupSetId}: {ex.Message}");
+                Log?.Error($"{callerContext}: Logon policy error for backup set {backupSetId}: {ex.Message}");
 
                 // A background run must never block on a prompt, so the logon failure is only
                 // logged and reported as false.
@@ -36,7 +36,7 @@ namespace MelsaRa.DiskImage.WinApp.UI.Backup.Controls
 
                 if (MessageBoxEx.Show(Resources.PolicyEnablement_Prompt, Resources.Error, MessageBoxButton.YesNo, MessageBoxImage.Warning) == MessageBoxResult.Yes)
                 {
-                    Log.Info($"{callerContext}: User accepted policy enablement prompt");
+                    Log?.Info($"{callerContext}: User accepted policy enablement prompt");
 
                     if (BatchLogonPolicyHelper.TryEnableBatchLogonRight())
                     {
@@ -45,33 +45,33 @@ namespace MelsaRa.DiskImage.WinApp.UI.Backup.Controls
                         try
                         {
                             schedule?.WriteTask();
-                            Log.Info($"{callerContext}: Task created successfully after policy enablement");
+                            Log?.Info($"{callerContext}: Task created successfully after policy enablement");
                             MessageBoxEx.Show(Resources.PolicyEnablement_RetrySuccess, Resources.ApplicationName, MessageBoxButton.OK, MessageBoxImage.Information);
                             return true;
                         }
                         catch (Exception retryEx)
                         {
-                            Log.Error($"{callerContext}: Retry after policy enablement failed: {retryEx.Message}");
-                            Log.Debug($"{callerContext}: Retry stack trace: {retryEx.StackTrace}");
+                            Log?.Error($"{callerContext}: Retry after policy enablement failed: {retryEx.Message}");
+                            Log?.Debug($"{callerContext}: Retry stack trace: {retryEx.StackTrace}");
                         }
                     }
                     else
                     {
-                        Log.Error($"{callerContext}: Policy enablement failed");
+                        Log?.Error($"{callerContext}: Policy enablement failed");
                     }
 
                     MessageBoxEx.Show(Resources.PolicyEnablement_Failed, Resources.Error, MessageBoxButton.OK, MessageBoxImage.Error);
                 }
                 else
                 {
-                    Log.Info($"{callerContext}: User declined policy enablement prompt");
+                    Log?.Info($"{callerContext}: User declined policy enablement prompt");
                 }
 
                 return false;
             }
             catch (InvalidOperationException ex)
             {
-                Log.Error($"{callerContext}: Failed to write task for backup set {backupSetId}: {ex.Message}");
+                Log?.Error($"{callerContext}: Failed to write task for backup set {backupSetId}: {ex.Message}");
                 // Background runs get only the log entry; interactive runs also see the
                 // scheduler's message.
                 if (!runInBackground)

@@ -10,6 +10,7 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
+using BackupSet = MelsaRa.DiskImage.Shared.Logic.Backup.BackupSet;
 
 namespace MelsaRa.DiskImage.WinApp.UI.Backup.Controls
 {
@@ -205,6 +206,8 @@ namespace MelsaRa.DiskImage.WinApp.UI.Backup.Controls
                 case PathCheckResult.PathExistsButNoDirectory:
                 case PathCheckResult.PathExistsButNoWritePermission:
                 case PathCheckResult.InvalidFilename:
+                case PathCheckResult.InvalidPath:
+                case PathCheckResult.EmptyPath:
                     InvalidPath.Visibility = Visibility.Visible;
                     break;
                 case PathCheckResult.PathExistsAndHasWritePermission:
@@ -282,6 +285,8 @@ namespace MelsaRa.DiskImage.WinApp.UI.Backup.Controls
                 case PathCheckResult.PathExistsButNoDirectory:
                 case PathCheckResult.PathExistsButNoWritePermission:
                 case PathCheckResult.InvalidFilename:
+                case PathCheckResult.InvalidPath:
+                case PathCheckResult.EmptyPath:
                     InvalidPath.Visibility = Visibility.Visible;
                     break;
                 case PathCheckResult.PathExistsAndHasWritePermission:

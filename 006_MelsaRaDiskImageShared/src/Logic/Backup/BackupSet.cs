@@ -85,7 +85,7 @@ namespace MelsaRa.DiskImage.Shared.Logic.Backup
         public static string GetBackupSetFolder(Guid id) =>
             Path.Combine(SharedConfig.GetAppDataFolder(CommonSettings.SettingsTypeEnum.BackupConfig), id.ToString());
 
-        public static string GetImageFormatExtension(DiskImageEAL.ImageFormat imageFormat) => imageFormat switch
+        public static string GetImageFormatExtension(DiskImageEAL.ImageFormat? imageFormat) => imageFormat switch
         {
             DiskImageEAL.ImageFormat.VHD => SharedGlobals.FileExtension_VHDImage,
             DiskImageEAL.ImageFormat.VHDX => SharedGlobals.FileExtension_VHDXImage,

@@ -45,7 +45,7 @@ namespace MelsaRa.DiskImage.Shared.UI.Support
         }
 
         /// <summary>The filter of the save dialog for one kind of backup file.</summary>
-        public static string BuildFileDialogFilter(bool isImage, DiskImageEAL.ImageFormat imageFormat, string extension)
+        public static string BuildFileDialogFilter(bool isImage, DiskImageEAL.ImageFormat? imageFormat, string extension)
         {
             string text = !isImage ? Texts.FileDialogs_Filter_FileBackups
                 : imageFormat == DiskImageEAL.ImageFormat.VHD || imageFormat == DiskImageEAL.ImageFormat.VHDX ? Texts.FileDialogs_Filter_VirtualDisks

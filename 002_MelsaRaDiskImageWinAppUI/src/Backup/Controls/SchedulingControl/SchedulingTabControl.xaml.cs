@@ -1,7 +1,5 @@
-using MelsaRa.DiskImage.EnumStatics.Widget;
 using MelsaRa.DiskImage.Resources.Properties;
 using MelsaRa.DiskImage.Shared.Logic.Scheduling;
-using MelsaRa.Shared.Lib.Base.Extensions.IO;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -17,6 +15,11 @@ public partial class SchedulingTabControl
     ///     Whether the tab is in the process of updating its controls.
     /// </summary>
     private bool _updating;
+
+    /// <summary>
+    ///     A pattern no radio button stands for (None, Hotplug): kept, so it is saved as it was.
+    /// </summary>
+    private Schedule.RecurrencePattern _otherRecurrencePattern = Schedule.RecurrencePattern.Once;
 
     /// <summary>
     ///     Initializes a new <see cref="SchedulingTabControl"/>.
@@ -38,8 +41,8 @@ public partial class SchedulingTabControl
     {
         get
         {
-            // Returns the first checked button. If none is checked, it falls back to Once,
-            // matching the setter's default.
+            // Returns the first checked button. If none is checked, it is the pattern the setter
+            // was given.
             if (Schedule_Run_Daily.IsChecked == true)
             {
                 return Schedule.RecurrencePattern.Daily;
@@ -65,7 +68,7 @@ public partial class SchedulingTabControl
                 return Schedule.RecurrencePattern.Continuous;
             }
 
-            return Schedule.RecurrencePattern.Once;
+            return _otherRecurrencePattern;
         }
 
         set
@@ -89,7 +92,9 @@ public partial class SchedulingTabControl
                     break;
 
                 default:
-                    Schedule_Run_Once.IsChecked = true;
+                    _otherRecurrencePattern = value;
+                    Schedule_Run_Once.IsChecked = value == Schedule.RecurrencePattern.Once;
+                    Schedule_Run_Hourly.IsChecked = Schedule_Run_Daily.IsChecked = Schedule_Run_Weekly.IsChecked = Schedule_Run_Continuous.IsChecked = false;
                     break;
             }
         }
@@ -236,6 +241,7 @@ public partial class SchedulingTabControl
     /// </summary>
     private void InitRecurComboBox(Schedule schedule)
     {
+        RecurComboBox.Items.Clear();
         for (int i = 0; i < 31; i++)
         {
             RecurComboBox.Items.Add($"{i + 1}");
@@ -323,6 +329,7 @@ public partial class SchedulingTabControl
     /// <param name="schedule"></param>
     private void InitStartTime(Schedule schedule)
     {
+        StartDate.BlackoutDates.Clear();
         StartDate.SelectedDate = schedule.StartBoundary.Date;
         // The cut-off is the earlier of the stored start date and now. A past stored start stays
         // selectable, while days before it are blocked. A future start blocks only days before
@@ -547,6 +554,10 @@ public partial class SchedulingTabControl
 
     private void WeeklyControl_SelectionChanged(object sender, RoutedEventArgs e)
     {
+        if (ScheduleRecurrencePattern == Schedule.RecurrencePattern.Weekly)
+        {
+            ValidationChanged?.Invoke(this, WeeklyControl.AtLeastOneDayScheduled);
+        }
         RaiseScheduleChanged();
     }
 

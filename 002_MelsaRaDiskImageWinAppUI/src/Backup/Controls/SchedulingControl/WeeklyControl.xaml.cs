@@ -1,6 +1,5 @@
 using MelsaRa.DiskImage.Resources.Properties;
 using MelsaRa.DiskImage.Shared.Logic.Scheduling;
-using MelsaRa.DiskImage.WinApp.BackupAndRestore;
 using MelsaRa.Shared.Lib.UI.Dialogs;
 using System;
 using System.Collections.Generic;
@@ -129,6 +128,8 @@ namespace MelsaRa.DiskImage.WinApp.UI.Backup.Controls.SchedulingControl
         public void Init()
         {
             int firstDayOffset = (int)CultureInfo.CurrentCulture.DateTimeFormat.FirstDayOfWeek;
+            // A second Init lays the same children out again.
+            WeekDaysGrid.Children.Clear();
 
             InitOneWeekDay((firstDayOffset + 0)%7, 0, 0);
             InitOneWeekDay((firstDayOffset + 1)%7, 1, 0);
