@@ -27,6 +27,7 @@ namespace MelsaRa.DiskImage.Shared.Logic.Backup
             public bool DeleteReports { get; set; }
             public bool DeleteTask { get; set; }
             public bool HasScheduledTask { get; set; }
+            public bool AnythingToDelete => DeleteBackups || DeleteReports || DeleteTask;
         }
 
         public Guid ID { get; set; } = Guid.NewGuid();
@@ -85,7 +86,7 @@ namespace MelsaRa.DiskImage.Shared.Logic.Backup
         public static string GetBackupSetFolder(Guid id) =>
             Path.Combine(SharedConfig.GetAppDataFolder(CommonSettings.SettingsTypeEnum.BackupConfig), id.ToString());
 
-        public static string GetImageFormatExtension(DiskImageEAL.ImageFormat imageFormat) => imageFormat switch
+        public static string GetImageFormatExtension(DiskImageEAL.ImageFormat? imageFormat) => imageFormat switch
         {
             DiskImageEAL.ImageFormat.VHD => SharedGlobals.FileExtension_VHDImage,
             DiskImageEAL.ImageFormat.VHDX => SharedGlobals.FileExtension_VHDXImage,
