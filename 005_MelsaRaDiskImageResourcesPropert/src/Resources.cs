@@ -418,6 +418,15 @@ namespace MelsaRa.DiskImage.Resources.Properties {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to These backup files could not be moved: {0}.
+        /// </summary>
+        public static string BackupListControl_Move_Failed {
+            get {
+                return ResourceManager.GetString("BackupListControl_Move_Failed", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to {0} backups, the last made on {1}.
         /// </summary>
         public static string BackupSetViewModel_Status {
@@ -454,11 +463,29 @@ namespace MelsaRa.DiskImage.Resources.Properties {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to {0} item(s) selected. What shall be deleted?.
+        /// </summary>
+        public static string DeleteBackupDialog_Question {
+            get {
+                return ResourceManager.GetString("DeleteBackupDialog_Question", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Nothing to show yet..
         /// </summary>
         public static string HintWhenEmpty_NoItems {
             get {
                 return ResourceManager.GetString("HintWhenEmpty_NoItems", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Later backups of this set build on a selected backup and can no longer be restored once it is deleted. Delete anyway?.
+        /// </summary>
+        public static string ManageOneBackupControl_DeleteDependingBackups_Msg {
+            get {
+                return ResourceManager.GetString("ManageOneBackupControl_DeleteDependingBackups_Msg", resourceCulture);
             }
         }
         
@@ -486,6 +513,15 @@ namespace MelsaRa.DiskImage.Resources.Properties {
         public static string ProgressControl_RemainingTime {
             get {
                 return ResourceManager.GetString("ProgressControl_RemainingTime", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to The report could not be written to {0}..
+        /// </summary>
+        public static string ReportFileHelper_Failed {
+            get {
+                return ResourceManager.GetString("ReportFileHelper_Failed", resourceCulture);
             }
         }
         

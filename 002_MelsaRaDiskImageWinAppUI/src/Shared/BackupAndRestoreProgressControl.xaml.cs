@@ -1,6 +1,7 @@
 using System.Windows;
 using System.Windows.Threading;
 using MelsaRa.DiskImage.Shared.Base;
+using MelsaRa.DiskImage.Shared.Configuration;
 using MelsaRa.DiskImage.Shared.Logic;
 using MelsaRa.DiskImage.Shared.Logic.Backup;
 using MelsaRa.DiskImage.Shared.Logic.Status;
@@ -25,6 +26,7 @@ public partial class BackupAndRestoreProgressControl : BaseControl
 {
     private StatusBase Status;
     private BackupSet BackupSet;
+    private BackupFile NewBackupFile;
     private string BackupFilename;
     private bool IsFinished;
     private readonly DispatcherTimer Timer = new() { Interval = TimeSpan.FromSeconds(1) };
@@ -49,6 +51,7 @@ public partial class BackupAndRestoreProgressControl : BaseControl
             Start(new StatusFileBackup(backupSet.ID, 0) { TargetFilename = newBackupFile.Filename }, backupSet, newBackupFile.Filename);
         else
             Start(new StatusImageBackup(backupSet.ID, 0) { TargetFilename = newBackupFile.Filename, ImageFormat = backupSet.BackupSettings.ImageFormat }, backupSet, newBackupFile.Filename);
+        NewBackupFile = newBackupFile;
         SourceText.Text = $"{BackupSetViewModel.MapBackupSourceLabel(backupSet)}: {BackupSetViewModel.MapBackupSourceText(backupSet).Replace(Environment.NewLine, ", ")}";
         TargetText.Text = newBackupFile.Filename;
         StrategyText.Text = $"{Texts.BackupAndRestoreProgressControl_BackupStrategy}: {BackupSetViewModel.GetBackupStrategyDisplayText(backupSet.BackupSettings.BackupStrategy, newBackupFile.IsIncremental)}";
@@ -91,9 +94,18 @@ public partial class BackupAndRestoreProgressControl : BaseControl
         {
             Status.StopTimer();
             Status.Finish(taskResult);
-            if (BackupSet?.BackupSettings.ReportEnabled != false && !Status.SaveReport(Status.BaseOperation, BackupFilename))
+            if (BackupSet?.BackupSettings.ReportEnabled != false)
             {
-                Logging.Internals.Log?.Error("Report could not be saved: " + Status.ReportFile);
+                if (!Status.SaveReport(Status.BaseOperation, BackupFilename))
+                {
+                    Logging.Internals.Log?.Error("Report could not be saved: " + Status.ReportFile);
+                }
+                else if (NewBackupFile != null)
+                {
+                    // The backup knows its report, so both can be shown and deleted together.
+                    NewBackupFile.ReportFile = Status.ReportFile;
+                    SharedConfig.GlobalSettings.Save(false);
+                }
             }
             UpdateTexts();
         }
@@ -118,6 +130,7 @@ public partial class BackupAndRestoreProgressControl : BaseControl
     {
         Status = status;
         BackupSet = backupSet;
+        NewBackupFile = null;
         BackupFilename = backupFilename;
         IsFinished = false;
         DataContext = status;

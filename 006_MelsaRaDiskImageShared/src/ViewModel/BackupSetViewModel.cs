@@ -40,6 +40,12 @@ namespace MelsaRa.DiskImage.Shared.ViewModel
         /// </summary>
         public string FileType => BackupSet.BackupScope == BackupScope.Files ? Configuration.SharedGlobals.FileExtension_FileBackup : BackupSet.GetImageFormatExtension(BackupSet.BackupSettings.ImageFormat);
 
+        public DateTime? LastBackupDate => BackupSet.LastBackupDate;
+
+        public long BackupCount => BackupSet.BackupFiles.CountOfExistingBackups;
+
+        public ulong SizeOfBackups => BackupSet.BackupFiles.SizeOfBackups;
+
         /// <summary>
         /// The set's schedule in words, e.g. "Daily, from 05/03/2025 18:00".
         /// </summary>
