@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Windows;
 using MelsaRa.DiskImage.EAL.Lib;
 using MelsaRa.DiskImage.Shared.Configuration;
@@ -14,6 +15,7 @@ using MelsaRa.DiskImage.WinApp.UI.Dashboard;
 using MelsaRa.DiskImage.WinApp.UI.ManageBackups;
 using MelsaRa.DiskImage.WinApp.UI.Main.Support;
 using MelsaRa.DiskImage.WinApp.UI.Restore;
+using MelsaRa.Shared.Lib.Base.Settings;
 using Logging = MelsaRa.Shared.Lib.Base.Logging;
 using BackupSet = MelsaRa.DiskImage.Shared.Logic.Backup.BackupSet;
 
@@ -75,18 +77,27 @@ namespace MelsaRa.DiskImage.WinApp.Main
                     ShowManageBackups();
                     break;
                 case ActionEventEnum.CreatePCBackup:
-                    ShowCreateBackup(new BackupSet { BackupScope = BackupScope.CombinedDisksAndFolders }, CreateBackupControl.RunTypeEnum.CreateBackup);
+                    ShowCreateBackup(NewBackupSet(BackupScope.CombinedDisksAndFolders), CreateBackupControl.RunTypeEnum.CreateBackup);
                     break;
                 case ActionEventEnum.CreateDrivesBackup:
-                    ShowCreateBackup(new BackupSet { BackupScope = BackupScope.Drives }, CreateBackupControl.RunTypeEnum.CreateBackup);
+                    ShowCreateBackup(NewBackupSet(BackupScope.Drives), CreateBackupControl.RunTypeEnum.CreateBackup);
                     break;
                 case ActionEventEnum.CreateFilesBackup:
-                    ShowCreateBackup(new BackupSet { BackupScope = BackupScope.Files }, CreateBackupControl.RunTypeEnum.CreateBackup);
+                    ShowCreateBackup(NewBackupSet(BackupScope.Files), CreateBackupControl.RunTypeEnum.CreateBackup);
                     break;
                 case ActionEventEnum.CloneDisks:
                     ShowCreateClone();
                     break;
             }
+        }
+
+        /// <summary>
+        /// A new set starts with a copy of the user's backup settings (format, validation, retention,
+        /// targets, ...), which the set then keeps as its own.
+        /// </summary>
+        private static BackupSet NewBackupSet(BackupScope backupScope)
+        {
+            return new BackupSet { BackupScope = backupScope, BackupSettings = SettingsEx.Clone(SharedConfig.UserSettings.BackupSettings) };
         }
 
         /// <summary>
@@ -122,6 +133,14 @@ namespace MelsaRa.DiskImage.WinApp.Main
                 case BackupSetEventEnum.HasBeenDeleted:
                     _dashboard?.ManagedBackupWasDeleted();
                     BackupsChanged();
+                    if (ScreenHost.Content == _manageBackups)
+                    {
+                        _manageBackups.Refresh(false, true);
+                    }
+                    else
+                    {
+                        ShowDashboard();
+                    }
                     break;
                 case BackupSetEventEnum.ManageOneBackupCancelled:
                     if (ScreenHost.Content == _manageBackups)
@@ -195,8 +214,33 @@ namespace MelsaRa.DiskImage.WinApp.Main
             parameters.StartOperation = operation => Dispatcher.Invoke(() => control.StartOperation(operation));
             parameters.FinishOperation = result => Dispatcher.Invoke(() => control.FinishOperation(result));
             parameters.PrepareBackupProcess = (set, file) => Dispatcher.Invoke(() => control.PrepareBackup(set, file));
+            parameters.ApplyRetentionPolicy = (taskResult, set) => ApplyRetentionPolicy(control, taskResult, set);
             IsJobRunning = true;
             SharedGlobals.DiskImageControl.StartBackup(parameters, backupSet, newBackupFile, App.Params.RunBackupInBackground);
+        }
+
+        /// <summary>
+        /// After a good backup of a set with a retention policy only its newest MaxBackupsToRetain
+        /// backups stay; an older one that a kept backup builds on stays as well. Runs on the job's
+        /// thread, before its end.
+        /// </summary>
+        private void ApplyRetentionPolicy(CreateBackupControl control, TaskResult taskResult, BackupSet backupSet)
+        {
+            if (taskResult?.Success != true || !backupSet.HasRetentionPolicy)
+            {
+                return;
+            }
+            var existing = backupSet.BackupFiles.Where(p => p.FileExists && p.DeletionReason == BackupFile.DeletionReasonType.None)
+                .OrderByDescending(p => p.FileCreatedTime).ToList();
+            foreach (BackupFile backupFile in existing.Skip(backupSet.BackupSettings.RetentionPolicy.MaxBackupsToRetain))
+            {
+                if (!backupFile.HasDependingAndNotDeletedBackups && backupFile.Delete(BackupFile.DeletionReasonType.RetentionPolicy))
+                {
+                    Logging.Internals.Log?.Info("Retention policy deleted " + backupFile.Filename);
+                    Dispatcher.Invoke(() => control.ReportDeletionOfBackupFile(backupFile.Filename));
+                }
+            }
+            SharedConfig.GlobalSettings.Save(false);
         }
 
         #endregion
