@@ -102,6 +102,27 @@ namespace MelsaRa.DiskImage.Shared.Logic.Backup
         public BackupFile? FindFileNameOnly(string filename) => BackupFiles?.FindFileNameOnly(filename);
 
         /// <summary>
+        /// After a good backup only the newest MaxBackupsToRetain backups of the set stay; an older
+        /// one that a kept backup builds on stays as well. Returns the files deleted.
+        /// </summary>
+        public List<string> ApplyRetentionPolicy(Status.TaskResult? taskResult)
+        {
+            var deleted = new List<string>();
+            if (taskResult?.Success != true || !HasRetentionPolicy)
+                return deleted;
+            // Reversed first, so of two made in the same second the one added later counts as newer.
+            var existing = BackupFiles.Where(p => p.FileExists && p.DeletionReason == BackupFile.DeletionReasonType.None).Reverse().OrderByDescending(p => p.FileCreatedTime).ToList();
+            foreach (var backupFile in existing.Skip(BackupSettings.RetentionPolicy.MaxBackupsToRetain))
+            {
+                if (!backupFile.HasDependingAndNotDeletedBackups && backupFile.Delete(BackupFile.DeletionReasonType.RetentionPolicy))
+                    deleted.Add(backupFile.Filename);
+            }
+            if (deleted.Count > 0)
+                SharedConfig.GlobalSettings.Save(false);
+            return deleted;
+        }
+
+        /// <summary>
         /// Adds a made backup to the set, reads its facts and saves the settings.
         /// </summary>
         public void AddBackupFile(BackupFile backupFile)

@@ -1,5 +1,4 @@
 using System;
-using System.Linq;
 using System.Windows;
 using MelsaRa.DiskImage.EAL.Lib;
 using MelsaRa.DiskImage.Shared.Configuration;
@@ -214,33 +213,9 @@ namespace MelsaRa.DiskImage.WinApp.Main
             parameters.StartOperation = operation => Dispatcher.Invoke(() => control.StartOperation(operation));
             parameters.FinishOperation = result => Dispatcher.Invoke(() => control.FinishOperation(result));
             parameters.PrepareBackupProcess = (set, file) => Dispatcher.Invoke(() => control.PrepareBackup(set, file));
-            parameters.ApplyRetentionPolicy = (taskResult, set) => ApplyRetentionPolicy(control, taskResult, set);
+            parameters.ApplyRetentionPolicy = (taskResult, set) => set.ApplyRetentionPolicy(taskResult).ForEach(file => Dispatcher.Invoke(() => control.ReportDeletionOfBackupFile(file)));
             IsJobRunning = true;
             SharedGlobals.DiskImageControl.StartBackup(parameters, backupSet, newBackupFile, App.Params.RunBackupInBackground);
-        }
-
-        /// <summary>
-        /// After a good backup of a set with a retention policy only its newest MaxBackupsToRetain
-        /// backups stay; an older one that a kept backup builds on stays as well. Runs on the job's
-        /// thread, before its end.
-        /// </summary>
-        private void ApplyRetentionPolicy(CreateBackupControl control, TaskResult taskResult, BackupSet backupSet)
-        {
-            if (taskResult?.Success != true || !backupSet.HasRetentionPolicy)
-            {
-                return;
-            }
-            var existing = backupSet.BackupFiles.Where(p => p.FileExists && p.DeletionReason == BackupFile.DeletionReasonType.None)
-                .OrderByDescending(p => p.FileCreatedTime).ToList();
-            foreach (BackupFile backupFile in existing.Skip(backupSet.BackupSettings.RetentionPolicy.MaxBackupsToRetain))
-            {
-                if (!backupFile.HasDependingAndNotDeletedBackups && backupFile.Delete(BackupFile.DeletionReasonType.RetentionPolicy))
-                {
-                    Logging.Internals.Log?.Info("Retention policy deleted " + backupFile.Filename);
-                    Dispatcher.Invoke(() => control.ReportDeletionOfBackupFile(backupFile.Filename));
-                }
-            }
-            SharedConfig.GlobalSettings.Save(false);
         }
 
         #endregion
