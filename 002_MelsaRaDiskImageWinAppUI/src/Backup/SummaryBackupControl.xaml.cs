@@ -56,7 +56,7 @@ public partial class SummaryBackupControl : BaseControl
         StrategyText.Text = $"{Texts.BackupAndRestoreProgressControl_BackupStrategy}: {BackupSetViewModel.GetBackupStrategyDisplayText(backupSet.BackupSettings.BackupStrategy, false)}";
         bool isImage = backupSet.BackupScope != BackupScope.Files;
         ulong requiredSpace = isImage
-            ? backupSet.SelectedDrivesAndPartitions?.Where(p => !p.IsDrive).Aggregate(0UL, (size, p) => size + (p.UsedSpaceSize ?? 0)) ?? 0
+            ? backupSet.SelectedDrivesAndPartitions?.Aggregate(0UL, (size, p) => size + (p.UsedSpaceSize ?? 0)) ?? 0
             : (ulong)MelsaRa.DiskImage.Shared.Configuration.SharedGlobals.DiskImageControl.DiskImageFileObjectList.Where(p => p.Selected == true).Sum(p => p.FilesLength ?? 0);
         SelectTargetFileControl.Init(isImage, backupSet.BackupSettings.ImageFormat, newBackupFile.Filename, requiredSpace);
         UpdateSchedule();
