@@ -3,7 +3,6 @@ using System.Windows;
 using MelsaRa.DiskImage.Resources.Properties;
 using MelsaRa.DiskImage.Shared.Configuration;
 using MelsaRa.DiskImage.Shared.Logic.Backup;
-using MelsaRa.DiskImage.Shared.Logic.Info;
 using MelsaRa.DiskImage.Shared.Logic.Scheduling;
 using MelsaRa.DiskImage.WinApp.UI.Backup.Dialogs;
 using MelsaRa.Shared.Lib.Base.Settings;
@@ -53,8 +52,7 @@ namespace MelsaRa.DiskImage.WinApp.UI.Backup.Controls
                     backupSet.Schedule = dialog.NewSchedule!.Clone();
                     backupSet.RunImmediately = dialog.RunImmediately;
                     // The tray app starts a hotplug set when this drive, where its backups go, is plugged in.
-                    if (backupSet.Schedule.IsHotplug)
-                        backupSet.HotplugDriveIdentifier = DriveIdentifier.FromDriveLetter(Path.GetPathRoot(backupSet.CreateNewBackupFile().Filename));
+                    backupSet.UpdateHotplugDrive();
                 }
 
                 return true;

@@ -16,6 +16,16 @@ namespace MelsaRa.DiskImage.Shared.Logic.Backup
         public bool IsHotplug => Schedule?.IsHotplug == true;
 
         /// <summary>
+        /// A hotplug set's drive is the one its backups go to, as it is now; null when that drive
+        /// isn't ready (or is a network share).
+        /// </summary>
+        public void UpdateHotplugDrive()
+        {
+            if (IsHotplug)
+                HotplugDriveIdentifier = DriveIdentifier.FromDriveLetter(Path.GetPathRoot(CreateNewBackupFile().Filename)!);
+        }
+
+        /// <summary>
         /// The drive now at the letter is the set's hotplug drive, and the set's last backup is at
         /// least the schedule's HotplugNextRunDelay ago.
         /// </summary>
