@@ -156,18 +156,6 @@ namespace MelsaRa.DiskImage.Shared.Configuration
         /// </summary>
         public bool ReportEnabled { get; set; } = true;
         /// <summary>
-        /// True when <paramref name="other"/> holds the same values (compared as their XML).
-        /// </summary>
-        public bool IsIdentical(BackupSettings? other) => other != null && ToXml(this) == ToXml(other);
-
-        private static string ToXml(BackupSettings settings)
-        {
-            using var writer = new StringWriter();
-            new XmlSerializer(typeof(BackupSettings)).Serialize(writer, settings);
-            return writer.ToString();
-        }
-
-        /// <summary>
         /// List of folders and files to exclude.
         /// </summary>
         public static FileFolderObjectCollection DefaultExcludedFolders

@@ -78,9 +78,6 @@ public abstract class CommonSettings : SettingsBase
         }
     }
 
-    /// <summary>True when <paramref name="other"/> holds the same values (compared as their XML).</summary>
-    public bool IsIdentical(CommonSettings? other) => other != null && other.GetType() == GetType() && Serialize() == other.Serialize();
-
     private string Serialize()
     {
         using var stream = new MemoryStream();

@@ -2,6 +2,7 @@ using MelsaRa.DiskImage.EAL.Lib;
 using MelsaRa.DiskImage.Shared.Configuration;
 using MelsaRa.DiskImage.Shared.Logic.Info;
 using MelsaRa.DiskImage.Shared.ViewModel;
+using MelsaRa.Shared.Lib.Base.Settings;
 
 namespace MelsaRa.DiskImage.Tests.Shared;
 

@@ -30,7 +30,7 @@ namespace MelsaRa.DiskImage.WinApp.Main
 
     /// <summary>
     /// The main window: hosts the dashboard and switches to the screen each dashboard, toolbar or
-    /// backup-set event asks for. The wizard screens are in MainWindow.Wizards.cs.
+    /// backup-set event asks for. The dashboard and the wizard screens are in MainWindow.Screens.cs.
     /// </summary>
     public partial class MainWindow : Window
     {
@@ -230,20 +230,15 @@ namespace MelsaRa.DiskImage.WinApp.Main
             BackupFile backupFile;
             using (new WaitCursor())
             {
-                backupSet = SharedConfig.GlobalSettings.BackupSets.Find(set => set.BackupFiles.FindFile(fileName) != null);
-                backupFile = backupSet?.BackupFiles.FindFile(fileName);
+                backupFile = SharedConfig.GlobalSettings.BackupSets.FindBackupFile(fileName);
+                backupSet = backupFile?.ParentBackupSet;
                 if (backupSet == null)
                 {
                     backupFile = BackupSet.CreateNewBackupFileFromFile(fileName);
                     if (backupFile != null)
                     {
-                        backupSet = new BackupSet
-                        {
-                            Description = string.IsNullOrEmpty(backupFile.Description) ? Path.GetFileNameWithoutExtension(fileName) : backupFile.Description,
-                            BackupScope = backupFile.IsFileBackup ? BackupScope.Files : BackupScope.Drives
-                        };
+                        backupSet = BackupSet.CreateFromBackupFile(backupFile);
                         SharedConfig.GlobalSettings.AddBackupSet(backupSet);
-                        backupSet.AddBackupFile(backupFile);
                     }
                 }
             }
