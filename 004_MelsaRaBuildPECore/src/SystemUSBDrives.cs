@@ -27,7 +27,7 @@ public class SystemUSBDrives
         using var searcher = new ManagementObjectSearcher(query);
         foreach (ManagementObject disk in searcher.Get())
         {
-            var drive = new USBDriveInfo { Index = Convert.ToInt32(disk["Index"]), Model = disk["Model"] as string };
+            var drive = new USBDriveInfo { Index = Convert.ToInt32(disk["Index"]) };
             foreach (ManagementObject part in disk.GetRelated("Win32_DiskPartition"))
             {
                 var partition = new USBDriveInfo.Partition
@@ -63,8 +63,6 @@ public class SystemUSBDrives
     {
         /// <summary>Disk number, as diskpart counts them.</summary>
         public int Index { get; init; }
-
-        public string? Model { get; init; }
 
         public List<Partition> Partitions { get; } = new();
 

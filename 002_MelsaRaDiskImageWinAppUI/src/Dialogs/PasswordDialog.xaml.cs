@@ -15,15 +15,12 @@ public partial class PasswordDialog : Window
         Verify
     }
 
-    public PasswordDialogEnum Mode { get; }
-
     /// <summary>A read-only copy of the entered password; valid after ShowDialog returned true.</summary>
     public SecureString SecurePassword { get; private set; }
 
     public PasswordDialog(PasswordDialogEnum mode)
     {
         InitializeComponent();
-        Mode = mode;
         this.CenterWindow();
     }
 

@@ -29,15 +29,12 @@ namespace MelsaRa.DiskImage.WinApp.UI.Shared
         /// <summary>When set, a button lets the user read the drives again.</summary>
         public Action RefreshDrivesCallback { get; set; }
 
-        public DiskImagePartitionCollectionViewModel DiskImagePartitions { get; private set; }
-
         /// <summary>
         /// Shows the list; with hideRegions only disks and volumes are listed, not the empty space
         /// between them.
         /// </summary>
         public void Init(DiskImagePartitionCollectionViewModel diskImagePartitions, bool hideRegions)
         {
-            DiskImagePartitions = diskImagePartitions;
             if (diskImagePartitions != null)
             {
                 Action selectionChanged = diskImagePartitions.SelectionChangedCallback;

@@ -11,8 +11,6 @@ namespace MelsaRa.DiskImage.WinApp.UI.Main.Controls;
 /// </summary>
 public partial class TrialBarControl : UserControl
 {
-    private bool _hasExpired;
-
     public TrialBarControl()
     {
         InitializeComponent();
@@ -22,10 +20,8 @@ public partial class TrialBarControl : UserControl
 
     public bool HasExpired
     {
-        get => _hasExpired;
         set
         {
-            _hasExpired = value;
             if (value)
             {
                 TrialText.Text = MelsaRa.DiskImage.Resources.Properties.Resources.TrialBarControl_Expired;
@@ -35,7 +31,6 @@ public partial class TrialBarControl : UserControl
 
     public void SetDaysLeft(int daysLeft)
     {
-        HasExpired = false;
         TrialText.Text = string.Format(MelsaRa.DiskImage.Resources.Properties.Resources.TrialBarControl_DaysLeft, daysLeft);
     }
 

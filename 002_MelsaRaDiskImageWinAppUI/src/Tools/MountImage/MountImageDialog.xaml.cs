@@ -15,6 +15,8 @@ using MelsaRa.Shared.Lib.UI.Dialogs;
 
 namespace MelsaRa.DiskImage.WinApp.UI.Tools.MountImage;
 
+using Shared = MelsaRa.Shared;
+
 public partial class MountImageDialog : Window
 {
     private CancellationTokenSource? _cancellationTokenSource;
@@ -102,7 +104,7 @@ public partial class MountImageDialog : Window
                     // invalid?
                     if (backupFile == null)
                     {
-                        MelsaRa.Shared.Lib.UI.Dialogs.MessageBoxEx.Show(MelsaRa.DiskImage.Resources.Properties.Resources.MountImageDialog_Msg_InvalidFile, MelsaRa.DiskImage.Resources.Properties.Resources.MountImageDialog_Msg_InvalidFile_Title, MessageBoxButton.OK, MessageBoxImage.Error);
+                        Shared.Lib.UI.Dialogs.MessageBoxEx.Show(MelsaRa.DiskImage.Resources.Properties.Resources.MountImageDialog_Msg_InvalidFile, MelsaRa.DiskImage.Resources.Properties.Resources.MountImageDialog_Msg_InvalidFile_Title, MessageBoxButton.OK, MessageBoxImage.Error);
 
                         // An unreadable backup file closes the whole dialog rather than leaving it
                         // open for another path.
@@ -225,7 +227,7 @@ public partial class MountImageDialog : Window
 
             await Dispatcher.InvokeAsync(() =>
             {
-                MelsaRa.Shared.Lib.UI.Dialogs.MessageBoxEx.Show(MelsaRa.DiskImage.Resources.Properties.Resources.MountImageDialog_Msg_NoVolumeSelected, MelsaRa.DiskImage.Resources.Properties.Resources.MountImageDialog_Msg_MountingFailed_Title, MessageBoxButton.OK, MessageBoxImage.Error);
+                Shared.Lib.UI.Dialogs.MessageBoxEx.Show(MelsaRa.DiskImage.Resources.Properties.Resources.MountImageDialog_Msg_NoVolumeSelected, MelsaRa.DiskImage.Resources.Properties.Resources.MountImageDialog_Msg_MountingFailed_Title, MessageBoxButton.OK, MessageBoxImage.Error);
 
                 // Restore UI state
                 RestoreUIState(false);
@@ -275,7 +277,7 @@ public partial class MountImageDialog : Window
             {
                 _closing = true;
                 // notify user for operation cancelled
-                MelsaRa.Shared.Lib.UI.Dialogs.MessageBoxEx.Show(MelsaRa.DiskImage.Resources.Properties.Resources.MountImageDialog_Msg_MountingCancelled, MelsaRa.DiskImage.Resources.Properties.Resources.MountImageDialog_Msg_MountingCancelled_Title, MessageBoxButton.OK, MessageBoxImage.Information);
+                Shared.Lib.UI.Dialogs.MessageBoxEx.Show(MelsaRa.DiskImage.Resources.Properties.Resources.MountImageDialog_Msg_MountingCancelled, MelsaRa.DiskImage.Resources.Properties.Resources.MountImageDialog_Msg_MountingCancelled_Title, MessageBoxButton.OK, MessageBoxImage.Information);
 
                 DialogResult = false;
                 Close();
@@ -293,7 +295,7 @@ public partial class MountImageDialog : Window
                 var message = ok ? string.Format(MelsaRa.DiskImage.Resources.Properties.Resources.MountImageDialog_Msg_MountingSucceeded, PathTextBox.Text) : string.IsNullOrEmpty(state.description) ? string.Format(MelsaRa.DiskImage.Resources.Properties.Resources.MountImageDialog_Msg_MountingFailed, PathTextBox.Text) : state.description;
                 var title = ok ? MelsaRa.DiskImage.Resources.Properties.Resources.MountImageDialog_Msg_MountingSucceeded_Title : MelsaRa.DiskImage.Resources.Properties.Resources.MountImageDialog_Msg_MountingFailed_Title;
                 // Display final status update and indicate completion
-                MelsaRa.Shared.Lib.UI.Dialogs.MessageBoxEx.Show(message, title, MessageBoxButton.OK, ok ? MessageBoxImage.Information : MessageBoxImage.Error);
+                Shared.Lib.UI.Dialogs.MessageBoxEx.Show(message, title, MessageBoxButton.OK, ok ? MessageBoxImage.Information : MessageBoxImage.Error);
 
                 // Setting DialogResult requires the window to have been shown with ShowDialog.
                 DialogResult = ok;
@@ -324,7 +326,7 @@ public partial class MountImageDialog : Window
 
             await Dispatcher.InvokeAsync(() =>
             {
-                MelsaRa.Shared.Lib.UI.Dialogs.MessageBoxEx.Show(MelsaRa.DiskImage.Resources.Properties.Resources.MountImageDialog_Msg_MountingTimeout, MelsaRa.DiskImage.Resources.Properties.Resources.MountImageDialog_Msg_MountingFailed_Title, MessageBoxButton.OK, MessageBoxImage.Error);
+                Shared.Lib.UI.Dialogs.MessageBoxEx.Show(MelsaRa.DiskImage.Resources.Properties.Resources.MountImageDialog_Msg_MountingTimeout, MelsaRa.DiskImage.Resources.Properties.Resources.MountImageDialog_Msg_MountingFailed_Title, MessageBoxButton.OK, MessageBoxImage.Error);
 
                 // Restore UI state
                 RestoreUIState(false);
@@ -336,7 +338,7 @@ public partial class MountImageDialog : Window
 
             await Dispatcher.InvokeAsync(() =>
             {
-                MelsaRa.Shared.Lib.UI.Dialogs.MessageBoxEx.Show(string.Format(MelsaRa.DiskImage.Resources.Properties.Resources.MountImageDialog_Msg_MountingFailed, filename) + "\n\n" + ex.Message,
+                Shared.Lib.UI.Dialogs.MessageBoxEx.Show(string.Format(MelsaRa.DiskImage.Resources.Properties.Resources.MountImageDialog_Msg_MountingFailed, filename) + "\n\n" + ex.Message,
                                 MelsaRa.DiskImage.Resources.Properties.Resources.MountImageDialog_Msg_MountingFailed_Title,
                                 MessageBoxButton.OK,
                                 MessageBoxImage.Error);
@@ -363,7 +365,7 @@ public partial class MountImageDialog : Window
         }
 
         CancelButton.IsEnabled = true;
-        CancelButton.Content = MelsaRa.Shared.Lib.UI.Properties.Resources.Button_Cancel;
+        CancelButton.Content = Shared.Lib.UI.Properties.Resources.Button_Cancel;
     }
 
     /// <summary>

@@ -31,7 +31,7 @@ namespace MelsaRa.DiskImage.WinApp.Main
         /// <summary>
         /// The dashboard is made once and kept; returning to it shows its start page again.
         /// </summary>
-        partial void ShowDashboard()
+        private void ShowDashboard()
         {
             _cancelCallback = null;
             if (_dashboard == null)
@@ -51,24 +51,23 @@ namespace MelsaRa.DiskImage.WinApp.Main
             }
         }
 
-        partial void ShowManageOneBackupSet(BackupSet backupSet, BackupFile backupFile)
+        public void ManageOneBackupSet(BackupSet backupSet, BackupFile backupFile)
         {
             ShowDashboard();
             _dashboard.ManageOneBackupSet(new BackupSetViewModel(backupSet), backupFile?.ID);
         }
 
-        partial void RefreshScreens()
+        /// <summary>
+        /// Sets were added, changed or deleted: the lists on the dashboard and the manage screen are
+        /// read again.
+        /// </summary>
+        public void BackupsChanged()
         {
             _dashboard?.Refresh(true, false);
             _manageBackups?.Refresh(true, false);
         }
 
-        partial void RefreshScreensLicense()
-        {
-            _dashboard?.RefreshLicense();
-        }
-
-        partial void ShowWizard(ActionEventEnum actionEvent)
+        private void ShowWizard(ActionEventEnum actionEvent)
         {
             switch (actionEvent)
             {
@@ -103,7 +102,7 @@ namespace MelsaRa.DiskImage.WinApp.Main
         /// The events of the backup-set screens: Manage and Backup carry the set (or its view model),
         /// the restore events the backup file.
         /// </summary>
-        partial void BackupSetEvent(BackupSetEventEnum backupSetEvent, object obj)
+        private void BackupSetEvent(BackupSetEventEnum backupSetEvent, object obj)
         {
             Logging.Internals.Log?.Info("Backup set event: " + backupSetEvent);
             BackupSet backupSet = obj as BackupSet ?? (obj as BackupSetViewModel)?.BackupSet;
@@ -130,18 +129,12 @@ namespace MelsaRa.DiskImage.WinApp.Main
                     }
                     break;
                 case BackupSetEventEnum.HasBeenDeleted:
-                    _dashboard?.ManagedBackupWasDeleted();
-                    BackupsChanged();
-                    if (ScreenHost.Content == _manageBackups)
-                    {
-                        _manageBackups.Refresh(false, true);
-                    }
-                    else
-                    {
-                        ShowDashboard();
-                    }
-                    break;
                 case BackupSetEventEnum.ManageOneBackupCancelled:
+                    if (backupSetEvent == BackupSetEventEnum.HasBeenDeleted)
+                    {
+                        _dashboard?.ManagedBackupWasDeleted();
+                        BackupsChanged();
+                    }
                     if (ScreenHost.Content == _manageBackups)
                     {
                         _manageBackups.Refresh(false, true);
@@ -188,7 +181,7 @@ namespace MelsaRa.DiskImage.WinApp.Main
             control.Init();
         }
 
-        partial void StartScheduledBackup(BackupSet backupSet, ref bool started)
+        private bool StartScheduledBackup(BackupSet backupSet)
         {
             bool backupStarted = false;
             var control = new CreateBackupControl(backupSet, CreateBackupControl.RunTypeEnum.RunBackup);
@@ -200,7 +193,7 @@ namespace MelsaRa.DiskImage.WinApp.Main
             ShowScreen(control);
             control.Init();
             control.RunBackupImmediately();
-            started = backupStarted;
+            return backupStarted;
         }
 
         private void StartBackup(CreateBackupControl control, BackupSet backupSet, BackupFile newBackupFile)

@@ -102,21 +102,6 @@ namespace MelsaRa.DiskImage.WinApp.Main
             ScreenExplanation.Visibility = string.IsNullOrEmpty(explanation) ? Visibility.Collapsed : Visibility.Visible;
         }
 
-        // The screens of MainWindow.Screens.cs: the dashboard, the backup-set screens and the wizards.
-        partial void ShowDashboard();
-
-        partial void ShowWizard(ActionEventEnum actionEvent);
-
-        partial void BackupSetEvent(BackupSetEventEnum backupSetEvent, object obj);
-
-        partial void ShowManageOneBackupSet(BackupSet backupSet, BackupFile backupFile);
-
-        partial void RefreshScreens();
-
-        partial void RefreshScreensLicense();
-
-        partial void StartScheduledBackup(BackupSet backupSet, ref bool started);
-
         /// <summary>
         /// The scheduled run of /BACKUP:&lt;guid&gt;: the set's backup without a window; the program
         /// ends when it is done, or at once when it can't start. Without a licence nothing runs.
@@ -132,7 +117,7 @@ namespace MelsaRa.DiskImage.WinApp.Main
             else
             {
                 Logging.Internals.Log?.Info("Scheduled backup of " + backupSet.Description);
-                StartScheduledBackup(backupSet, ref started);
+                started = StartScheduledBackup(backupSet);
             }
             if (!started)
             {
@@ -197,26 +182,12 @@ namespace MelsaRa.DiskImage.WinApp.Main
         }
 
         /// <summary>
-        /// Sets were added, changed or deleted: the lists on the dashboard and the manage screen are
-        /// read again.
-        /// </summary>
-        public void BackupsChanged()
-        {
-            RefreshScreens();
-        }
-
-        /// <summary>
         /// The backup wizard ended: saved without running, closed or cancelled.
         /// </summary>
         public void CreateBackupFinished(bool cancelled)
         {
             Logging.Internals.Log?.Info($"Backup wizard finished (cancelled: {cancelled})");
             ShowDashboard();
-        }
-
-        public void ManageOneBackupSet(BackupSet backupSet, BackupFile backupFile)
-        {
-            ShowManageOneBackupSet(backupSet, backupFile);
         }
 
         /// <summary>
@@ -341,7 +312,7 @@ namespace MelsaRa.DiskImage.WinApp.Main
         private void RefreshLicense()
         {
             _tools?.RefreshLicense();
-            RefreshScreensLicense();
+            _dashboard?.RefreshLicense();
         }
 
         #endregion
