@@ -3,7 +3,7 @@ using Microsoft.Data.Sqlite;
 
 namespace MelsaRa.DiskImage.Tests.DiskStat;
 
-/// <summary>J7: a saved analysis (.oods) opened and browsed, from the file and from memory.</summary>
+/// <summary>L3: a saved analysis (.oods) opened and browsed, from the file and from memory.</summary>
 public class AnalysisTests : IDisposable
 {
     private readonly string folder = Directory.CreateTempSubdirectory("j7-").FullName;

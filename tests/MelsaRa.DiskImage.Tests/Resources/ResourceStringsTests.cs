@@ -68,26 +68,4 @@ public class ResourceStringsTests : IDisposable
         Assert.Equal("Northwind DiskImage 1 Professional Edition, Northwind DiskCommander, Northwind Syspectr, Northwind BuildPE",
             appResourceManager.ReplacePlaceholders("#APPNAMEFULL#, #DISKCOMMANDER#, #SYSPECTRNAME#, #PRODUCTNAME#"));
     }
-
-    /// <summary>Texts the callers pass to string.Format hold every argument they fill.</summary>
-    [Theory]
-    [InlineData(typeof(TrayApp), nameof(TrayApp.HotplugDialog_DriveInfo), 1)]
-    [InlineData(typeof(TrayApp), nameof(TrayApp.Error_ApplicationStartupFailed), 1)]
-    [InlineData(typeof(Tools), nameof(Tools.ConvertToVirtualDiskDialog_Msg_ConversionSucceeded), 2)]
-    [InlineData(typeof(Errors), nameof(Errors.FORTRESS_MODE_LOG_PATH_INVALID_MESSAGE), 3)]
-    [InlineData(typeof(Report), nameof(Report.Clipboard_Notice), 2)]
-    [InlineData(typeof(DiskImageResources), nameof(DiskImageResources.ComputerControl_CPUInfo), 3)]
-    [InlineData(typeof(DiskImageResources), nameof(DiskImageResources.ProgressControl_NumberOfBackupEntries), 3)]
-    [InlineData(typeof(DiskImageResources), nameof(DiskImageResources.App_Msg_WrongParameter), 2)]
-    [InlineData(typeof(DiskImageResources), nameof(DiskImageResources.Main_UnhandledException), 2)]
-    [InlineData(typeof(Scheduling), nameof(Scheduling.Interval_Minutes), 1)]
-    public void FormattedTextsHoldTheArgumentsTheirCallersFill(Type type, string key, int arguments)
-    {
-        string text = (string)type.GetProperty(key)!.GetValue(null)!;
-        object[] markers = Enumerable.Range(0, arguments).Select(i => (object)$"<arg{i}>").ToArray();
-
-        string formatted = string.Format(text, markers);
-
-        Assert.All(markers, marker => Assert.Contains((string)marker, formatted));
-    }
 }

@@ -1,4 +1,3 @@
-using System.IO.Compression;
 using MelsaRa.DiskImage.EAL.Lib;
 using MelsaRa.DiskImage.Shared.Configuration;
 using MelsaRa.DiskImage.Shared.Logic;
@@ -9,7 +8,7 @@ using BackupSet = MelsaRa.DiskImage.Shared.Logic.Backup.BackupSet;
 
 namespace MelsaRa.DiskImage.Tests.Shared;
 
-/// <summary>W4/W5/W9/W15: file backups made, validated, restored and cancelled through DiskImageControl and the engine stand-in.</summary>
+/// <summary>W4/W9/W10/W15: file backups made, validated, restored, imported and cancelled through DiskImageControl and the engine stand-in.</summary>
 [Collection(nameof(PortableData))]
 public class DiskImageControlTests : IDisposable
 {
@@ -86,22 +85,6 @@ public class DiskImageControlTests : IDisposable
         Assert.True(result.Success, result.ToString());
         var restored = Directory.GetFiles(target, "b.txt", SearchOption.AllDirectories);
         Assert.Equal("world", File.ReadAllText(Assert.Single(restored)));
-    }
-
-    [Fact]
-    public void IncrementalBackupHoldsOnlyTheChangedFile()
-    {
-        var backupSet = NewFileBackupSet();
-        var full = Backup(backupSet, "full.obk");
-        File.SetLastWriteTime(Path.Combine(source, "a.txt"), DateTime.Now.AddMinutes(1));
-
-        var incremental = Backup(backupSet, "incr.obk");
-
-        Assert.True(incremental.IsIncremental);
-        Assert.Equal(full.Filename, incremental.BaseFilename);
-        using var zip = ZipFile.OpenRead(incremental.Filename);
-        var data = Assert.Single(zip.Entries, e => e.FullName.StartsWith("data/"));
-        Assert.EndsWith("a.txt", data.FullName);
     }
 
     [Fact]

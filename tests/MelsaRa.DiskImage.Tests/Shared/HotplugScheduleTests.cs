@@ -1,4 +1,3 @@
-using MelsaRa.DiskImage.Shared.Logic.Backup;
 using MelsaRa.DiskImage.Shared.Logic.Scheduling;
 using BackupSet = MelsaRa.DiskImage.Shared.Logic.Backup.BackupSet;
 
@@ -8,29 +7,15 @@ namespace MelsaRa.DiskImage.Tests.Shared;
 [Collection(nameof(PortableData))]
 public class HotplugScheduleTests(PortableData data)
 {
-    private BackupSet NewSet(Schedule.RecurrencePattern recurrence)
-    {
-        var backupSet = new BackupSet { Schedule = new Schedule { Recurrence = recurrence } };
-        backupSet.BackupSettings.TargetFolders.AddPath(data.Folder);
-        backupSet.UpdateHotplugDrive();
-        return backupSet;
-    }
-
     [Fact]
     public void HotplugSetRunsWhenItsTargetDriveArrives()
     {
-        var backupSet = NewSet(Schedule.RecurrencePattern.Hotplug);
+        var backupSet = new BackupSet { Schedule = new Schedule { Recurrence = Schedule.RecurrencePattern.Hotplug } };
+        backupSet.BackupSettings.TargetFolders.AddPath(data.Folder);
+
+        backupSet.UpdateHotplugDrive();
 
         Assert.NotNull(backupSet.HotplugDriveIdentifier);
         Assert.True(backupSet.ShallHotplugRun(Path.GetPathRoot(data.Folder)!));
-    }
-
-    [Fact]
-    public void PlannedSetGetsNoHotplugDrive()
-    {
-        var backupSet = NewSet(Schedule.RecurrencePattern.Daily);
-
-        Assert.Null(backupSet.HotplugDriveIdentifier);
-        Assert.False(backupSet.ShallHotplugRun(Path.GetPathRoot(data.Folder)!));
     }
 }

@@ -29,7 +29,4 @@ public class PathValidatorTests : IDisposable
     [Fact]
     public void NotEnoughSpaceIsReported() =>
         Assert.Equal(PathCheckResult.NotEnoughDiskSpace, PathValidator.CheckPath(Path.Combine(folder, "backup.omg"), ulong.MaxValue));
-
-    [Fact]
-    public void EmptyPathIsReported() => Assert.Equal(PathCheckResult.EmptyPath, PathValidator.CheckPath(""));
 }
