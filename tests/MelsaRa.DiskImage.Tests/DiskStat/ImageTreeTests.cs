@@ -5,7 +5,7 @@ using MelsaRa.DiskStat.FileSystem.Security;
 
 namespace MelsaRa.DiskImage.Tests.DiskStat;
 
-/// <summary>L3: the tree of an image or file backup made by the engine stand-in, browsed through 007.</summary>
+/// <summary>J1/J3: the tree of an image or file backup made by the engine stand-in, browsed through 007.</summary>
 public class ImageTreeTests : IDisposable
 {
     private readonly string folder = Directory.CreateTempSubdirectory("j1-").FullName;
@@ -16,10 +16,12 @@ public class ImageTreeTests : IDisposable
     {
         source = Path.Combine(folder, "src");
         Directory.CreateDirectory(Path.Combine(source, "sub", "deep"));
+        Directory.CreateDirectory(Path.Combine(source, "deep"));
         Directory.CreateDirectory(Path.Combine(source, "empty"));
         File.WriteAllText(Path.Combine(source, "a.txt"), "hello");
         File.WriteAllBytes(Path.Combine(source, "sub", "b.bin"), new byte[1234]);
         File.WriteAllText(Path.Combine(source, "sub", "deep", "c.txt"), "xyz");
+        File.WriteAllText(Path.Combine(source, "deep", "d.txt"), "top");
     }
 
     public void Dispose() => Directory.Delete(folder, true);
@@ -112,5 +114,23 @@ public class ImageTreeTests : IDisposable
         opened.InitDiskImageFiles([image]);
         var drive = Assert.Single(opened, v => v.AbstractType == AbstractType.ImageDrive);
         Assert.Equal(Tree(source), Tree(drive));
+    }
+
+    [Fact]
+    public void ImageExclusionHidesOnlyTheFolderAtItsPath()
+    {
+        var eal = new DiskImageEAL(null, null);
+        eal.SetIgnoredFile(Path.Combine(source, "sub", "deep") + Path.DirectorySeparatorChar);
+        string image = Path.Combine(folder, "disk.omg");
+        Assert.Equal(0, eal.CreateImage([], [new Drive(source).GetVolumes()[0]], [], image, DiskImageEAL.CompressionTypes.None,
+            DiskImageEAL.ImageTypes.UsedSectorsOnly, DiskImageEAL.ImageFormat.DiskImage, null, null, null));
+        Directory.Delete(Path.Combine(source, "sub", "deep"), true);
+
+        var volumes = new AbstractVolumes();
+        volumes.InitDiskImageFiles([image]);
+        var drive = Assert.Single(volumes, v => v.AbstractType == AbstractType.ImageDrive);
+        var tree = Tree(drive);
+        Assert.Equal(Tree(source), tree);
+        Assert.Contains("deep/d.txt", tree.Keys);
     }
 }

@@ -1,3 +1,4 @@
+using System.IO.Compression;
 using MelsaRa.DiskImage.EAL.Lib;
 using MelsaRa.DiskImage.Shared.Configuration;
 using MelsaRa.DiskImage.Shared.Logic;
@@ -121,6 +122,22 @@ public class DiskImageControlTests : IDisposable
         Assert.Equal(imported.ID, found.ParentBackupSet!.ID);
         Assert.Equal(BackupScope.Files, found.ParentBackupSet.BackupScope);
         Assert.Equal("import", found.ParentBackupSet.Description);
+    }
+
+    [Fact]
+    public void IncrementalBackupHoldsOnlyTheChangedFile()
+    {
+        var backupSet = NewFileBackupSet();
+        var full = Backup(backupSet, "full.obk");
+        File.SetLastWriteTime(Path.Combine(source, "a.txt"), DateTime.Now.AddMinutes(1));
+
+        var incremental = Backup(backupSet, "incr.obk");
+
+        Assert.True(incremental.IsIncremental);
+        Assert.Equal(full.Filename, incremental.BaseFilename);
+        using var zip = ZipFile.OpenRead(incremental.Filename);
+        var data = Assert.Single(zip.Entries, e => e.FullName.StartsWith("data/"));
+        Assert.EndsWith("a.txt", data.FullName);
     }
 
     [Fact]
