@@ -5,7 +5,7 @@ using MelsaRa.DiskStat.FileSystem.Security;
 
 namespace MelsaRa.DiskImage.Tests.DiskStat;
 
-/// <summary>J1/J3: the tree of an image or file backup made by the engine stand-in, browsed through 007.</summary>
+/// <summary>L3: the tree of an image or file backup made by the engine stand-in, browsed through 007.</summary>
 public class ImageTreeTests : IDisposable
 {
     private readonly string folder = Directory.CreateTempSubdirectory("j1-").FullName;
