@@ -419,7 +419,7 @@ namespace MelsaRa.DiskImage.Shared.Logic
 			Log.Internals.Log?.Info("Selected DiskImagePartitions");
 			// Reads the partition list of the global SharedGlobals.DiskImageControl instance, not
 			// of this instance.
-			DiskImagePartitionCollection? selectedDiskImagePartitions = DiskImagePartitionList.GetSelectedPartitions(backupSet.SelectedDrivesAndPartitions);
+			DiskImagePartitionCollection? selectedDiskImagePartitions = SharedGlobals.DiskImageControl.DiskImagePartitionList.GetSelectedPartitions(backupSet.SelectedDrivesAndPartitions);
 
 			var validSelectedPartitions = false;
 			if (selectedDiskImagePartitions != null)

@@ -166,8 +166,9 @@ namespace MelsaRa.DiskImage.Shared.Logic.Backup
             // Compares only the root of the path with its trailing separator removed, e.g.
             // "D:\Backups\x" becomes "D:".
             var myPath = FileOps.RemoveLastDirectorySeparator(System.IO.Path.GetPathRoot(path));
-            // A drive with children delegates to them; other drives are compared by their own name.
-            if (IsDrive && Children?.Count > 0)
+            // A drive with exactly one child delegates to that child; other drives are compared by
+            // their own name.
+            if (IsDrive && Children?.Count == 1)
             {
                 for (var i = 0; i < Children?.Count; i++)
                 {
@@ -369,7 +370,9 @@ namespace MelsaRa.DiskImage.Shared.Logic.Backup
         {
             if (obj is DiskImagePartition other)
             {
-                return UniqueID.Equals(other.UniqueID);
+                // Reference equality on UniqueID, since == is not overloaded; two separately built
+                // identifiers with the same text compare unequal.
+                return UniqueID == other.UniqueID;
             }
             return false;
         }
