@@ -19,14 +19,9 @@ namespace MelsaRa.DiskImage.Resources.Properties
 
         #region --- Methods ---
 
-        public void SetNames(ReplacementTexts names)
+        public void SetReplacements(ReplacementTexts names)
         {
             Replacements = names;
-        }
-
-        public void SetReplacements(ReplacementTexts replacements)
-        {
-            SetNames(replacements);
         }
 
         public void UpdateFortressMode(string fortressMode)

@@ -526,38 +526,11 @@ namespace MelsaRa.DiskImage.Resources.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Continuously.
-        /// </summary>
-        public static string ScheduleText_Continuous {
-            get {
-                return ResourceManager.GetString("ScheduleText_Continuous", resourceCulture);
-            }
-        }
-        
-        /// <summary>
-        ///   Looks up a localized string similar to Daily.
-        /// </summary>
-        public static string ScheduleText_Daily {
-            get {
-                return ResourceManager.GetString("ScheduleText_Daily", resourceCulture);
-            }
-        }
-        
-        /// <summary>
         ///   Looks up a localized string similar to When the drive of its target is plugged in.
         /// </summary>
         public static string ScheduleText_Hotplug {
             get {
                 return ResourceManager.GetString("ScheduleText_Hotplug", resourceCulture);
-            }
-        }
-        
-        /// <summary>
-        ///   Looks up a localized string similar to Hourly.
-        /// </summary>
-        public static string ScheduleText_Hourly {
-            get {
-                return ResourceManager.GetString("ScheduleText_Hourly", resourceCulture);
             }
         }
         
@@ -571,29 +544,11 @@ namespace MelsaRa.DiskImage.Resources.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Once.
-        /// </summary>
-        public static string ScheduleText_Once {
-            get {
-                return ResourceManager.GetString("ScheduleText_Once", resourceCulture);
-            }
-        }
-        
-        /// <summary>
         ///   Looks up a localized string similar to {0}, from {1}.
         /// </summary>
         public static string ScheduleText_Planned {
             get {
                 return ResourceManager.GetString("ScheduleText_Planned", resourceCulture);
-            }
-        }
-        
-        /// <summary>
-        ///   Looks up a localized string similar to Weekly.
-        /// </summary>
-        public static string ScheduleText_Weekly {
-            get {
-                return ResourceManager.GetString("ScheduleText_Weekly", resourceCulture);
             }
         }
         

@@ -34,8 +34,6 @@ namespace MelsaRa.DiskImage.Shared.Report
 
         public void Info(PhaseEnum? phase, params object[] parameters) => Add(ReportItem.ReportItemType.Info, phase, parameters);
 
-        public void Warning(PhaseEnum? phase, params object[] parameters) => Add(ReportItem.ReportItemType.Warning, phase, parameters);
-
         public void Error(PhaseEnum? phase, params object[] parameters) => Add(ReportItem.ReportItemType.Error, phase, parameters);
 
         /// <summary>

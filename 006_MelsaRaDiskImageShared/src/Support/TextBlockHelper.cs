@@ -14,8 +14,6 @@ namespace MelsaRa.DiskImage.Shared.Support
         public static readonly DependencyProperty FormattedTextProperty = DependencyProperty.RegisterAttached(
             "FormattedText", typeof(string), typeof(TextBlockHelper), new PropertyMetadata(null, FormattedTextChanged));
 
-        public static string GetFormattedText(DependencyObject element) => (string)element.GetValue(FormattedTextProperty);
-
         public static void SetFormattedText(DependencyObject element, string value) => element.SetValue(FormattedTextProperty, value);
 
         private static void FormattedTextChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)

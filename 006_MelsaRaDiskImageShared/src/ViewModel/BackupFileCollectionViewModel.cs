@@ -9,15 +9,12 @@ namespace MelsaRa.DiskImage.Shared.ViewModel
     /// </summary>
     public class BackupFileCollectionViewModel : ObservableCollection<BackupFileViewModel>
     {
-        public BackupSet? BackupSet { get; }
-
         public BackupFileCollectionViewModel()
         {
         }
 
         public BackupFileCollectionViewModel(BackupSet backupSet, BackupFileCollection? backupFiles)
         {
-            BackupSet = backupSet;
             foreach (var backupFile in backupFiles ?? [])
             {
                 Add(new BackupFileViewModel(backupFile));

@@ -8,17 +8,15 @@ namespace MelsaRa.DiskImage.Shared.Logic.Communication
     [Serializable]
     public class StatusMessage
     {
-        public enum MessageTypeEnum { Hello, Start, Update, Finish }
+        public enum MessageTypeEnum { Hello, Start, Update }
 
         public MessageTypeEnum MessageType { get; set; }
         public Guid BackupSetID { get; set; }
         public ProgressEnum Progress { get; set; }
         public ulong GlobalProgress { get; set; }
-        public string Text { get; set; } = string.Empty;
 
         public bool IsHello => MessageType == MessageTypeEnum.Hello;
         public bool IsStart => MessageType == MessageTypeEnum.Start;
         public bool IsUpdate => MessageType == MessageTypeEnum.Update;
-        public bool IsFinish => MessageType == MessageTypeEnum.Finish;
     }
 }

@@ -77,17 +77,9 @@ public class DiskImageFileObjectCollection : ObservableCollection<DiskImageFileO
     }
 
     /// <summary>
-    /// True when all are checked, false when none, else null; setting it checks or clears all.
+    /// True when all are checked, false when none, else null.
     /// </summary>
-    public bool? Selected
-    {
-        get => this.All(p => p.Selected == true) ? true : this.All(p => p.Selected != true) ? false : null;
-        set
-        {
-            foreach (var item in this)
-                item.Selected = value == true;
-        }
-    }
+    public bool? Selected => this.All(p => p.Selected == true) ? true : this.All(p => p.Selected != true) ? false : null;
 
     public bool AnySelectedAndAnalysisCompleted => this.Any(p => p.Selected == true) && this.Where(p => p.Selected == true).All(p => !p.IsScanRunning);
 

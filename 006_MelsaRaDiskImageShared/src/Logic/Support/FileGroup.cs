@@ -7,7 +7,6 @@ namespace MelsaRa.DiskImage.Shared.Logic.Support;
 public class FileGroup
 {
 	public Guid ID { get; set; } = Guid.NewGuid();
-	public string Name { get; set; } = string.Empty;
 	public List<string> FileExtensions { get; set; } = new List<string>();
 
 	/// <summary>
