@@ -18,11 +18,6 @@ namespace MelsaRa.DiskImage.Shared.ViewModel
 
         public TargetPath TargetPath { get; private set; }
 
-        /// <summary>
-        /// One-based number shown to the user.
-        /// </summary>
-        public int DisplayIndex => Index + 1;
-
         public int Index
         {
             get => _Index;
@@ -32,7 +27,6 @@ namespace MelsaRa.DiskImage.Shared.ViewModel
                 {
                     _Index = value;
                     RaisePropertyChanged(nameof(Index));
-                    RaisePropertyChanged(nameof(DisplayIndex));
                 }
             }
         }
