@@ -38,7 +38,7 @@ namespace MelsaRa.DiskImage.Shared.ViewModel
         /// <summary>
         /// The file extension of the set's backups, e.g. ".omg".
         /// </summary>
-        public string FileType => BackupSet.BackupScope == BackupScope.Files ? Configuration.SharedGlobals.FileExtension_FileBackup : BackupSet.GetImageFormatExtension(BackupSet.BackupSettings.ImageFormat);
+        public string FileType => BackupSet.FileExtension;
 
         public DateTime? LastBackupDate => BackupSet.LastBackupDate;
 

@@ -65,6 +65,11 @@ namespace MelsaRa.DiskImage.Shared.Logic.Backup
 
         public DateTime? LastBackupDate => BackupFiles?.LastBackupDate;
 
+        /// <summary>
+        /// The file extension of the set's backups, e.g. ".omg".
+        /// </summary>
+        public string FileExtension => BackupScope == BackupScope.Files ? SharedGlobals.FileExtension_FileBackup : GetImageFormatExtension(BackupSettings.ImageFormat);
+
         public bool ContainsEFIPartition => SelectedVolumes.Any(p => p.IsEFISystemPartition);
 
         public bool ContainsRecoveryPartition => SelectedVolumes.Any(p => p.IsRecoveryPartition);
@@ -140,7 +145,7 @@ namespace MelsaRa.DiskImage.Shared.Logic.Backup
         /// </summary>
         public BackupFile CreateNewBackupFile()
         {
-            var extension = BackupScope == BackupScope.Files ? SharedGlobals.FileExtension_FileBackup : GetImageFormatExtension(BackupSettings.ImageFormat);
+            var extension = FileExtension;
             var defaultPath = TargetPath.GetDefaultTargetPath(BackupSettings.GetTargetFoldersSave).Path;
             var folder = TargetPath.ReplacePlaceholders(BackupSettings.TemplatePath, defaultPath, extension) ?? defaultPath;
             var name = TargetPath.ReplacePlaceholders(BackupSettings.TemplateFileName, defaultPath, extension);

@@ -1,4 +1,5 @@
 using System.IO;
+using MelsaRa.Shared.Lib.Base.FileEx;
 
 namespace MelsaRa.DiskImage.Shared.Logic.Network
 {
@@ -13,7 +14,7 @@ namespace MelsaRa.DiskImage.Shared.Logic.Network
         {
             if (string.IsNullOrWhiteSpace(path))
                 return false;
-            if (!path.StartsWith(@"\\", StringComparison.Ordinal) && !path.StartsWith("//", StringComparison.Ordinal))
+            if (!path.IsNetworkPath())
                 return File.Exists(path);
             var check = Task.Run(() => File.Exists(path));
             return check.Wait(NetworkTimeout) && check.Result;
