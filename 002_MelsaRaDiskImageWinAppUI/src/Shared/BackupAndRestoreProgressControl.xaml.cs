@@ -60,9 +60,9 @@ public partial class BackupAndRestoreProgressControl : BaseControl
     public void InitRestore(BackupSet backupSet, BackupFile backupFileToRestore, ulong estimatedSizeToProcess, BackupSetEventEnum restoreEvent, string targetFolder)
     {
         if (restoreEvent == BackupSetEventEnum.RestoreFiles)
-            Start(new StatusFileRestore(backupSet.ID, estimatedSizeToProcess) { BackupFilenameToRestoreFrom = backupFileToRestore.Filename }, backupSet, backupFileToRestore.Filename);
+            Start(new StatusFileRestore(backupSet.ID, estimatedSizeToProcess) { BackupFilenameToRestoreFrom = backupFileToRestore.Filename, TargetFolder = targetFolder }, backupSet, backupFileToRestore.Filename);
         else
-            Start(new StatusImageRestore(backupSet.ID, estimatedSizeToProcess) { BackupFilenameToRestoreFrom = backupFileToRestore.Filename }, backupSet, backupFileToRestore.Filename);
+            Start(new StatusImageRestore(backupSet.ID, estimatedSizeToProcess) { BackupFilenameToRestoreFrom = backupFileToRestore.Filename, TargetFolder = targetFolder }, backupSet, backupFileToRestore.Filename);
         SourceText.Text = $"{Texts.BackupAndRestoreProgressControl_Source}: {backupFileToRestore.Filename}";
         TargetText.Text = targetFolder ?? string.Empty;
     }

@@ -136,6 +136,11 @@ namespace MelsaRa.DiskImage.Shared.Logic
         }
         private List<OperationTaskResult> Operations = new List<OperationTaskResult>();
 
+        /// <summary>
+        /// The folder a restore writes to; the report names it as the target.
+        /// </summary>
+        public string? TargetFolder { set => Report.TargetFolder = value; }
+
         public StatusBase(Status.Operation operation, Guid backupSetID, ulong totalBytesToProcess)
         {
             TotalBytesToProcess = totalBytesToProcess;

@@ -11,7 +11,6 @@ namespace MelsaRa.DiskImage.Shared.Logic.Communication
         public enum MessageTypeEnum { Hello, Start, Update }
 
         public MessageTypeEnum MessageType { get; set; }
-        public Guid BackupSetID { get; set; }
         public ProgressEnum Progress { get; set; }
         public ulong GlobalProgress { get; set; }
 
