@@ -12,7 +12,7 @@ public class BackupDriveVolumeList
 
     public BackupDriveVolumeList(BackupInformation backupInformation)
     {
-        volumes = backupInformation.Info.Volumes.Select(v => new ImageVolume(backupInformation.Info, v)).ToList();
+        volumes = backupInformation.Info.Volumes.Select(v => new ImageVolume(v)).ToList();
     }
 
     public uint GetCount() => (uint)volumes.Count;

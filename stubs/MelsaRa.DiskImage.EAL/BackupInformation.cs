@@ -22,13 +22,9 @@ public class BackupInformation
         return info != null && info.IsBackup ? new BackupInformation(file, info) : null;
     }
 
-    public string GetBackupID() => Info.Id;
-
     public string GetBackupCreationDate() => Info.Created;
 
     public DiskImageEAL.EncryptionTypes? GetEncryptionType() => Info.Encryption;
-
-    public DiskImageEAL.CompressionTypes GetCompressionType() => Info.Compression;
 
     public string GetBackupCreationComputer() => Info.Computer;
 

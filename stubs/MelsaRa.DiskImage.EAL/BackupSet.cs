@@ -3,18 +3,15 @@ namespace MelsaRa.DiskImage.EAL.Lib;
 
 public class BackupSet
 {
-    private BackupSet(string name)
+    private BackupSet()
     {
-        Name = name;
     }
-
-    public string Name { get; }
 
     internal List<string> Criteria { get; } = [];
 
     internal List<string> Excluded { get; } = [];
 
-    public static BackupSet CreateBackupSet(string name) => new(name);
+    public static BackupSet CreateBackupSet(string name) => new();
 
     /// <summary>A file, or a folder as "folder\*" (everything below it).</summary>
     public void AddBackupSetCriteria(string pathOrMask) => Criteria.Add(pathOrMask);

@@ -4,10 +4,9 @@
 // Disk enumeration (the API DiskImagePartitionCollection.Init/InitAsync uses):
 //   DriveList drives = eal.GetDrives();              // after RescanDisks(); one Drive per ready fixed/removable drive
 //   foreach (Drive d in drives) { d.GetVolumes(); d.GetRegions(); d.GetSize(); d.GetModel(); d.GetDriveDeviceName(); }
-//   Volume: GetName() (root "C:\"), GetDriveLetter(), GetLabel(), GetSize(), GetFreeSpace(), GetFilesystem(), IsSystemVolume()
+//   Volume: GetDriveLetter(), GetLabel(), GetSize(), GetFreeSpace(), GetFilesystem(), IsSystemVolume()
 //   Region: GetOffset(), GetSize(), GetFlags()   (the stand-in's disks have none)
-// An image's disks: ImageInformation.GetDriveList().Get(i) -> ImageDrive; new ImageDriveVolumeList(drive).Get(j) -> ImageVolume;
-// ImageDrive.GetRegions() -> ImageRegion list.
+// An image's disks: ImageInformation.GetDriveList().Get(i) -> ImageDrive; new ImageDriveVolumeList(drive).Get(j) -> ImageVolume.
 using System.Runtime.InteropServices;
 
 namespace MelsaRa.DiskImage.EAL.Lib;

@@ -25,7 +25,7 @@ public class Drive
 
     public ulong GetSize() => Volume.GetSize();
 
-    public ulong GetFreeSpace() => Volume.GetFreeSpace();
+    internal ulong GetFreeSpace() => Volume.GetFreeSpace();
 
     public bool IsRemovable() => Volume.DriveType == DriveType.Removable;
 

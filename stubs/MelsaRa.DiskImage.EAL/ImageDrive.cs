@@ -13,16 +13,13 @@ public class ImageDrive
 
     internal int Index { get; }
 
-    internal IEnumerable<ImageVolume> Volumes => Info.Volumes.Where(v => v.Disk == Index).Select(v => new ImageVolume(Info, v));
+    internal IEnumerable<ImageVolume> Volumes => Info.Volumes.Where(v => v.Disk == Index).Select(v => new ImageVolume(v));
 
     public uint GetIndex() => (uint)Index;
 
     public string GetModel() => Info.Volumes.FirstOrDefault(v => v.Disk == Index)?.Model ?? string.Empty;
 
     public ulong GetSize() => Info.Volumes.Where(v => v.Disk == Index).Aggregate(0UL, (sum, v) => sum + v.Size);
-
-    /// <summary>The stand-in's images hold no regions outside their volumes.</summary>
-    public List<ImageRegion> GetRegions() => [];
 
     /// <summary>Mounts the disk's volumes (extracted to a folder); null on failure.</summary>
     public Drive? MountFromImage(string imageFile, string password) => Mounter.Mount(imageFile, password, Volumes.ToList(), null);

@@ -1,16 +1,6 @@
-// Stand-in for the imaging engine: the volumes of one disk held in an image.
+// Stand-in for the imaging engine: the volumes of one disk held in an image (the same list as a backup's).
 namespace MelsaRa.DiskImage.EAL.Lib;
 
-public class ImageDriveVolumeList
+public class ImageDriveVolumeList(ImageDrive drive) : BackupDriveVolumeList(drive)
 {
-    private readonly List<ImageVolume> volumes;
-
-    public ImageDriveVolumeList(ImageDrive drive)
-    {
-        volumes = drive.Volumes.ToList();
-    }
-
-    public uint GetCount() => (uint)volumes.Count;
-
-    public ImageVolume Get(uint index) => volumes[(int)index];
 }

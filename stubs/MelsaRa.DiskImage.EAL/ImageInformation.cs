@@ -26,10 +26,6 @@ public class ImageInformation
 
     public DiskImageEAL.EncryptionTypes? GetEncryptionType() => Info.Encryption;
 
-    public DiskImageEAL.CompressionTypes GetCompressionType() => Info.Compression;
-
-    public DiskImageEAL.ImageFormat GetImageFormat() => Info.Format;
-
     public string GetCreationDate() => Info.Created;
 
     public string GetCreationComputer() => Info.Computer;

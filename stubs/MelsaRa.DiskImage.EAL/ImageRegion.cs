@@ -3,22 +3,4 @@ namespace MelsaRa.DiskImage.EAL.Lib;
 
 public class ImageRegion
 {
-    public ImageRegion(ulong offset, ulong size, Region.RegionFlags flags)
-    {
-        Offset = offset;
-        Size = size;
-        Flags = flags;
-    }
-
-    private ulong Offset { get; }
-
-    private ulong Size { get; }
-
-    private Region.RegionFlags Flags { get; }
-
-    public ulong GetOffset() => Offset;
-
-    public ulong GetSize() => Size;
-
-    public Region.RegionFlags GetFlags() => Flags;
 }

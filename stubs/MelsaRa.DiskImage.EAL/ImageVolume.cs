@@ -3,13 +3,10 @@ namespace MelsaRa.DiskImage.EAL.Lib;
 
 public class ImageVolume
 {
-    internal ImageVolume(ArchiveInfo info, ArchiveInfo.VolumeInfo volume)
+    internal ImageVolume(ArchiveInfo.VolumeInfo volume)
     {
-        Info = info;
         Data = volume;
     }
-
-    internal ArchiveInfo Info { get; }
 
     internal ArchiveInfo.VolumeInfo Data { get; }
 

@@ -9,8 +9,6 @@ public class TargetSourceLinkageList : IEnumerable<(object Target, object Source
 
     public int Count => links.Count;
 
-    public (object Target, object Source) this[int index] => links[index];
-
     public void Add(Drive target, ImageDrive source) => links.Add((target, source));
 
     public void Add(Volume target, ImageVolume source) => links.Add((target, source));

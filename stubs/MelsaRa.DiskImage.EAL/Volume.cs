@@ -19,12 +19,7 @@ public class Volume
 
     internal DriveType DriveType => Info?.DriveType ?? DriveType.Fixed;
 
-    public Drive GetDrive() => Drive;
-
     public string GetVolumeDeviceName() => @"\\.\Volume:" + Root;
-
-    /// <summary>The volume's root path, e.g. "C:\".</summary>
-    public string GetName() => Root;
 
     /// <summary>"C:" for a lettered drive, else empty.</summary>
     public string GetDriveLetter() => Root.Length >= 2 && Root[1] == ':' ? Root[..2] : string.Empty;

@@ -3,7 +3,4 @@ namespace MelsaRa.Shared.Lib.Base;
 
 public class UserCanceledException : OperationCanceledException
 {
-    public UserCanceledException() : base("Cancelled by the user")
-    {
-    }
 }

@@ -3,7 +3,5 @@ namespace Microsoft.Dism;
 
 public enum DismLogLevel
 {
-    LogErrors = 0,
-    LogErrorsWarnings = 1,
     LogErrorsWarningsInfo = 2,
 }

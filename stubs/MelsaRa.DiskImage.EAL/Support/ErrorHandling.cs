@@ -7,12 +7,9 @@ public static class ErrorHandling
     {
         ERROR_SUCCESS = 0,
         ERROR_ACCESS_DENIED = 5,
-        ERROR_BAD_NETPATH = 53,
         ERROR_BAD_NET_NAME = 67,
         ERROR_NOT_SUPPORTED = 50,
-        ERROR_ALREADY_ASSIGNED = 85,
         ERROR_INVALID_PASSWORD = 86,
-        ERROR_BAD_DEVICE = 1200,
         ERROR_BAD_USERNAME = 2202,
     }
 

@@ -5,8 +5,6 @@ namespace MelsaRa.Shared.Lib.Support;
 
 public class FileSystemProperties
 {
-    public long TotalBytes { get; private set; }
-
     public long FreeBytes { get; private set; }
 
     /// <summary>Null when the drive isn't ready or doesn't answer within <paramref name="timeoutMilliseconds"/>.</summary>
@@ -15,7 +13,7 @@ public class FileSystemProperties
         var read = Task.Run(() =>
         {
             var drive = new DriveInfo(driveRoot);
-            return drive.IsReady ? new FileSystemProperties { TotalBytes = drive.TotalSize, FreeBytes = drive.AvailableFreeSpace } : null;
+            return drive.IsReady ? new FileSystemProperties { FreeBytes = drive.AvailableFreeSpace } : null;
         });
         try
         {

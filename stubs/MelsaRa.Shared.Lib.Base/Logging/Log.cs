@@ -12,17 +12,13 @@ public class Log
 {
     private readonly object sync = new();
 
-    public string? Filename { get; private set; }
-
-    public string Prefix { get; private set; } = string.Empty;
-
-    public int Level { get; private set; }
+    private string? filename;
+    private string prefix = string.Empty;
 
     public void Initialize(string filename, string prefix, int level, bool append = true, bool unused1 = false, bool unused2 = false)
     {
-        Filename = filename;
-        Prefix = prefix;
-        Level = level;
+        this.filename = filename;
+        this.prefix = prefix;
         string? folder = Path.GetDirectoryName(filename);
         if (!string.IsNullOrEmpty(folder))
         {
@@ -37,8 +33,8 @@ public class Log
 
     public void DeInitialize()
     {
-        Info($"{Prefix} log stopped");
-        Filename = null;
+        Info($"{prefix} log stopped");
+        filename = null;
     }
 
     public void Debug(string text) => Write("Debug", text);
@@ -55,8 +51,6 @@ public class Log
 
     public void Warning(string format, params object?[] args) => Write("Warning", string.Format(format, args));
 
-    public void Warning(string text, Exception e) => Write("Warning", $"{text}: {e}");
-
     public void Error(string text) => Write("Error", text);
 
     public void Error(Exception e) => Write("Error", e.ToString());
@@ -69,7 +63,7 @@ public class Log
 
     private void Write(string kind, string text)
     {
-        if (Filename == null)
+        if (filename == null)
         {
             return;
         }
@@ -77,7 +71,7 @@ public class Log
         {
             try
             {
-                File.AppendAllText(Filename, $"{DateTime.Now:yyyy-MM-dd HH:mm:ss.fff} [{kind}] {text}{Environment.NewLine}");
+                File.AppendAllText(filename, $"{DateTime.Now:yyyy-MM-dd HH:mm:ss.fff} [{kind}] {text}{Environment.NewLine}");
             }
             catch (IOException)
             {

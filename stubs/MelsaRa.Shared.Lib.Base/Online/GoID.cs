@@ -1,5 +1,6 @@
-// Stand-in for the maker's base library: opens the maker's web pages through numbered redirect IDs.
-using System.Diagnostics;
+// Stand-in for the maker's base library: opens the maker's web pages through numbered links of its link service.
+using MelsaRa.Shared.Lib.Base.Config;
+using MelsaRa.Shared.Lib.Base.Support;
 
 namespace MelsaRa.Shared.Lib.Base.Online;
 
@@ -14,25 +15,11 @@ public static class GoID
 
     private static int baseId;
 
-    public static string BaseUri { get; set; } = "https://www.diskvendor.example/go/";
-
     public static void SetBaseID(int id) => baseId = id;
 
-    public static string GetUri(Page page) => $"{BaseUri}{baseId + (int)page}";
+    public static void Open(Page page) => Browser.OpenBrowser(GetUri(page));
 
-    public static void Open(Page page) => OpenUri(GetUri(page));
+    public static void OpenLiveUpdateMoreInfoID(Version newVersion) => Browser.OpenBrowser($"{GetUri(Page.LiveUpdateMoreInfo)}&v={newVersion}");
 
-    public static void OpenLiveUpdateMoreInfoID(Version newVersion) => OpenUri($"{GetUri(Page.LiveUpdateMoreInfo)}?v={newVersion}");
-
-    private static void OpenUri(string uri)
-    {
-        try
-        {
-            Process.Start(new ProcessStartInfo(uri) { UseShellExecute = true });
-        }
-        catch (Exception exc) when (exc is System.ComponentModel.Win32Exception or InvalidOperationException)
-        {
-            Logging.Internals.Log?.Warning($"Could not open {uri}", exc);
-        }
-    }
+    private static string GetUri(Page page) => Product.GetURI(baseId + (int)page);
 }

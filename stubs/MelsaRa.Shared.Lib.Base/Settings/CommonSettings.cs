@@ -15,18 +15,17 @@ public abstract class CommonSettings : SettingsBase
 
     private string? savedState;
 
+    private readonly SettingsTypeEnum settingsType;
+
     protected CommonSettings(SettingsTypeEnum settingsType)
     {
-        SettingsType = settingsType;
+        this.settingsType = settingsType;
     }
 
     /// <summary>Where the program keeps the files of each settings type; set by the program at start.</summary>
     public static Func<SettingsTypeEnum, string>? ConfigFilenameProvider { get; set; }
 
-    [XmlIgnore]
-    public SettingsTypeEnum SettingsType { get; }
-
-    public string GetConfigFilename() => ConfigFilenameProvider?.Invoke(SettingsType)
+    public string GetConfigFilename() => ConfigFilenameProvider?.Invoke(settingsType)
         ?? throw new InvalidOperationException("No settings location is set");
 
     /// <summary>Reads a settings file; null when it is missing or can't be read.</summary>
@@ -78,10 +77,5 @@ public abstract class CommonSettings : SettingsBase
         }
     }
 
-    private string Serialize()
-    {
-        using var stream = new MemoryStream();
-        new XmlSerializer(GetType()).Serialize(stream, this);
-        return System.Text.Encoding.UTF8.GetString(stream.ToArray());
-    }
+    private string Serialize() => SettingsEx.ToXml(this);
 }

@@ -30,10 +30,11 @@ public static class SettingsEx
         return ToXml(settings) == ToXml(other);
     }
 
-    private static string ToXml(object settings)
+    /// <summary>The object as UTF-8 XML text, as the settings files hold it.</summary>
+    internal static string ToXml(object settings)
     {
-        using var writer = new StringWriter();
-        new XmlSerializer(settings.GetType()).Serialize(writer, settings);
-        return writer.ToString();
+        using var stream = new MemoryStream();
+        new XmlSerializer(settings.GetType()).Serialize(stream, settings);
+        return System.Text.Encoding.UTF8.GetString(stream.ToArray());
     }
 }

@@ -1,9 +1,9 @@
 // Stand-in for the maker's UI library: keyboard state.
-using System.Windows.Input;
+using MelsaRa.Shared.Lib.Native;
 
 namespace MelsaRa.Shared.Lib.UI.Support;
 
 public static class KeyboardHelper
 {
-    public static bool IsShiftKeyPressed => Keyboard.IsKeyDown(Key.LeftShift) || Keyboard.IsKeyDown(Key.RightShift);
+    public static bool IsShiftKeyPressed => NativeMethods.IsShiftKeyPressed;
 }

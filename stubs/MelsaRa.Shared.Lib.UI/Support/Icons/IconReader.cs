@@ -5,7 +5,6 @@ public static class IconReader
 {
     public enum IconSize
     {
-        Large = 0,
         Small = 1,
     }
 }
