@@ -6,8 +6,5 @@ public static class DraroRio
     public enum LicenseValidityEnum
     {
         NoLicense,
-        Invalid,
-        Expired,
-        Valid,
     }
 }

@@ -7,10 +7,7 @@ public class LiveUpdate
 {
     public LiveUpdate(ClientLicense license)
     {
-        License = license;
     }
-
-    protected ClientLicense License { get; }
 
     /// <summary>Asks the update server for a newer version; none is found.</summary>
     public bool DoUpdateCheck(bool force) => false;

@@ -7,10 +7,7 @@ public class RegWizardInfo
 {
     public RegWizardInfo(ClientLicense license)
     {
-        License = license;
     }
-
-    public ClientLicense License { get; }
 
     public Action? BuyNowCallback { get; set; }
 
