@@ -16,10 +16,10 @@ public class BasicUserSettings : SettingsBase
 
     public string LanguageCulture => ConvertLangCodeToCulture(Language);
 
-    /// <summary>The user settings file of a program, e.g. "DiskImage": %APPDATA%\MelsaRa\OO DiskImage\OODiskImage.cfg.</summary>
+    /// <summary>The user settings file of a program, e.g. "DiskImage": %LOCALAPPDATA%\MelsaRa\OO DiskImage\OODiskImage.cfg.</summary>
     public string GetConfigFilename(string baseApplicationName)
     {
-        return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "MelsaRa",
+        return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "MelsaRa",
             "OO " + baseApplicationName, "OO" + baseApplicationName + ".cfg");
     }
 

@@ -1,4 +1,4 @@
-// Stand-in for the maker's UI library: shows the licence agreement (EULA.rtf beside the program, else a note) in a window.
+// Stand-in for the maker's UI library: shows the licence agreement (EULA.txt beside the program, else a note) in a window.
 using System.IO;
 using System.Windows;
 using System.Windows.Controls;

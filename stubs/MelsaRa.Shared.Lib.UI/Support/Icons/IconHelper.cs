@@ -15,7 +15,7 @@ public static class IconHelper
     public static ImageSource? FindIconForFolder(string path, IconReader.IconSize size, bool open) =>
         GetIcon(path, 0, SHGFI_ICON | (size == IconReader.IconSize.Small ? SHGFI_SMALLICON : 0) | (open ? SHGFI_OPENICON : 0));
 
-    public static ImageSource? GetDefaultDriveIcon() => GetIcon(@"C:\", 0, SHGFI_ICON | SHGFI_SMALLICON);
+    public static ImageSource? GetDefaultDriveIcon() => GetIcon(System.IO.Path.GetPathRoot(Environment.SystemDirectory)!, 0, SHGFI_ICON | SHGFI_SMALLICON);
 
     public static ImageSource? GetDefaultFolderIcon() => GetIcon("folder", FILE_ATTRIBUTE_DIRECTORY, SHGFI_ICON | SHGFI_SMALLICON | SHGFI_USEFILEATTRIBUTES);
 
