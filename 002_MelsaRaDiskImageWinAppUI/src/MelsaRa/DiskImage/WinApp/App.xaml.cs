@@ -712,7 +712,7 @@ namespace MelsaRa.DiskImage.WinApp
 
         private static void TerminateTrayApp()
         {
-            var processes = System.Diagnostics.Process.GetProcessesByName("RalleTorNotify");
+            var processes = System.Diagnostics.Process.GetProcessesByName(SharedGlobals.TrayAppBaseName);
             foreach (var proc in processes)
             {
                 try
