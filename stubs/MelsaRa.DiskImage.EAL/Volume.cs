@@ -46,7 +46,12 @@ public class Volume
         return Directory.Exists(Root) ? (ulong)new DirectoryInfo(Root).EnumerateFiles("*", SearchOption.AllDirectories).Sum(f => f.Length) : 0;
     }
 
-    public ulong GetFreeSpace() => Info?.IsReady == true ? (ulong)Info.AvailableFreeSpace : 0;
+    /// <summary>The room left; a folder has the room of the drive that holds it.</summary>
+    public ulong GetFreeSpace()
+    {
+        var info = Info ?? (Directory.Exists(Root) ? new DriveInfo(Path.GetPathRoot(Path.GetFullPath(Root))!) : null);
+        return info?.IsReady == true ? (ulong)info.AvailableFreeSpace : 0;
+    }
 
     public DiskImageEAL.FileSystemType? GetFilesystem() => DiskImageEAL.ParseFileSystem(Info?.IsReady == true ? Info.DriveFormat : null);
 

@@ -5,6 +5,7 @@ using MelsaRa.DiskImage.Shared.Logic;
 using MelsaRa.DiskImage.Shared.Logic.Backup;
 using MelsaRa.DiskImage.Shared.Logic.FileObjects;
 using MelsaRa.DiskImage.Shared.Logic.Status;
+using MelsaRa.DiskImage.Shared.Logic.Support;
 using BackupSet = MelsaRa.DiskImage.Shared.Logic.Backup.BackupSet;
 
 namespace MelsaRa.DiskImage.Tests.Shared;
@@ -86,6 +87,40 @@ public class DiskImageControlTests : IDisposable
         Assert.True(result.Success, result.ToString());
         var restored = Directory.GetFiles(target, "b.txt", SearchOption.AllDirectories);
         Assert.Equal("world", File.ReadAllText(Assert.Single(restored)));
+    }
+
+    [Fact]
+    public void SetBackedUpTwiceTheSameDayKeepsBothAndTheSecondRestores()
+    {
+        var backupSet = NewFileBackupSet();
+        foreach (var run in new[] { 1, 2 })
+        {
+            var backupFile = backupSet.CreateNewBackupFile();
+            Assert.True(Run(p => control.StartBackup(p, backupSet, backupFile, false)).Success);
+        }
+        var target = Path.Combine(folder, "target");
+
+        var result = Run(p => control.RestoreBackup(p, backupSet, backupSet.BackupFiles[1], new BackupFileObject(), target, true));
+
+        Assert.True(result.Success, result.ToString());
+        Assert.Equal(2, backupSet.BackupFiles.Select(f => f.Filename).Where(File.Exists).Distinct().Count());
+        Assert.Equal("world", File.ReadAllText(Assert.Single(Directory.GetFiles(target, "b.txt", SearchOption.AllDirectories))));
+    }
+
+    [Fact]
+    public void EncryptedBackupRestoresWithItsPassword()
+    {
+        var backupSet = NewFileBackupSet();
+        backupSet.Encryption = DiskImageEAL.EncryptionTypes.ENCRYPTION_AES256;
+        backupSet.SecurePassword = SecureStringEx.ConvertFromString("secret");
+        var backupFile = Backup(backupSet, "secret.obk");
+        var target = Path.Combine(folder, "target");
+        backupSet.RestoreSecurePassword = SecureStringEx.ConvertFromString("secret");
+
+        var result = Run(p => control.RestoreBackup(p, backupSet, backupFile, new BackupFileObject(), target, true));
+
+        Assert.True(result.Success, result.ToString());
+        Assert.Equal("hello", File.ReadAllText(Assert.Single(Directory.GetFiles(target, "a.txt", SearchOption.AllDirectories))));
     }
 
     [Fact]

@@ -141,17 +141,21 @@ namespace MelsaRa.DiskImage.Shared.Logic.Backup
         }
 
         /// <summary>
-        /// The next backup of the set, named by the set's target templates; not yet made.
+        /// The next backup of the set, named by the set's target templates; not yet made. It never takes
+        /// the name of an existing file: while the name exists, a counter is added ("name_2.ext", ...).
         /// </summary>
         public BackupFile CreateNewBackupFile()
         {
             var extension = FileExtension;
             var defaultPath = TargetPath.GetDefaultTargetPath(BackupSettings.GetTargetFoldersSave).Path;
             var folder = TargetPath.ReplacePlaceholders(BackupSettings.TemplatePath, defaultPath, extension) ?? defaultPath;
-            var name = TargetPath.ReplacePlaceholders(BackupSettings.TemplateFileName, defaultPath, extension);
+            var name = TargetPath.ReplacePlaceholders(BackupSettings.TemplateFileName, defaultPath, extension) ?? Path.GetRandomFileName() + extension;
+            var filename = Path.Combine(folder, name);
+            for (int counter = 2; Network.NetworkAwareFile.Exists(filename); counter++)
+                filename = Path.Combine(folder, $"{Path.ChangeExtension(name, null)}_{counter}{Path.GetExtension(name)}");
             return new BackupFile
             {
-                Filename = Path.Combine(folder, name ?? Path.GetRandomFileName() + extension),
+                Filename = filename,
                 Description = Description,
                 Comments = Comments,
                 Compression = BackupSettings.Compression,

@@ -26,6 +26,12 @@ namespace MelsaRa.DiskImage.Shared.Logic.Backup
             AddRange(list);
         }
 
+        /// <summary>
+        /// The engine tells no partition type of a volume: each is a basic data partition, which can be
+        /// selected, backed up and be a restore or clone target.
+        /// </summary>
+        private const Region.RegionFlags DataVolume = Region.RegionFlags.BASICDATAPARTITION;
+
         private static List<DiskImagePartition> Enumerate(DiskImageEAL diskImageEAL, CancellationToken cancellationToken)
         {
             var list = new List<DiskImagePartition>();
@@ -46,7 +52,7 @@ namespace MelsaRa.DiskImage.Shared.Logic.Backup
                         DiskIndex = index, ParentDisk = disk, Name = volume.GetDriveLetter(), Path = volume.GetVolumeDeviceName(), Size = volume.GetSize(),
                         Free = volume.GetFreeSpace(), VolumeLabel = volume.GetLabel(), FileSystem = volume.GetFilesystem(), Model = disk.Model,
                         IsSystemVolume = volume.IsSystemVolume(), IsExternal = disk.IsExternal, IsUSBDrive = disk.IsUSBDrive, IsMounted = disk.IsMounted,
-                        StorageObjectVolume = volume,
+                        StorageObjectVolume = volume, RegionFlags = DataVolume,
                     });
                 }
                 foreach (var region in drive.GetRegions())
@@ -89,6 +95,7 @@ namespace MelsaRa.DiskImage.Shared.Logic.Backup
                         DiskIndex = i, ParentDisk = disk, Name = FileOpsRoot(volume.GetName()), Path = $@"{disk.Path}\{volume.GetID()}", Size = volume.GetSize(),
                         Free = volume.GetFreeSpace(), VolumeLabel = volume.GetLabel(), FileSystem = volume.GetFilesystem(), Model = disk.Model,
                         IsSystemVolume = volume.IsSystemVolume(), IsResidingInImage = true, IsInImageContained = true, ImageVolume = volume,
+                        RegionFlags = DataVolume,
                     });
                 }
                 Add(disk);

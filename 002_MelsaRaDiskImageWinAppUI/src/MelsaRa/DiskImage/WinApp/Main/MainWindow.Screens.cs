@@ -13,7 +13,9 @@ using MelsaRa.DiskImage.WinApp.UI.Clone;
 using MelsaRa.DiskImage.WinApp.UI.Dashboard;
 using MelsaRa.DiskImage.WinApp.UI.ManageBackups;
 using MelsaRa.DiskImage.WinApp.UI.Main.Support;
+using MelsaRa.DiskImage.WinApp.UI.Dialogs;
 using MelsaRa.DiskImage.WinApp.UI.Restore;
+using MelsaRa.DiskImage.WinApp.UI.Restore.Dialogs;
 using MelsaRa.Shared.Lib.Base.Settings;
 using Logging = MelsaRa.Shared.Lib.Base.Logging;
 using BackupSet = MelsaRa.DiskImage.Shared.Logic.Backup.BackupSet;
@@ -231,15 +233,32 @@ namespace MelsaRa.DiskImage.WinApp.Main
         }
 
         /// <summary>
-        /// A whole-PC restore is a restore of the image's drives.
+        /// A whole-PC restore is a restore of the image's drives. An encrypted backup asks for its
+        /// password first; without it the dashboard is shown again.
         /// </summary>
         private void ShowCreateRestore(BackupSet backupSet, BackupFile backupFile, BackupSetEventEnum restoreEvent)
         {
+            if (backupFile.IsAnyParentBackupEncrypted)
+            {
+                var passwordDialog = new PasswordDialog(PasswordDialog.PasswordDialogEnum.Verify) { Owner = this };
+                if (passwordDialog.ShowDialog() != true)
+                {
+                    ShowDashboard();
+                    return;
+                }
+                backupSet.RestoreSecurePassword = passwordDialog.SecurePassword;
+            }
+
             var control = new CreateRestoreControl(backupSet, backupFile) { MovePreviousCallback = () => ShowDashboard() };
             control.RestoreImageCallback = (set, file, linkage) =>
             {
                 var parameters = CreateParameters(taskResult => control.FinishRun(taskResult));
                 parameters.PrepareRestoreProcess = (s, f, size, target) => Dispatcher.Invoke(() => control.PrepareRestore(s, f, size, target));
+                parameters.OnDefineTargetVolumeSize = (sizeMin, sizeMax) => Dispatcher.Invoke(() =>
+                {
+                    var sizeDialog = new DefineTargetVolumeSizeDialog(sizeMin, sizeMax) { Owner = this };
+                    return sizeDialog.ShowDialog() == true ? sizeDialog.SelectedSize : (ulong?)null;
+                });
                 IsJobRunning = true;
                 SharedGlobals.DiskImageControl.RestoreImage(parameters, set, file, linkage);
             };

@@ -60,11 +60,13 @@ namespace MelsaRa.DiskImage.WinApp.Main
         /// <summary>
         /// Runs the scheduled backup of /BACKUP:&lt;guid&gt; without a window, or shows the dashboard
         /// and acts on a file given on the command line; the licence check runs in both cases.
+        /// The drive list is read first: every screen and the scheduled run take their drives from it.
         /// </summary>
-        public void Start()
+        public async void Start()
         {
             App app = (App)Application.Current;
             _appLicensing = new AppLicensing(this, TrialBarControl, RefreshLicense);
+            await app.RescanDisksAsync();
 
             if (App.Params.RunBackupInBackground)
             {
