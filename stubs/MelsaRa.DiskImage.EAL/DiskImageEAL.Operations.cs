@@ -188,9 +188,11 @@ public partial class DiskImageEAL
 
     internal static void ClearAbort() => abortRequested = false;
 
+    /// <summary>Runs one job between the global start and end callbacks; engine failures become error codes.</summary>
     private int Run(Area area, Func<int> operation)
     {
         Begin();
+        Raise(OnStartEALGlobalProcessing, 0);
         EngineException failure;
         try
         {
@@ -220,6 +222,10 @@ public partial class DiskImageEAL
         catch (Exception exc) when (exc is IOException or InvalidDataException)
         {
             failure = new EngineException(EngineErrors.ImageFileInvalid, exc.Message);
+        }
+        finally
+        {
+            Raise(OnEndEALGlobalProcessing, 100);
         }
         lastEngineError = failure.Error;
         lastNtStatus = failure.NtStatus;

@@ -2,7 +2,7 @@
 // (System.IO.DriveInfo) as disks with one volume each; images and file backups as zip archives.
 //
 // Disk enumeration (the API DiskImagePartitionCollection.Init/InitAsync uses):
-//   DriveList drives = eal.GetDrives();              // after RescanDisks(); one Drive per ready fixed/removable drive
+//   DriveList drives = eal.GetDrives();              // after RescanDisks(); one Drive per ready fixed/removable drive, then the mounted images
 //   foreach (Drive d in drives) { d.GetVolumes(); d.GetRegions(); d.GetSize(); d.GetModel(); d.GetDriveDeviceName(); }
 //   Volume: GetDriveLetter(), GetLabel(), GetSize(), GetFreeSpace(), GetFilesystem(), IsSystemVolume()
 //   Region: GetOffset(), GetSize(), GetFlags()   (the stand-in's disks have none)
@@ -59,8 +59,8 @@ public partial class DiskImageEAL
         Raise(OnInitializeStorageVolumes, 100);
     }
 
-    /// <summary>The machine's disks as found by the last RescanDisks.</summary>
-    public DriveList GetDrives() => [.. drives];
+    /// <summary>The machine's disks as found by the last RescanDisks, and the mounted images.</summary>
+    public DriveList GetDrives() => [.. drives, .. Mounter.Mounted];
 
     public void ClearIgnoredFiles() => ignoredFiles.Clear();
 

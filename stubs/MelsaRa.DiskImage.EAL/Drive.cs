@@ -36,16 +36,16 @@ public class Drive
 
     public bool IsMounted() => mountFolder != null && Directory.Exists(mountFolder);
 
-    /// <summary>Removes a mounted image's folder; 0 = OK.</summary>
+    /// <summary>Removes a mounted image's folder, and the disk from the list of mounted ones; 0 = OK.</summary>
     public uint? Unmount()
     {
-        if (!IsMounted())
-        {
-            return 0;
-        }
         try
         {
-            Directory.Delete(mountFolder!, true);
+            if (IsMounted())
+            {
+                Directory.Delete(mountFolder!, true);
+            }
+            Mounter.Unmounted(this);
             return 0;
         }
         catch (Exception exc) when (exc is IOException or UnauthorizedAccessException)

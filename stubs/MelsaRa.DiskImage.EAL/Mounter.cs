@@ -1,9 +1,31 @@
 // Stand-in for the imaging engine: "mounts" image volumes by extracting their files into a folder,
-// which then stands as a mounted disk (Drive.IsMounted/Unmount).
+// which then stands as a mounted disk (Drive.IsMounted/Unmount), listed with the machine's disks until unmounted.
 namespace MelsaRa.DiskImage.EAL.Lib;
 
 internal static class Mounter
 {
+    private static readonly List<Drive> mounted = [];
+
+    /// <summary>The disks mounted and not yet unmounted.</summary>
+    public static List<Drive> Mounted
+    {
+        get
+        {
+            lock (mounted)
+            {
+                return [.. mounted];
+            }
+        }
+    }
+
+    public static void Unmounted(Drive drive)
+    {
+        lock (mounted)
+        {
+            mounted.Remove(drive);
+        }
+    }
+
     public static Drive? Mount(string imageFile, string password, List<ImageVolume> volumes, string? targetLetter)
     {
         DiskImageEAL.ClearAbort();
@@ -28,7 +50,13 @@ internal static class Mounter
                 }
             });
             Directory.CreateDirectory(folder);
-            return new Drive(folder, null, folder);
+            var drive = new Drive(folder, null, folder);
+            lock (mounted)
+            {
+                mounted.RemoveAll(d => d.Volume.Root == folder);
+                mounted.Add(drive);
+            }
+            return drive;
         }
         catch (Exception exc) when (exc is EngineException or IOException or UnauthorizedAccessException or InvalidDataException or OperationCanceledException)
         {

@@ -84,6 +84,29 @@ public class RestoreTests : IDisposable
         Assert.Equal("world", File.ReadAllText(Path.Combine(target, "sub", "b.txt")));
     }
 
+    /// <summary>As the restore wizard runs it: its progress object, and a target with more room than the image, whose size the user picks.</summary>
+    [Fact]
+    public void ImageRestoredAsTheWizardRunsItTakesTheChosenSizeAndTimesTheJob()
+    {
+        var backupFile = Image();
+        var imageDrive = Assert.Single(backupFile.BackedUpVolumesInFile!, p => p.IsDrive).ImageDrive;
+        var linkage = new TargetSourceLinkageList { { new Drive(target), imageDrive } };
+        StatusImageRestore? status = null;
+        (ulong Min, ulong Max)? offered = null;
+        var parameters = new DiskImageControlParameters
+        {
+            PrepareRestoreProcess = (set, file, size, folder) => status = new StatusImageRestore(set.ID, size) { BackupFilenameToRestoreFrom = file.Filename, TargetFolder = folder },
+            OnDefineTargetVolumeSize = (min, max) => (offered = (min, max)).Value.Max,
+        };
+
+        var result = Run(p => control.RestoreImage(p, new BackupSet(), backupFile, linkage), parameters);
+
+        Assert.True(result.Success, result.ToString());
+        Assert.True(offered!.Value.Min < offered.Value.Max);
+        Assert.Equal("world", File.ReadAllText(Path.Combine(target, "sub", "b.txt")));
+        Assert.True(status!.TimeLog.Elapsed > TimeSpan.Zero);
+    }
+
     /// <summary>The file backup's drive and the image's drive are the tree; the image's volume "C:\" is a folder of the target.</summary>
     [Theory]
     [InlineData(false)]

@@ -434,6 +434,8 @@ namespace MelsaRa.DiskImage.WinApp.Main
         private void Window_SourceInitialized(object sender, EventArgs e)
         {
             this.SetPlacement(SharedConfig.UserSettings.WindowPosition, false);
+            // A second start of the program brings this window to the front.
+            MelsaRa.Shared.Lib.Controls.MetroWindow.Extensions.SingleInstanceEx.InitSingleInstance(this);
         }
 
         /// <summary>
