@@ -217,6 +217,9 @@ public partial class MonthsControl : UserControl
 
     private void UpdateComboBox(ComboBox comboBox)
     {
+        if (comboBox.Items.Count == 0)
+            return;
+
         // Gives true or false when all entries agree, and null (indeterminate) when mixed. For 3
         // of 12 months ticked, the result is null. With no entries beyond index 0, it also stays
         // null.
