@@ -424,6 +424,11 @@ public partial class SchedulingTabControl
         // blocked.
         EndDate.BlackoutDates.Clear();
         DateTime minEnd = StartDate.SelectedDate ?? DateTime.Now.Date;
+        // A selected end date that would fall inside the blocked range is moved to the first allowed day.
+        if (EndDate.SelectedDate < minEnd)
+        {
+            EndDate.SelectedDate = minEnd;
+        }
         EndDate.BlackoutDates.Add(new CalendarDateRange(DateTime.MinValue, minEnd.AddDays(-1)));
     }
 
