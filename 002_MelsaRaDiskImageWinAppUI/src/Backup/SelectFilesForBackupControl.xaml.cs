@@ -304,11 +304,15 @@ namespace MelsaRa.DiskImage.WinApp.UI.Backup
                         return;
                     }
 
-                    if(! string.IsNullOrEmpty(fileObject?.SourcePath))
-                    {
-                        RemoveFileObject(fileObject);
-                    }
+                }
 
+                if(! string.IsNullOrEmpty(fileObject?.SourcePath))
+                {
+                    RemoveFileObject(fileObject);
+                }
+
+                foreach (string path in pathList)
+                {
                     DIFOC.AddFileToBackup(path);
                 }
 
