@@ -209,6 +209,7 @@ namespace MelsaRa.DiskImage.WinApp.UI.Restore
             _validationCts?.Dispose();
             var cts = new CancellationTokenSource();
             _validationCts = cts;
+            var token = cts.Token;
             // Snapshot taken on the UI thread; the Task.Run bodies must not read TargetPath.Text
             // from a worker thread.
             string folderName = FolderName;
@@ -223,7 +224,7 @@ namespace MelsaRa.DiskImage.WinApp.UI.Restore
                         return new DriveInfoEx(folderName).IsValid;
                     }
                     catch { return false; }
-                }, cts.Token);
+                }, token);
 
                 if (!isValid)
                 {
@@ -244,7 +245,7 @@ namespace MelsaRa.DiskImage.WinApp.UI.Restore
                         return info.AvailableFreeSpace > RequiredSpace.Value;
                     }
                     catch { return true; /* Fallback, Prüfung abzielen */ }
-                }, cts.Token);
+                }, token);
 
                 // Checked after both awaits because cancellation may arrive while the worker runs,
                 // and Task.Run only observes the token before starting.
