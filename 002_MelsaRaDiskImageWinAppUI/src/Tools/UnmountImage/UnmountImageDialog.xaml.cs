@@ -19,12 +19,15 @@ namespace MelsaRa.DiskImage.WinApp.UI.Tools.UnmountImage
     public partial class UnmountImageDialog : Window
     {
         private Thread WorkerThread;
+        private bool IsClosed;
 
         public UnmountImageDialog()
         {
             InitializeComponent();
 
             WindowEx.CenterWindow(this);
+
+            Closed += (s, e) => IsClosed = true;
 
             Init();
         }
@@ -92,6 +95,8 @@ namespace MelsaRa.DiskImage.WinApp.UI.Tools.UnmountImage
                     success ? MessageBoxImage.Information : MessageBoxImage.Error, false);
 
                 // Setting DialogResult requires the dialog to have been opened with ShowDialog.
+                if (IsClosed)
+                    return;
                 DialogResult = success;
                 Close();
             });
