@@ -190,7 +190,7 @@ namespace MelsaRa.DiskImage.Shared.Configuration
         /// <summary>
         /// Is the list of known backup files empty?
         /// </summary>
-        public bool BackupWasNeverCreated { get { return (BackupSets == null); } }
+        public bool BackupWasNeverCreated { get { return (BackupSets == null || BackupSets.Count == 0); } }
         /// <summary>
         /// Is the list of known backup file containing one or more entries?
         /// </summary>
