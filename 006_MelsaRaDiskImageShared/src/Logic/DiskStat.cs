@@ -55,10 +55,10 @@ public class DiskStat
     /// </summary>
     public static void AnalyzeAll(IProgress<ProgressState>? progress, CancellationTokenSource cancellationToken)
     {
-        var system = new Thread(() => AnalyzeSystem(progress, cancellationToken));
+        var system = new Thread(() => { try { AnalyzeSystem(progress, cancellationToken); } catch { } });
         system.Start();
 
-        var analyzePrograms = new Thread(() => AnalyzePrograms(progress, cancellationToken));
+        var analyzePrograms = new Thread(() => { try { AnalyzePrograms(progress, cancellationToken); } catch { } });
         analyzePrograms.Start();
     }
 
@@ -353,9 +353,9 @@ public class DiskStat
     /// </summary>
     public static bool IsBitlockerEncrypted(char drive)
     {
-        // Any returned status, including 0 for unprotected, counts as encrypted, because a status
-        // exists only where the encryption provider lists the volume.
-        return GetProtectionStatus(drive) is not null;
+        // Only protected or locked counts as encrypted; the encryption provider also lists
+        // unencrypted volumes with status 0.
+        return GetProtectionStatus(drive) is "1" or "2";
     }
 
     private static void AnalyzeSystem(IProgress<ProgressState>? progress, CancellationTokenSource? cancellationToken)
@@ -436,10 +436,10 @@ public class DiskStat
 
         if (MemoryDumps)
         {
-            string dumpPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Windows), @"SoftwareDistribution\MiniDump");
+            string dumpPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Windows), "Minidump");
             if (Directory.Exists(dumpPath))
                 paths.Add(GetPath(DiskStatSubtype.MemoryDumps, dumpPath));
-            dumpPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Windows), @"SoftwareDistribution\LiveKernelReports");
+            dumpPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Windows), "LiveKernelReports");
             if (Directory.Exists(dumpPath))
                 paths.Add(GetPath(DiskStatSubtype.MemoryDumps, dumpPath));
             // Single files go to the Files list because Analyze walks Paths as directories.
