@@ -111,7 +111,7 @@ namespace MelsaRa.DiskImage.Shared.Logic.FileObjects
             {
                 // Pushes the value down to every loaded child, recursively; an indeterminate
                 // (null) value is pushed down too.
-                if ((IsFolder) && (Children != null) && (Children.Count > 0))
+                if ((IsFolderOrRoot) && (Children != null) && (Children.Count > 0))
                 {
                     // Iterates over a snapshot so a change to Children during the loop does not
                     // invalidate the enumeration.
