@@ -189,6 +189,7 @@ namespace MelsaRa.DiskImage.Shared.Logic
 
         public void StartOperation(Status.Operation operation)
         {
+            Operations.Add(new OperationTaskResult(operation));
             Report.StartOperation(operation);
         }
 
