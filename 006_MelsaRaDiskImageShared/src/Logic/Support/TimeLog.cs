@@ -44,8 +44,7 @@ public class TimeLog
     {
         if (GetByteCopiedCallback == null)
         {
-            // Both callbacks are checked here, but EstimateRemainingTime only ever reads the
-            // bytes-copied one.
+            // Both callbacks are checked here, and EstimateRemainingTime reads both.
             throw new Exception("GetByteCopiedCallback must not be null");
         }
 
@@ -65,13 +64,13 @@ public class TimeLog
         {
             double? percentage = null;
 
-            // The bytes-copied value is used directly as a percentage, with 100 meaning done. The
-            // total-bytes callback is required by Start but never read here.
+            // The bytes copied are turned into a percentage of the total bytes, with 100 meaning done.
             var progress = GetByteCopiedCallback?.Invoke();
+            var total = GetTotalBytesToBeCopiedCallback?.Invoke();
 
-			if (progress != null)
+			if (progress != null && total != null)
             {
-                percentage = progress.Value;
+                percentage = progress.Value * 100.0 / total.Value;
 
                 // At 100 or more the estimate is zero, and nothing is queued.
                 if (percentage >= 100)
