@@ -64,10 +64,9 @@ namespace MelsaRa.DiskImage.Shared.ViewModel
                 TargetList = new ObservableCollection<TargetItem>();
                 foreach (var item in diskImagePartitionViewModel.TargetList)
                 {
-                    // Only TargetPartition is carried over. IsNotAssignedTargetItem is not copied,
-                    // so a copied not-assigned entry relies on its null TargetPartition to behave
-                    // as unassigned.
-                    TargetList.Add(new TargetItem { TargetPartition = item.TargetPartition });
+                    // TargetPartition and IsNotAssignedTargetItem are carried over, so a copied
+                    // not-assigned entry stays enabled and unassigned.
+                    TargetList.Add(new TargetItem { TargetPartition = item.TargetPartition, IsNotAssignedTargetItem = item.IsNotAssignedTargetItem });
                 }
             }
 
@@ -960,6 +959,7 @@ namespace MelsaRa.DiskImage.Shared.ViewModel
                 if (FileFolderObject.Path != value)
                 {
                     FileFolderObject.Path = value;
+                    _FreeSpace = null;
                     RaisePropertyChanged(nameof(Path));
                     RaisePropertyChanged(nameof(FreeSpace));
                 }

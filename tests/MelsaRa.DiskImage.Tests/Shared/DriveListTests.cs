@@ -1,10 +1,11 @@
 using MelsaRa.DiskImage.EAL.Lib;
 using MelsaRa.DiskImage.Shared.Configuration;
 using MelsaRa.DiskImage.Shared.Logic.Backup;
+using MelsaRa.DiskImage.Shared.ViewModel;
 
 namespace MelsaRa.DiskImage.Tests.Shared;
 
-/// <summary>W2/W11: the drive list as the main app fills it from the engine (the program's one DiskImageControl), with a mounted image among the disks.</summary>
+/// <summary>W2/W7/W11: the drive list as the main app fills it from the engine (the program's one DiskImageControl), with a mounted image among the disks.</summary>
 [Collection(nameof(PortableData))]
 public class DriveListTests : IDisposable
 {
@@ -61,5 +62,24 @@ public class DriveListTests : IDisposable
         Assert.NotEmpty(disk.Children);
         Assert.All(disk.Children, volume => Assert.True(volume.Selected));
         Assert.Contains(disk, list.SelectedPartitions);
+    }
+
+    /// <summary>As the clone wizard's summary gets it: the sources with a chosen target, copied; one target fits.</summary>
+    [Fact]
+    public void CopiedSourceKeepsItsTargetListVisible()
+    {
+        var sources = new DiskImagePartitionCollectionViewModel(list.Where(p => p.IsDrive && !p.IsMounted).Take(1).ToList());
+        var source = Assert.IsType<DiskImagePartitionViewModel>(Assert.Single(sources));
+        var targets = new DiskImagePartitionCollectionViewModel(list.Where(p => p.IsDrive).ToList());
+        foreach (var target in targets.OfType<DiskImagePartitionViewModel>())
+        {
+            target.Enabled = target.DiskImagePartition.IsMounted;
+        }
+        source.InitTargetList(targets);
+        source.SelectedTargetItem = source.TargetList.Single(t => t.IsAssigned && t.IsItemEnabled);
+
+        var summary = new DiskImagePartitionCollectionViewModel(sources.Where(p => p.SelectedTargetItem?.TargetPartition != null).Cast<DiskImagePartitionViewModel>().ToList());
+
+        Assert.True(Assert.IsType<DiskImagePartitionViewModel>(Assert.Single(summary)).IsTargetListVisible);
     }
 }
