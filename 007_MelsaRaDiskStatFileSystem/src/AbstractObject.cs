@@ -47,7 +47,7 @@ namespace MelsaRa.DiskStat.FileSystem
         /// <summary>
         /// A sub-root groups volumes and adds nothing to a child's FullPath.
         /// </summary>
-        public Boolean IsSubRoot => (this.IsComputer || this.IsLocalDrives || this.IsNetworkDrives || this.IsLoadedDrives);
+        public Boolean IsSubRoot => (this.IsComputer || this.IsLocalDrives || this.IsNetworkDrives || this.IsLoadedDrives || this.IsLoadedImages);
 
         public String Name { get; set; } = String.Empty;
         /// <summary>
