@@ -1,4 +1,6 @@
 using MelsaRa.DiskImage.EAL.Lib;
+using System;
+using System.Runtime.ExceptionServices;
 using System.Threading;
 
 namespace MelsaRa.DiskStat.FileSystem
@@ -29,14 +31,23 @@ namespace MelsaRa.DiskStat.FileSystem
         public static void Start()
         {
             // Run DiskImage initialization on a background thread
+            ExceptionDispatchInfo? initError = null;
             DiskImageInitThread = new Thread(() =>
             {
-                DiskImageEAL = new DiskImageEAL(null, null);
-                DiskImageInitialized = true;
+                try
+                {
+                    DiskImageEAL = new DiskImageEAL(null, null);
+                    DiskImageInitialized = true;
+                }
+                catch (Exception ex)
+                {
+                    initError = ExceptionDispatchInfo.Capture(ex);
+                }
             });
 
             DiskImageInitThread.Start();
             DiskImageInitThread.Join(); // Wait for initialization to complete
+            initError?.Throw();
         }
     }
 }
