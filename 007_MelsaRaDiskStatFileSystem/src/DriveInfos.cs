@@ -31,9 +31,12 @@ namespace MelsaRa.DiskStat.FileSystem
                     // Native volumes are queried live, so the values reflect the current state of
                     // the drive.
                     DriveInfo? di = new DriveInfo(volume.LogicalDiskVolume);
-                    TotalSize = di.TotalSize;
-                    AvailableFreeSpace = di.AvailableFreeSpace;
-                    VolumeLabel = di.VolumeLabel;
+                    if (di.IsReady)
+                    {
+                        TotalSize = di.TotalSize;
+                        AvailableFreeSpace = di.AvailableFreeSpace;
+                        VolumeLabel = di.VolumeLabel;
+                    }
                 }
             }
         }
