@@ -81,22 +81,22 @@ namespace MelsaRa.DiskImage.WinApp.UI.Restore
 
     private void InitCallbacks()
     {
-      this.InitControl((BaseControl) this.SelectImagesToTargetsControl);
-      this.InitControl((BaseControl) this.SelectFilesToRestoreFromBackupControl);
-      this.InitControl((BaseControl) this.SummaryRestoreControl);
-      this.InitControl((BaseControl) this.RestoreProgressControl);
+      this.InitControl(this.SelectImagesToTargetsControl);
+      this.InitControl(this.SelectFilesToRestoreFromBackupControl);
+      this.InitControl(this.SummaryRestoreControl);
+      this.InitControl(this.RestoreProgressControl);
       this.InitWizardCallbacks();
     }
 
     private void InitWizardCallbacks()
     {
-      this.WizardNavigation.MoveNextCallback = new Action(this.MoveNext);
-      this.WizardNavigation.MovePreviousCallback = new Action(this.MovePrevious);
-      this.WizardNavigation.CancelCallback = new Action(this.CancelCallback);
-      this.WizardNavigation.CloseCallback = new Action(this.CloseCallback);
+      this.WizardNavigation.MoveNextCallback = this.MoveNext;
+      this.WizardNavigation.MovePreviousCallback = this.MovePrevious;
+      this.WizardNavigation.CancelCallback = this.CancelCallback;
+      this.WizardNavigation.CloseCallback = this.CloseCallback;
       // Cancel from the main window uses the same confirmation path as the wizard's cancel button.
       // Without a main window instance, only the wizard button cancels.
-      MainWindow.Instance?.SetCancelCallback(new Action(this.CancelCallback));
+      MainWindow.Instance?.SetCancelCallback(this.CancelCallback);
     }
 
     private void InitControl(BaseControl baseControl)
@@ -104,9 +104,9 @@ namespace MelsaRa.DiskImage.WinApp.UI.Restore
       baseControl.SetTitleCallback = this.SetTitleCallback;
       // The lambda captures this particular child, so each child refreshes the wizard buttons for
       // itself rather than for whichever tab is showing.
-      baseControl.UpdateButtonsCallback = (Action) (() => this.WizardNavigation.UpdateWizardButtons(baseControl));
-      baseControl.MoveNextCallback = new Action(this.MoveNext);
-      baseControl.MovePreviousCallback = new Action(this.MovePrevious);
+      baseControl.UpdateButtonsCallback = () => this.WizardNavigation.UpdateWizardButtons(baseControl);
+      baseControl.MoveNextCallback = this.MoveNext;
+      baseControl.MovePreviousCallback = this.MovePrevious;
     }
 
     public void PrepareRestore(
@@ -208,7 +208,7 @@ namespace MelsaRa.DiskImage.WinApp.UI.Restore
 
     private void SetStage(CreateRestoreControl.CreateRestoreStage stage)
     {
-      this.CurrentStage = new CreateRestoreControl.CreateRestoreStage?(stage);
+      this.CurrentStage = stage;
       switch (stage)
       {
         case CreateRestoreControl.CreateRestoreStage.SelectImagesToTargets:
@@ -224,14 +224,14 @@ namespace MelsaRa.DiskImage.WinApp.UI.Restore
           // imgViewModel stays null for file restore. Only drive restore passes a partition view
           // model to the summary.
           ulong estimatedDataSize = 0;
-          DiskImagePartitionCollectionViewModel imgViewModel = (DiskImagePartitionCollectionViewModel) null;
+          DiskImagePartitionCollectionViewModel imgViewModel = null;
           if (this.IsRestoreDrives)
           {
             estimatedDataSize = this.SelectedBackupFile.Size;
             imgViewModel = this.SelectImagesToTargetsControl.RestoreListControl.SourceToTargetDIPCVM;
           }
           else if (this.IsRestoreFiles)
-            estimatedDataSize = !this.SelectFilesToRestoreFromBackupControl.DoRestoreAllFiles ? (ulong) (this.SelectFilesToRestoreFromBackupControl.DiskBackupDrives?.AllSelectedChildren?.Sum<BackupFileObject>((Func<BackupFileObject, long>) (p => p.Length))).GetValueOrDefault() : this.SelectedBackupFile.Size;
+            estimatedDataSize = !this.SelectFilesToRestoreFromBackupControl.DoRestoreAllFiles ? (ulong) (this.SelectFilesToRestoreFromBackupControl.DiskBackupDrives?.AllSelectedChildren?.Sum(p => p.Length)).GetValueOrDefault() : this.SelectedBackupFile.Size;
           ManageBackups.BackupSetEventEnum? backupSetEventEnum = this.BackupSetEventEnum;
           // The summary is only refreshed once the mode is known. It starts from the last restore
           // path in the user settings.
@@ -255,10 +255,7 @@ namespace MelsaRa.DiskImage.WinApp.UI.Restore
       if (this.RestoreProgressControl.AskUserForCancel())
       {
         // FinishedCallback gets true after a confirmed cancel and false on close.
-        Action<bool> finishedCallback = this.FinishedCallback;
-        if (finishedCallback == null)
-          return;
-        finishedCallback(true);
+        this.FinishedCallback?.Invoke(true);
       }
       else
         this.WizardNavigation.EnableCancelButton(true);
@@ -266,10 +263,7 @@ namespace MelsaRa.DiskImage.WinApp.UI.Restore
 
     private void CloseCallback()
     {
-      Action<bool> finishedCallback = this.FinishedCallback;
-      if (finishedCallback == null)
-        return;
-      finishedCallback(false);
+      this.FinishedCallback?.Invoke(false);
     }
 
     public enum CreateRestoreStage

@@ -23,9 +23,9 @@ namespace MelsaRa.DiskImage.WinApp.UI.Restore
     public void Init(BackupSet backupSet)
     {
       this.BackupSet = backupSet;
-      this.ImageListControl.DataContext = (object) new BackupFileCollectionViewModel(this.BackupSet, this.BackupSet.BackupFiles);
+      this.ImageListControl.DataContext = new BackupFileCollectionViewModel(this.BackupSet, this.BackupSet.BackupFiles);
       this.ImageListControl.UpdateDataContext();
-      this.ImageListControl.Init(new Action(this.OpenRestoreInfoDialog), new Action(this.UpdateButtons), new Func<object, bool>(this.FilterItem), new Action<bool>(this.NoItemsFoundCallback));
+      this.ImageListControl.Init(this.OpenRestoreInfoDialog, this.UpdateButtons, this.FilterItem, this.NoItemsFoundCallback);
     }
 
     private void NoItemsFoundCallback(bool value)
@@ -34,9 +34,7 @@ namespace MelsaRa.DiskImage.WinApp.UI.Restore
 
     private void UpdateButtons()
     {
-      Action updateButtonsCallback = this.UpdateButtonsCallback;
-      if (updateButtonsCallback != null)
-        updateButtonsCallback();
+      this.UpdateButtonsCallback?.Invoke();
       // The info button uses the same condition as Next.
       this.RestoreInfo.IsEnabled = this.ImageListControl.IsOnlyOneBackupSelected;
     }
@@ -62,7 +60,7 @@ namespace MelsaRa.DiskImage.WinApp.UI.Restore
     /// <summary>
     /// Null unless exactly one backup is selected and the set has a file list.
     /// </summary>
-    public BackupFileViewModel GetSelectedBackupFileViewModel => this.BackupSet?.BackupFiles == null || !this.ImageListControl.IsOnlyOneBackupSelected || this.ImageListControl.SelectedItem == null ? (BackupFileViewModel) null : this.ImageListControl.SelectedItem;
+    public BackupFileViewModel GetSelectedBackupFileViewModel => this.BackupSet?.BackupFiles == null || !this.ImageListControl.IsOnlyOneBackupSelected || this.ImageListControl.SelectedItem == null ? null : this.ImageListControl.SelectedItem;
 
     public BackupFile GetSelectedBackupFile => this.GetSelectedBackupFileViewModel?.BackupFile;
   }

@@ -24,8 +24,7 @@ namespace MelsaRa.DiskImage.WinApp.UI.Restore
     /// </summary>
     public override bool IsNextEnabled()
     {
-      bool? isChecked = this.SelectFiles_AllFiles.IsChecked;
-      return !isChecked.GetValueOrDefault() ? this.DiskBackupDrives?.AtLeastOneChildSelected ?? false : isChecked.GetValueOrDefault();
+      return this.SelectFiles_AllFiles.IsChecked.GetValueOrDefault() || (this.DiskBackupDrives?.AtLeastOneChildSelected ?? false);
     }
 
     private string SelectedPath { get; set; } = string.Empty;
@@ -57,7 +56,7 @@ namespace MelsaRa.DiskImage.WinApp.UI.Restore
       // The tree is rebuilt on every Init, so a selection from an earlier backup does not carry
       // over.
       this.ResetDiskBackupDrives();
-      this.SelectFiles_AllFiles.IsChecked = new bool?(true);
+      this.SelectFiles_AllFiles.IsChecked = true;
       if (!string.IsNullOrEmpty(this.BackupFile.Description))
       {
         this.DescriptionText.Text = this.BackupFile.Description;
@@ -76,17 +75,14 @@ namespace MelsaRa.DiskImage.WinApp.UI.Restore
     {
       // The root is an AllDrives node with no parent. Its empty children make
       // AtLeastOneChildSelected false until files are picked.
-      this.DiskBackupDrives = new BackupFileObject((MelsaRa.DiskStat.FileSystem.AbstractObject) new MelsaRa.DiskStat.FileSystem.AbstractFile(MelsaRa.DiskStat.FileSystem.AbstractObjectType.AllDrives, (MelsaRa.DiskStat.FileSystem.AbstractObject) null), (BackupFileObject) null);
+      this.DiskBackupDrives = new BackupFileObject(new MelsaRa.DiskStat.FileSystem.AbstractFile(MelsaRa.DiskStat.FileSystem.AbstractObjectType.AllDrives, null), null);
       this.DiskBackupDrives.CreateEmptyChildren();
     }
 
     private void UpdateButtons()
     {
-      TextBlockHelper.SetFormattedText((DependencyObject) this.RestoreDialog_SelectFiles_Status, StatsHelper.GetStatsString(this.DiskBackupDrives));
-      Action updateButtonsCallback = this.UpdateButtonsCallback;
-      if (updateButtonsCallback == null)
-        return;
-      updateButtonsCallback();
+      TextBlockHelper.SetFormattedText(this.RestoreDialog_SelectFiles_Status, StatsHelper.GetStatsString(this.DiskBackupDrives));
+      this.UpdateButtonsCallback?.Invoke();
     }
 
     private void SelectFiles_Group_ApplyChanged(object sender, RoutedEventArgs e) => this.UpdateDataGridStatus();
@@ -103,12 +99,12 @@ namespace MelsaRa.DiskImage.WinApp.UI.Restore
       if (this.BackupFile == null)
         return;
       RestoreSelectFilesDialog selectFilesDialog = new RestoreSelectFilesDialog(this.BackupFile, this.DiskBackupDrives, this.Password);
-      bool flag = selectFilesDialog.ShowDialog().GetValueOrDefault();
+      bool keepSelection = selectFilesDialog.ShowDialog().GetValueOrDefault();
       // The selection is reset only when the dialog returns false and its scan was cancelled. Any
       // other close keeps what the dialog put into DiskBackupDrives.
-      if (!flag && !selectFilesDialog.ScanWasCancelled)
-        flag = !flag;
-      if (!flag)
+      if (!keepSelection && !selectFilesDialog.ScanWasCancelled)
+        keepSelection = !keepSelection;
+      if (!keepSelection)
         this.ResetDiskBackupDrives();
       this.UpdateButtons();
     }

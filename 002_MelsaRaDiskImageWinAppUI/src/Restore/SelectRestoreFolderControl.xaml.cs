@@ -54,8 +54,7 @@ namespace MelsaRa.DiskImage.WinApp.UI.Restore
                 {
                     // Any exception from DriveInfoEx, including unexpected types, counts as an
                     // invalid path here.
-                    var result = new DriveInfoEx(FolderName)?.IsValid;
-                    return (bool)result!;
+                    return new DriveInfoEx(FolderName).IsValid;
                 }
                 catch (ArgumentException)
                 {

@@ -126,7 +126,7 @@ public partial class ToolsListControl : BaseControl
     {
         CheckAndRepairParameters parameters = new CheckAndRepairParameters();
         parameters.ProductName = MelsaRa.DiskImage.Resources.Properties.Resources.ApplicationName;
-        parameters.HelpID = 219;
+        parameters.HelpID = SharedGlobals.HelpID_CheckAndRepairControl;
 
         CheckAndRepairControl.ShowDialog(parameters);
     }

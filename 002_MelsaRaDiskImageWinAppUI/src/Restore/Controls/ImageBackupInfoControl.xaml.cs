@@ -184,10 +184,10 @@ namespace MelsaRa.DiskImage.WinApp.UI.Restore.Controls
             // rows have Auto height and nothing placed in them, so they take no space.
             foreach (var i in backupInfos.Where(p => p.IsVisible))
             {
-                var row2 = new RowDefinition();
-                row2.Height = System.Windows.GridLength.Auto;
+                var rowDefinition = new RowDefinition();
+                rowDefinition.Height = System.Windows.GridLength.Auto;
 
-                InfoMainGrid.RowDefinitions.Add(row2);
+                InfoMainGrid.RowDefinitions.Add(rowDefinition);
 
 #pragma warning disable CS0618 // Typ oder Element ist veraltet
                 MelsaRa.Shared.Lib.Base.Logging.Internals.Log?.Debug("Showing element '{0}'", i.Label);

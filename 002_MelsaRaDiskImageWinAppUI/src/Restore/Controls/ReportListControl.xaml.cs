@@ -132,11 +132,11 @@ namespace MelsaRa.DiskImage.WinApp.UI.Restore.Controls
 		{
 			// True when the grid has rows. The grid then shows and the empty hint hides, and the
 			// host callback gets this same value.
-			bool placeholderVisibility = DataGrid.Items.Count != 0;
-			this.NoItemsFoundCallback?.Invoke(placeholderVisibility);
+			bool listIsNotEmpty = DataGrid.Items.Count != 0;
+			this.NoItemsFoundCallback?.Invoke(listIsNotEmpty);
 
-			this.ReportListControlGrid.Visibility = placeholderVisibility ? Visibility.Visible : Visibility.Hidden;
-			this.ReportListControlGrid_Empty.Visibility = placeholderVisibility ? Visibility.Hidden : Visibility.Visible;
+			this.ReportListControlGrid.Visibility = listIsNotEmpty ? Visibility.Visible : Visibility.Hidden;
+			this.ReportListControlGrid_Empty.Visibility = listIsNotEmpty ? Visibility.Hidden : Visibility.Visible;
 
 		}
 

@@ -158,7 +158,7 @@ public partial class RestoreInfoDialog
 
         // The switch keys on the x:Name of the TabItem. Renaming a tab in ImageBackupInfoControl
         // makes it fall to the default case, and nothing is copied.
-        var activeTab = selectedTab.Name as string;
+        var activeTab = selectedTab.Name;
         Internals.Log?.Debug("RestoreInfoDialog.GetActiveTabContent: Active tab is {0}", activeTab);
 
         switch (activeTab)
@@ -495,16 +495,16 @@ public partial class RestoreInfoDialog
         {
             DependencyObject? child = VisualTreeHelper.GetChild(parent, i);
 
-            if (child is T children)
+            if (child is T typedChild)
             {
                 if (name == null)
                 {
-                    return children;
+                    return typedChild;
                 }
 
                 if (child is FrameworkElement frameworkElement && frameworkElement.Name == name)
                 {
-                    return children;
+                    return typedChild;
                 }
             }
 

@@ -306,7 +306,7 @@ namespace MelsaRa.DiskImage.WinApp.UI.Tools.ConvertToVirtualDisk
             // Manage result
             var progressResult = new Progress<(    // Tuple
                 int percentDone,                                // Field
-                bool? validationResult                      // Field
+                bool? conversionResult                      // Field
                 )>(progressState =>                                // Action block of tuple
                 {
                     // Progress<T> is built here on the UI thread, so this callback runs there and
@@ -316,7 +316,7 @@ namespace MelsaRa.DiskImage.WinApp.UI.Tools.ConvertToVirtualDisk
 
                     // Cancellation is checked first, so a cancelled run shows the cancelled
                     // message instead of a success or failure message.
-                    if (progressState.validationResult != null && CancellationToken?.IsCancellationRequested == true)
+                    if (progressState.conversionResult != null && CancellationToken?.IsCancellationRequested == true)
                     {
                         // - Confirm outcome with a message-box
                         MessageBoxEx.Show(Properties.Tools.ConvertToVirtualDiskDialog_Msg_ConversionCancelled, Properties.Tools.ConvertToVirtualDiskDialog_Msg_ConversionCancelled_Title, MessageBoxButton.OK, MessageBoxImage.Information);
@@ -324,11 +324,11 @@ namespace MelsaRa.DiskImage.WinApp.UI.Tools.ConvertToVirtualDisk
                         // Recover button-state
                         UpdateButtons(reset: true);
                     }
-                    else if (progressState.validationResult != null)
+                    else if (progressState.conversionResult != null)
                     {
-                        // A null validationResult marks an ordinary progress tick; only a true or
+                        // A null conversionResult marks an ordinary progress tick; only a true or
                         // false ends the run.
-                        var isSuccessful = progressState.validationResult ?? false;
+                        var isSuccessful = progressState.conversionResult ?? false;
 
                         var resultText = (isSuccessful ? string.Format(Properties.Tools.ConvertToVirtualDiskDialog_Msg_ConversionSucceeded, sourceFilename, targetFilename) :
                                                          string.Format(Properties.Tools.ConvertToVirtualDiskDialog_Msg_ConversionFailed, sourceFilename));
@@ -362,7 +362,7 @@ namespace MelsaRa.DiskImage.WinApp.UI.Tools.ConvertToVirtualDisk
         /// <param name="sourceFilename"></param>
         /// <param name="password"></param>
         /// <param name="targetFilename"></param>
-        private void DoProcessing(IProgress<(int percentDone, bool? validationResult)> progress, string sourceFilename, SecureString? password, string targetFilename)
+        private void DoProcessing(IProgress<(int percentDone, bool? conversionResult)> progress, string sourceFilename, SecureString? password, string targetFilename)
         {
             try
             {
