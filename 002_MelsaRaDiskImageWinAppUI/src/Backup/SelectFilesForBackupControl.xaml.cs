@@ -25,11 +25,11 @@ namespace MelsaRa.DiskImage.WinApp.UI.Backup
     {
         BackupSet BackupSet;
 
-        DiskImageFileObjectCollection DIFOC => SharedGlobals.DiskImageControl.DiskImageFileObjectList;
+        DiskImageFileObjectCollection DiskImageFileObjectList => SharedGlobals.DiskImageControl.DiskImageFileObjectList;
 
         public override bool IsNextEnabled()
         {
-            return DIFOC.AnySelectedAndAnalysisCompleted;
+            return DiskImageFileObjectList.AnySelectedAndAnalysisCompleted;
         }
 
         public override bool IsPreviousCancel()
@@ -53,10 +53,10 @@ namespace MelsaRa.DiskImage.WinApp.UI.Backup
             BackupSet = backupSet;
             // UpdateDataContext returns early unless DataContext is the collection, so DataContext
             // must be set first.
-            DataContext = DIFOC;
+            DataContext = DiskImageFileObjectList;
             UpdateDataContext();
 
-            DIFOC.Init(BackupSet, ScanCompletedCallback, true, true);
+            DiskImageFileObjectList.Init(BackupSet, ScanCompletedCallback, true, true);
 
             UpdateFoldersButtons();
         }
@@ -85,13 +85,13 @@ namespace MelsaRa.DiskImage.WinApp.UI.Backup
         {
             // Changing IsChecked in code raises Checked or Unchecked, which runs SelectAll. Its
             // second UpdateButtons sets the same value, raises nothing, and ends the cycle.
-            DataGrid_MarkAllCheckBox.IsChecked = DIFOC.Selected;
+            DataGrid_MarkAllCheckBox.IsChecked = DiskImageFileObjectList.Selected;
 
             //buttons
             UpdateButtonsCallback?.Invoke();
 
             // The hint shares grid row 0 with the DataGrid. Only one of them is visible at a time.
-            if (DIFOC.Count == 0)
+            if (DiskImageFileObjectList.Count == 0)
             {
                 DataGrid.Visibility = Visibility.Hidden;
                 NoFilesAndFoldersAvailable.Visibility = System.Windows.Visibility.Visible;
@@ -156,7 +156,7 @@ namespace MelsaRa.DiskImage.WinApp.UI.Backup
         List<string> GetListOfBackupDrives()
         {
             // Callers always get a list, empty when no volume has selected items.
-            return DIFOC.VolumesWithSelectedFileObjects ?? new List<string>();
+            return DiskImageFileObjectList.VolumesWithSelectedFileObjects ?? new List<string>();
         }
 
         private void DataGrid_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
@@ -210,13 +210,13 @@ namespace MelsaRa.DiskImage.WinApp.UI.Backup
         {
             if (BackupSet != null)
             {
-                DIFOC.Init(BackupSet, ScanCompletedCallback, false, false);
+                DiskImageFileObjectList.Init(BackupSet, ScanCompletedCallback, false, false);
                 // The backup set and the saved user settings each receive their own
                 // SettingsEx.Clone result of the current list, so the set and the settings do not
                 // hold the collection's live list.
-                BackupSet.BackupSettings.UserDefinedFoldersToBackup = SettingsEx.Clone(DIFOC.AllFilesAndFolders);
+                BackupSet.BackupSettings.UserDefinedFoldersToBackup = SettingsEx.Clone(DiskImageFileObjectList.AllFilesAndFolders);
 
-                SharedConfig.UserSettings.BackupSettings.UserDefinedFoldersToBackup = SettingsEx.Clone(DIFOC.AllFilesAndFolders);
+                SharedConfig.UserSettings.BackupSettings.UserDefinedFoldersToBackup = SettingsEx.Clone(DiskImageFileObjectList.AllFilesAndFolders);
                 // Saved on every add, edit, remove and reset, so the list survives a restart even
                 // if the wizard is cancelled.
                 SharedConfig.UserSettings.Save(false);
@@ -236,7 +236,7 @@ namespace MelsaRa.DiskImage.WinApp.UI.Backup
             Remove.IsEnabled = oneSelected;
             AddFolder.IsEnabled = true;
             // Reset stays enabled while there is either a list to clear or defaults to restore.
-            Reset.IsEnabled = DIFOC.Count > 0 || BackupSettings.DefaultLibraryFolders.Count > 0;
+            Reset.IsEnabled = DiskImageFileObjectList.Count > 0 || BackupSettings.DefaultLibraryFolders.Count > 0;
         }
 
         private void Remove_Click(object sender, RoutedEventArgs e)
@@ -263,7 +263,7 @@ namespace MelsaRa.DiskImage.WinApp.UI.Backup
 
         private void RemoveFileObject(DiskImageFileObject fileObject)
         {
-            DIFOC.Remove(fileObject);
+            DiskImageFileObjectList.Remove(fileObject);
         }
 
         private void BrowseForFiles(DiskImageFileObject fileObject)
@@ -292,7 +292,7 @@ namespace MelsaRa.DiskImage.WinApp.UI.Backup
                 {
                     // All checks run before the edited item is removed, so a refused path leaves
                     // the original entry in place. The first refused path ends the whole pick.
-                    if (DIFOC.FindExistingFileObject(path) != null)
+                    if (DiskImageFileObjectList.FindExistingFileObject(path) != null)
                     {
                         MelsaRa.Shared.Lib.UI.Dialogs.MessageBoxEx.Show(string.Format(MelsaRa.DiskImage.Resources.Properties.Resources.FoldersControl_Msg_AddFile_AlreadyExists, path), MelsaRa.DiskImage.Resources.Properties.Resources.FoldersControl_Msg_AddFile_AlreadyExists_Title, MessageBoxButton.OK, MessageBoxImage.Information);
                         return;
@@ -313,7 +313,7 @@ namespace MelsaRa.DiskImage.WinApp.UI.Backup
 
                 foreach (string path in pathList)
                 {
-                    DIFOC.AddFileToBackup(path);
+                    DiskImageFileObjectList.AddFileToBackup(path);
                 }
 
                 UpdateScan();
@@ -337,7 +337,7 @@ namespace MelsaRa.DiskImage.WinApp.UI.Backup
                 return;
             }
 
-            if (DIFOC.FindExistingFileObject(path) != null)
+            if (DiskImageFileObjectList.FindExistingFileObject(path) != null)
             {
                 MelsaRa.Shared.Lib.UI.Dialogs.MessageBoxEx.Show(string.Format(MelsaRa.DiskImage.Resources.Properties.Resources.FoldersControl_Msg_AddFolder_AlreadyExists, path), MelsaRa.DiskImage.Resources.Properties.Resources.FoldersControl_Msg_AddFolder_AlreadyExists_Title, MessageBoxButton.OK, MessageBoxImage.Information);
                 return;
@@ -356,7 +356,7 @@ namespace MelsaRa.DiskImage.WinApp.UI.Backup
                 RemoveFileObject(fileObject);
             }
 
-            DIFOC.AddFolderToBackup(path);
+            DiskImageFileObjectList.AddFolderToBackup(path);
 
             UpdateScan();
         }
@@ -368,10 +368,10 @@ namespace MelsaRa.DiskImage.WinApp.UI.Backup
             {
                 using (new WaitCursor())
                 {
-                    DIFOC.Clear();
+                    DiskImageFileObjectList.Clear();
                     // Reset replaces the whole list with the default library folders rather than
                     // merging them in.
-                    DIFOC.AddRange(BackupSettings.DefaultLibraryFolders);
+                    DiskImageFileObjectList.AddRange(BackupSettings.DefaultLibraryFolders);
 
                     UpdateScan();
                 }

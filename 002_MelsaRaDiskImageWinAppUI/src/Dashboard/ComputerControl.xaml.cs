@@ -93,9 +93,7 @@ namespace MelsaRa.DiskImage.WinApp.UI.Dashboard
             {
                 try
                 {
-                    string osDescription = string.Empty;
-
-                    osDescription = SystemInfo.ProductName;
+                    string osDescription = SystemInfo.ProductName;
                     if (!string.IsNullOrEmpty(SystemInfo.ReleaseId))
                     {
                         osDescription += " " + SystemInfo.ReleaseId;

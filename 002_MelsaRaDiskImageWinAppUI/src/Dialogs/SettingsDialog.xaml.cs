@@ -399,14 +399,14 @@ namespace MelsaRa.DiskImage.WinApp.UI.Dialogs
             this.ExecutionPolicy_IncrementalBackup_ComboBox_Label.IsEnabled = this.ExecutionPolicy_IncrementalBackup_ComboBox.IsEnabled = this.ExecutionPolicy_IncrementalBackup.IsChecked == true;
         }
 
-        private void InitExecutionPolicy(DiskImage.Shared.Configuration.Settings.ExecutionPolicy retentionPolicy)
+        private void InitExecutionPolicy(DiskImage.Shared.Configuration.Settings.ExecutionPolicy executionPolicy)
         {
             // Index i holds the value i + 1, so the choices are 1 to 100.
             for (int i = 0; i < 100; i++) { this.ExecutionPolicy_IncrementalBackup_ComboBox.Items.Add(i + 1); }
-            this.ExecutionPolicy_IncrementalBackup.IsChecked = retentionPolicy.FullEveryNIncrementalEnabled;
+            this.ExecutionPolicy_IncrementalBackup.IsChecked = executionPolicy.FullEveryNIncrementalEnabled;
             // Counts of 1 or less select index 0 (value 1). A count of 5 selects index 4, which
             // shows 5 and is saved back as 4 + 1 = 5.
-            this.ExecutionPolicy_IncrementalBackup_ComboBox.SelectedIndex = retentionPolicy.FullEveryNIncrementalCount > 1 ? retentionPolicy.FullEveryNIncrementalCount - 1 : 0;
+            this.ExecutionPolicy_IncrementalBackup_ComboBox.SelectedIndex = executionPolicy.FullEveryNIncrementalCount > 1 ? executionPolicy.FullEveryNIncrementalCount - 1 : 0;
             this.UpdateExecutionPolicy();
         }
 

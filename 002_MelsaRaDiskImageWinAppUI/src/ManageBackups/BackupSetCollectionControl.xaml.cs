@@ -138,8 +138,8 @@ namespace MelsaRa.DiskImage.WinApp.UI.ManageBackups
         //============================================================================
         private void InitReportListControl()
         {
-            var backupSetCollectionViewModel = new ReportFileCollectionViewModel(SharedConfig.GlobalSettings.BackupSets);
-            ReportListControl.DataContext = backupSetCollectionViewModel;
+            var reportFileCollectionViewModel = new ReportFileCollectionViewModel(SharedConfig.GlobalSettings.BackupSets);
+            ReportListControl.DataContext = reportFileCollectionViewModel;
             ReportListControl.UpdateDataContext();
 
             ReportListControl.Init(ShowReport, UpdateButtons, FilterItem, 
@@ -178,17 +178,17 @@ namespace MelsaRa.DiskImage.WinApp.UI.ManageBackups
 
             if (backupPath != null)
             {
-                (BackupSet backupSet, BackupFile backupFile)? val = 
+                (BackupSet backupSet, BackupFile backupFile)? importedBackup = 
                     MainWindow.Instance?.LoadOrImportBackupFile(backupPath, false);
                 // Also null when MainWindow.Instance is null.
-                if (val != null)
+                if (importedBackup != null)
                 {
                     // Refreshes first so the list holds the imported set. The set is wrapped in a
                     // new BackupSetViewModel because only that type opens the one-backup stage.
                     Refresh();
 
                     BackupSetSelectedCallback?.Invoke(BackupSetEventEnum.Manage, 
-                        new BackupSetViewModel(val.Value.Item1));
+                        new BackupSetViewModel(importedBackup.Value.Item1));
                 }
             }
         }

@@ -82,10 +82,9 @@ namespace MelsaRa.DiskImage.WinApp.UI.Backup.Controls
 
                 if (!string.IsNullOrEmpty(extension))
                 {
-                    string rawExtension = extension;
                     // Drops the leading dot, then trims spaces and dots, so "report. .img "
                     // becomes ".img"; an extension that trims to nothing is dropped entirely.
-                    extension = rawExtension[1..].Trim(' ', '.'); 
+                    extension = extension[1..].Trim(' ', '.'); 
                     if (!string.IsNullOrEmpty(extension))
                     {
                         extension = "." + extension;

@@ -156,7 +156,7 @@ namespace MelsaRa.DiskImage.WinApp.UI.Backup.Controls.SchedulingControl
             WeekDaysGrid.Children.Add(weekDay);
 
             // Every picker change is forwarded as the bubbling SelectionChanged event.
-            WeekDays[index].BackupStrategyControl.BackupStrategyChangedCallback = new Action(RaiseSelectionChangedEvent);
+            WeekDays[index].BackupStrategyControl.BackupStrategyChangedCallback = RaiseSelectionChangedEvent;
             WeekDays[index].BackupStrategyControl.Margin = new Thickness(0, 2, 0, 2);
             Grid.SetRow(WeekDays[index].BackupStrategyControl, row);
             Grid.SetColumn(WeekDays[index].BackupStrategyControl, 2*column + 1);
