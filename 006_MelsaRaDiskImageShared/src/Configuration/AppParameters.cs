@@ -1,7 +1,7 @@
 using System;
 using System.IO;
 
-using Geta = MelsaRa.Shared.Lib.Base.Support.BaseParameters;
+using BaseParameters = MelsaRa.Shared.Lib.Base.Support.BaseParameters;
 
 using Log = MelsaRa.Shared.Lib.Base.Logging.Internals;
 using MelsaRa.DiskImage.Shared.Logic.Network;
@@ -142,23 +142,23 @@ namespace MelsaRa.DiskImage.Shared.Configuration
 
                         // The flag switches check the raw argument, but the value switches below
                         // use the trimmed sArg.
-                        if (Geta.GetArgument(arg, PARAMETER_BACKGROUND))
+                        if (BaseParameters.GetArgument(arg, PARAMETER_BACKGROUND))
                         {
                             RunApplicationInBackground = true;
                         }
-                        else if (Geta.GetArgument(arg, PARAMETER_REMOVETASKS))
+                        else if (BaseParameters.GetArgument(arg, PARAMETER_REMOVETASKS))
                         {
                             RemoveAllTasks = true;
                         }
-                        else if (Geta.GetArgument(arg, PARAMETER_PREPAREUNINSTALL))
+                        else if (BaseParameters.GetArgument(arg, PARAMETER_PREPAREUNINSTALL))
                         {
                             PrepareUninstall = true;
                         }
-                        else if (Geta.GetArgument(arg, PARAMETER_PREPAREUPDATE))
+                        else if (BaseParameters.GetArgument(arg, PARAMETER_PREPAREUPDATE))
                         {
                             PrepareUpdate = true;
                         }
-                        else if (Geta.GetArgument(arg, PARAMETER_CLEANUP))
+                        else if (BaseParameters.GetArgument(arg, PARAMETER_CLEANUP))
                         {
                             Cleanup = true;
                         }
@@ -279,14 +279,12 @@ namespace MelsaRa.DiskImage.Shared.Configuration
         /// </summary>
         public static string CreateStartArgument()
         {
-            string strValueTotal = string.Empty;
-            strValueTotal = AddParameter(strValueTotal, AppParameters.PARAMETER_BACKGROUND);
-            return strValueTotal;
+            return AddParameter(string.Empty, AppParameters.PARAMETER_BACKGROUND);
         }
 
         private static string AddParameter(string strValueTotal, string strValueParameter)
         {
-            return Geta.AddParameter(strValueTotal, strValueParameter);
+            return BaseParameters.AddParameter(strValueTotal, strValueParameter);
         }
     }
 }

@@ -242,16 +242,15 @@ namespace MelsaRa.DiskImage.Shared.Configuration
                     // cached, stays empty for the rest of the process.
                     if (!SharedConfig.IsFortressMode && !SharedConfig.IsBlueCon)
                     {
-                        foreach (LibraryFolder param in DefaultBackupFolders.GetLibraryFolders())
+                        foreach (LibraryFolder libraryFolder in DefaultBackupFolders.GetLibraryFolders())
                         {
                             // Library entries with a null Folders list are skipped rather than
                             // failing.
-                            if (param.Folders != null)
+                            if (libraryFolder.Folders != null)
                             {
-                                foreach (string item in param.Folders)
+                                foreach (string item in libraryFolder.Folders)
                                 {
-                                    FileFolderObject t = new FileFolderObject(item);
-                                    _DefaultLibraryFolders.Add(t);
+                                    _DefaultLibraryFolders.Add(new FileFolderObject(item));
                                 }
                             }
                         }

@@ -181,9 +181,9 @@ namespace MelsaRa.DiskImage.Shared.Configuration
                 // lies in the future.
                 if (!LastBackupDate.HasValue) return -1;
                 // Local time; for example a backup 36 hours ago gives 1.5.
-                DateTime t = DateTime.Now;
+                DateTime now = DateTime.Now;
                 DateTime dateOld = LastBackupDate.Value;
-                TimeSpan time = t.Subtract(dateOld);
+                TimeSpan time = now.Subtract(dateOld);
                 return time.TotalDays;
             }
         }
@@ -206,17 +206,17 @@ namespace MelsaRa.DiskImage.Shared.Configuration
         {
             get
             {
-                long t = 0;
+                long count = 0;
                 if (BackupSets != null)
                 {
                     // ToList takes a snapshot so the loop is not broken by the collection changing
                     // during the count.
                     foreach (BackupSet item in BackupSets.ToList())
                     {
-                        t += (item.BackupFiles?.Count ?? 0);
+                        count += (item.BackupFiles?.Count ?? 0);
                     }
                 }
-                return t;
+                return count;
             }
         }
         #endregion Backup sets
@@ -293,16 +293,16 @@ namespace MelsaRa.DiskImage.Shared.Configuration
             Internals.Log?.Info("Updating backup sets");
             // ToList takes a snapshot; with BackupSets null the ?. gives null and the foreach
             // throws.
-            foreach (BackupSet item1 in BackupSets?.ToList())
+            foreach (BackupSet backupSet in BackupSets?.ToList())
             {
-                int count = item1.BackupFiles?.Count ?? 0;
+                int count = backupSet.BackupFiles?.Count ?? 0;
                 // Walks files from last to first and stops at the first existing file that has
                 // changed.
                 while (count > 0)
                 {
                     count--;
-                    BackupFile item2 = item1.BackupFiles[count];
-                    if (item2?.FileExists == true && item2?.HasFileChanged == true)
+                    BackupFile backupFile = backupSet.BackupFiles[count];
+                    if (backupFile?.FileExists == true && backupFile?.HasFileChanged == true)
                     {
                         return true;
                     }
@@ -317,16 +317,16 @@ namespace MelsaRa.DiskImage.Shared.Configuration
         public void ForceUpdateAllBackupFiles()
         {
             Internals.Log?.Info("Forcing update of backup sets");
-            foreach (BackupSet item1 in BackupSets?.ToList())
+            foreach (BackupSet backupSet in BackupSets?.ToList())
             {
-                int count = item1.BackupFiles?.Count ?? 0;
+                int count = backupSet.BackupFiles?.Count ?? 0;
                 while (count > 0)
                 {
                     count--;
                     // Files are walked from last to first, and null entries are skipped.
-                    BackupFile item2 = item1.BackupFiles?[count];
+                    BackupFile backupFile = backupSet.BackupFiles?[count];
                     // Update(true) is applied to every file; there is no early exit.
-                    item2?.Update(true);
+                    backupFile?.Update(true);
                 }
             }
         }

@@ -161,12 +161,12 @@ namespace MelsaRa.DiskImage.Shared.Configuration
         public static UserSettings Load(string filename)
         {
             // A null result means the file could not be loaded; SaveState runs only on success.
-            UserSettings stat = ((UserSettings)Load(typeof(UserSettings), filename));
-            if (stat != null)
+            UserSettings userSettings = ((UserSettings)Load(typeof(UserSettings), filename));
+            if (userSettings != null)
             {
-                stat.SaveState();
+                userSettings.SaveState();
             }
-            return stat;
+            return userSettings;
         }
         #endregion
 

@@ -215,7 +215,7 @@ namespace MelsaRa.DiskImage.Shared.Logic
 
 			// Cancelled is reset only once the thread runs. Cancel() sets it only while a thread
 			// is alive, so a cancel from an earlier job cannot leak into this one.
-			WorkerThread = new Thread((ThreadStart)(() =>
+			WorkerThread = new Thread(() =>
 			{
 				// reset Cancelled property
 				Cancelled = false;
@@ -243,8 +243,8 @@ namespace MelsaRa.DiskImage.Shared.Logic
 
 						if ((errorCode != 0) && !Cancelled)
 						{
-							var madeUpResult = new TaskResult(diskImageControlParameters.DiskImageEAL, errorCode, Cancelled, newBackupFile.Filename);
-							Log.Internals.Log?.Info($"Incremental backup creation failed: {madeUpResult}");
+							var incrementalResult = new TaskResult(diskImageControlParameters.DiskImageEAL, errorCode, Cancelled, newBackupFile.Filename);
+							Log.Internals.Log?.Info($"Incremental backup creation failed: {incrementalResult}");
 
 							// A failed incremental step falls back to a full backup. Both fields
 							// are cleared so the full branch below runs and the stored file no
@@ -316,7 +316,7 @@ namespace MelsaRa.DiskImage.Shared.Logic
 					diskImageControlParameters.FinishProcess?.Invoke(newBackupFile.TaskResult);
 					Log.Internals.Log?.Info($"FinishProcess completed in {retentionStopwatch.ElapsedMilliseconds}ms");
 				}   // using
-			}));
+			});
 
 			Log.Internals.Log?.Info("Start worker thread");
 			WorkerThread.Start();
@@ -358,7 +358,7 @@ namespace MelsaRa.DiskImage.Shared.Logic
 						 $"ImageType={SharedConfig.UserSettings.BackupSettings.ImageType}, " +
 						 $"FortressMode={SharedConfig.IsFortressMode}");
 
-			WorkerThread = new Thread((ThreadStart)(() =>
+			WorkerThread = new Thread(() =>
 			{
 				// reset Cancelled property
 				Cancelled = false;
@@ -380,7 +380,7 @@ namespace MelsaRa.DiskImage.Shared.Logic
 					var taskResult = new TaskResult(diskImageControlParameters.DiskImageEAL, errorCode, Cancelled, null);
 					diskImageControlParameters.FinishProcess?.Invoke(taskResult);
 				}   // using
-			}));
+			});
 
 			WorkerThread.Start();
 		}
@@ -495,7 +495,7 @@ namespace MelsaRa.DiskImage.Shared.Logic
 				}
 			}
 
-			WorkerThread = new Thread((ThreadStart)(() =>
+			WorkerThread = new Thread(() =>
 			{
 				// reset Cancelled property
 				Cancelled = false;
@@ -524,8 +524,8 @@ namespace MelsaRa.DiskImage.Shared.Logic
 
 						if ((errorCode != 0) && !Cancelled)
 						{
-							var madeUpResult = new TaskResult(diskImageControlParameters.DiskImageEAL, errorCode, Cancelled, newBackupFile.Filename);
-							Log.Internals.Log?.Error($"Incremental image creation failed: {madeUpResult}");
+							var incrementalResult = new TaskResult(diskImageControlParameters.DiskImageEAL, errorCode, Cancelled, newBackupFile.Filename);
+							Log.Internals.Log?.Error($"Incremental image creation failed: {incrementalResult}");
 
 							newBackupFile.IsIncremental = false;
 							newBackupFile.BaseFilename = null;
@@ -601,7 +601,7 @@ namespace MelsaRa.DiskImage.Shared.Logic
 					diskImageControlParameters.FinishProcess?.Invoke(newBackupFile.TaskResult);
 					Log.Internals.Log?.Info($"FinishProcess completed in {retentionStopwatch.ElapsedMilliseconds}ms");
 				}   // using
-			}));
+			});
 
 			Log.Internals.Log?.Info("Start worker thread");
 			WorkerThread.Start();
@@ -846,7 +846,7 @@ namespace MelsaRa.DiskImage.Shared.Logic
 			}
 
 			StatusImageRestore.DefineTargetVolumeSizeHandler = diskImageControlParameters.OnDefineTargetVolumeSize;
-			WorkerThread = new Thread((ThreadStart)(() =>
+			WorkerThread = new Thread(() =>
 			{
 				// reset Cancelled property
 				Cancelled = false;
@@ -871,7 +871,7 @@ namespace MelsaRa.DiskImage.Shared.Logic
 					var taskResult = new TaskResult(diskImageControlParameters.DiskImageEAL, errorCode, Cancelled, backupFileToRestore.Filename);
 					diskImageControlParameters.FinishProcess?.Invoke(taskResult);
 				}   // using
-			}));
+			});
 
 			WorkerThread.Start();
 		}
@@ -908,7 +908,7 @@ namespace MelsaRa.DiskImage.Shared.Logic
 			// starts.
 			diskImageControlParameters.UpdateStats?.Invoke(MelsaRa.DiskImage.Shared.Logic.Status.ProgressEnum.RestoreBackup);
 
-			WorkerThread = new Thread((ThreadStart)(() =>
+			WorkerThread = new Thread(() =>
 			{
 				// reset Cancelled property
 				Cancelled = false;
@@ -1060,7 +1060,7 @@ namespace MelsaRa.DiskImage.Shared.Logic
 					// process finished
 					diskImageControlParameters.FinishProcess?.Invoke(taskResult);
 				}   // using
-			}));
+			});
 
 			WorkerThread.Start();
 		}

@@ -55,8 +55,8 @@ public class DiskStat
     /// </summary>
     public static void AnalyzeAll(IProgress<ProgressState>? progress, CancellationTokenSource cancellationToken)
     {
-        var system = new Thread(() => { try { AnalyzeSystem(progress, cancellationToken); } catch { } });
-        system.Start();
+        var analyzeSystem = new Thread(() => { try { AnalyzeSystem(progress, cancellationToken); } catch { } });
+        analyzeSystem.Start();
 
         var analyzePrograms = new Thread(() => { try { AnalyzePrograms(progress, cancellationToken); } catch { } });
         analyzePrograms.Start();
@@ -282,16 +282,16 @@ public class DiskStat
         try
         {
             var info = new FileInfo(file);
-            uint dummy;
-            uint sizeOnDisk = GetCompressedFileSizeW(file, out dummy);
+            uint sizeOnDiskHigh;
+            uint sizeOnDisk = GetCompressedFileSizeW(file, out sizeOnDiskHigh);
 
             // 0xFFFFFFFF with a zero high word is the error signal; a real size with that low word
             // needs a non-zero high part, otherwise the pair is ambiguous.
-            if (sizeOnDisk == 0xFFFFFFFF && dummy == 0) //Some error occurred like File not found
+            if (sizeOnDisk == 0xFFFFFFFF && sizeOnDiskHigh == 0) //Some error occurred like File not found
                 return info.Length;
 
-            // dummy*2**32 + sizeOnDisk
-            return ((long)dummy << 32) | sizeOnDisk;
+            // sizeOnDiskHigh*2**32 + sizeOnDisk
+            return ((long)sizeOnDiskHigh << 32) | sizeOnDisk;
         }
         catch (System.Exception exc)
         {
@@ -397,7 +397,7 @@ public class DiskStat
     public static void AnalyzeTemp(string? drive, IProgress<ProgressState>? progress, CancellationTokenSource? cancellationToken)
     {
         var paths = new List<KeyValuePair<DiskStatSubtype, string>>();
-        var paths2 = new List<KeyValuePair<DiskStatSubtype, string>>();
+        var files = new List<KeyValuePair<DiskStatSubtype, string>>();
         // Parent of the current profile is taken as the folder holding every user profile; each
         // subfolder is probed for per-user caches.
         string usersPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), "..");
@@ -445,7 +445,7 @@ public class DiskStat
             // Single files go to the Files list because Analyze walks Paths as directories.
             string dumpFile = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Windows), "memory.dmp");
             if (File.Exists(dumpFile))
-                paths2.Add(GetPath(DiskStatSubtype.MemoryDumps, dumpFile));
+                files.Add(GetPath(DiskStatSubtype.MemoryDumps, dumpFile));
         }
 
         if (ErrorReports)
@@ -475,7 +475,7 @@ public class DiskStat
             {
                 string thumbsFile = Path.Combine(directory, @"AppData\Local\iconcache.db");
                 if (File.Exists(thumbsFile))
-                    paths2.Add(GetPath(DiskStatSubtype.ThumbnailCache, thumbsFile));
+                    files.Add(GetPath(DiskStatSubtype.ThumbnailCache, thumbsFile));
             }
         }
 
@@ -484,13 +484,13 @@ public class DiskStat
             if (drive == null) // include all fixed drives
             {
                 var allDrives = DriveInfo.GetDrives();
-                foreach (DriveInfo drive1 in allDrives)
+                foreach (DriveInfo driveInfo in allDrives)
                 {
                     // Locked drives are skipped because their recycle bin cannot be enumerated
                     // until unlocked.
-                    if (drive1.DriveType == DriveType.Fixed && !IsBitlockerLocked(drive1.Name[0]))
+                    if (driveInfo.DriveType == DriveType.Fixed && !IsBitlockerLocked(driveInfo.Name[0]))
                     {
-                        paths.Add(GetPath(DiskStatSubtype.RecycleBin, Path.Combine(drive1.Name, @"$Recycle.bin")));
+                        paths.Add(GetPath(DiskStatSubtype.RecycleBin, Path.Combine(driveInfo.Name, @"$Recycle.bin")));
                     }
                 }
             }
@@ -504,7 +504,7 @@ public class DiskStat
 
         var category = new DiskStatCategory()
         {
-            Paths = paths, Files = paths2, Type = DiskStatType.Temp
+            Paths = paths, Files = files, Type = DiskStatType.Temp
         };
         // Published before the analysis runs, so readers can see a partially filled CategorySpace.
         tempCategory = category;

@@ -201,11 +201,11 @@ namespace MelsaRa.DiskImage.Shared.Logic
         {
             // Matched by reference, not by value, so an equal but separately built operation is
             // treated as new and appended.
-            OperationTaskResult Operation = Operations.Find(p => ReferenceEquals(p.Operation, operationTaskResult.Operation));
-            if (Operation != null)
+            OperationTaskResult startedOperation = Operations.Find(p => ReferenceEquals(p.Operation, operationTaskResult.Operation));
+            if (startedOperation != null)
             {
-                Operation.TaskResult = operationTaskResult.TaskResult;
-                Report.FinishOperation(Operation);
+                startedOperation.TaskResult = operationTaskResult.TaskResult;
+                Report.FinishOperation(startedOperation);
             }
             else
             {

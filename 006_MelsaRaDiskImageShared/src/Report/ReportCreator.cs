@@ -127,7 +127,7 @@ namespace MelsaRa.DiskImage.Shared.Report
 
             // Each entry's first argument decides whether it appears for this operation; rows are
             // written in list order, and new(true) rows become blank lines through CreateText.
-            var rc = new List<ReportColumn> {
+            var reportColumns = new List<ReportColumn> {
                 new(true, Resources.SummaryBackupControl_Description, backupSet.Description),
                 new(true, Report.Report_InitiationSource, MapInitiationSource(InitiationSource)),
                 new(!operation.IsCloneDisk, Report.Report_TargetPath, operation.IsBackup ? filename : TargetFolder),
@@ -159,7 +159,7 @@ namespace MelsaRa.DiskImage.Shared.Report
                 new(TaskResult?.HasErrorInformation == true || TaskResult?.HasErrorCode == true) // Separator
             };
             
-            return CreateText(rc);
+            return CreateText(reportColumns);
         }
 
         /// <summary>

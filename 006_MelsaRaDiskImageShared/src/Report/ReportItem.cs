@@ -61,8 +61,7 @@ namespace MelsaRa.DiskImage.Shared.Report
             }
 
             // The timestamp is stored in UTC and shown in local time.
-            var t = $"[{TimeStamp.ToLocalTime():yyyy-MM-dd HH:mm:ss}] [{MapType(Type)}] {s}";
-            return t;
+            return $"[{TimeStamp.ToLocalTime():yyyy-MM-dd HH:mm:ss}] [{MapType(Type)}] {s}";
         }
 
         /// <summary>

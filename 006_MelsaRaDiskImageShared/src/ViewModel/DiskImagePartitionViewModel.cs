@@ -106,11 +106,11 @@ namespace MelsaRa.DiskImage.Shared.ViewModel
                         // run.
                         for (int i = 0; i < DiskImagePartition.Children?.Count; i++)
                         {
-                            var p = DiskImagePartition.Children[i];
-                            var selectedPartition = ParentCollection?.GetViewModel(p);
-                            if (selectedPartition != null)
+                            var child = DiskImagePartition.Children[i];
+                            var childViewModel = ParentCollection?.GetViewModel(child);
+                            if (childViewModel != null)
                             {
-                                selectedPartition.RaisePropertyChanged(nameof(Selected));
+                                childViewModel.RaisePropertyChanged(nameof(Selected));
                             }
                         }
                     }
@@ -152,11 +152,9 @@ namespace MelsaRa.DiskImage.Shared.ViewModel
         {
             get
             {
-                var pc = ParentCollection;
                 // False when there is no parent collection or when every drive in it is
                 // region-hidden.
-                var result = pc?.Any(p => p.IsDrive && !p.IsRegionHidden);
-                return result.HasValue && result.Value;
+                return ParentCollection?.Any(p => p.IsDrive && !p.IsRegionHidden) == true;
             }
         }
 

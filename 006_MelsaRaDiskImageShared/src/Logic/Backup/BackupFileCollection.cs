@@ -199,7 +199,7 @@ namespace MelsaRa.DiskImage.Shared.Logic.Backup
             {
                 // count how many existing incremental backup images are in the directory 
                 // (will be used when auto-calculating base file naming)
-                var cont = 0;
+                var incrementalCount = 0;
                 // Ordered newest first, so the loop counts incremental images back until it meets
                 // the most recent live full image; missing or deleted files are skipped without
                 // stopping the count.
@@ -210,7 +210,7 @@ namespace MelsaRa.DiskImage.Shared.Logic.Backup
                     {
                         if (fileItem.IsIncremental)
                         {
-                            cont++;
+                            incrementalCount++;
                         }
                         else
                         { // this was a full, exit the loop
@@ -220,7 +220,7 @@ namespace MelsaRa.DiskImage.Shared.Logic.Backup
                         }
                     }
                 }
-                return cont;
+                return incrementalCount;
             }
         }
 

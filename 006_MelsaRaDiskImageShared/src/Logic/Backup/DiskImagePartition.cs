@@ -27,13 +27,13 @@ namespace MelsaRa.DiskImage.Shared.Logic.Backup
                 // usage adds 0, so the drive total is never null.
                 if (IsDrive && Children != null)
                 {
-                    ulong num = 0uL;
+                    ulong totalUsedSpace = 0uL;
                     {
                         foreach (var partition in Children.Where(p => !p.IsRegionAlwaysToIgnore))
                         {
-                            num += partition.UsedSpaceSize ?? 0;
+                            totalUsedSpace += partition.UsedSpaceSize ?? 0;
                         }
-                        return num;
+                        return totalUsedSpace;
                     }
                 }
                 // Guards against unsigned underflow when reported free space is not smaller than

@@ -437,11 +437,11 @@ public class DiskImageFileObject : ObservableObject
     public static bool IsCloudFolder(BackupSet backupSet, string path)
     {
         // A trailing separator is added so the path is matched as a folder entry.
-        string? path2 = FileOps.AddMissingDirectorySeparator(FileOps.RemoveMaxPathPrefix(path));
-        if (path2 == null) return false;
+        string? folderPath = FileOps.AddMissingDirectorySeparator(FileOps.RemoveMaxPathPrefix(path));
+        if (folderPath == null) return false;
         else
         {
-            return backupSet.BackupSettings.CloudFolders.ExcludedFileObjects.Exists(path2);
+            return backupSet.BackupSettings.CloudFolders.ExcludedFileObjects.Exists(folderPath);
         }
     }
     #endregion

@@ -615,14 +615,14 @@ namespace MelsaRa.DiskImage.Shared.Logic.Scheduling
                     {
                         Log?.Error($"_CreateTask: Access denied when creating task '{TaskName}'. This may require administrator privileges.");
                         Log?.Error($"_CreateTask: Exception: {uex.Message}");
-                        throw new InvalidOperationException("Failed to create scheduled task: Access denied. Administrator privileges may be required.", (Exception)uex);
+                        throw new InvalidOperationException("Failed to create scheduled task: Access denied. Administrator privileges may be required.", uex);
                     }
                     catch (System.Runtime.InteropServices.COMException comex) when (comex.HResult == HRESULT_LOGON_NOT_GRANTED)
                     {
                         // Logon type not granted - user may not have required logon rights
                         Log?.Error($"_CreateTask: Logon type not granted for task '{TaskName}'. Error: 0x{comex.HResult:X8} ({comex.HResult})");
                         Log?.Error($"_CreateTask: The user may not have the required logon rights. Exception: {comex.Message}");
-                        throw new TaskSchedulerLogonException(Resources.Properties.Resources.Error_TaskSchedulerLogonFailed, (Exception)comex);
+                        throw new TaskSchedulerLogonException(Resources.Properties.Resources.Error_TaskSchedulerLogonFailed, comex);
                     }
                     catch (Exception ex)
                     {
