@@ -103,19 +103,19 @@ namespace MelsaRa.DiskStat.FileSystem
             }
         }
 
-        public AbstractFile(AbstractObjectType abstractObjectType, AbstractObject parent, DiskBackupFile diskImageFile) :
+        public AbstractFile(AbstractObjectType abstractObjectType, AbstractObject parent, DiskBackupFile diskBackupFile) :
             base(abstractObjectType, parent)
         {
             this.AbstractType = AbstractType.BackupDrive;
-            if (diskImageFile != null)
+            if (diskBackupFile != null)
             {
-                Name = diskImageFile.Name;
-                LastWriteTime = diskImageFile.LastWriteTime;
-                CreationTime = diskImageFile.CreationTime;
-                FileAttributes = diskImageFile.FileAttributes;
-                Size = diskImageFile.Size;
-                SizeOnDisk = diskImageFile.SizeOnDisk;
-                this.ObjectID = diskImageFile.ObjectID;
+                Name = diskBackupFile.Name;
+                LastWriteTime = diskBackupFile.LastWriteTime;
+                CreationTime = diskBackupFile.CreationTime;
+                FileAttributes = diskBackupFile.FileAttributes;
+                Size = diskBackupFile.Size;
+                SizeOnDisk = diskBackupFile.SizeOnDisk;
+                this.ObjectID = diskBackupFile.ObjectID;
             }
         }
     }

@@ -75,7 +75,7 @@ namespace MelsaRa.DiskStat.FileSystem
             NativeFile? nf = this.NativeFiles.Find();
             if (nf == null) return null;
             // The result is a Folder when the directory attribute is set, and a File otherwise.
-            AbstractFile af = new AbstractFile((AbstractObjectType)(nf.IsDirectory ? AbstractObjectType.Folder : AbstractObjectType.File), this.Parent, nf);
+            AbstractFile af = new AbstractFile(nf.IsDirectory ? AbstractObjectType.Folder : AbstractObjectType.File, this.Parent, nf);
             return af;
         }
 
@@ -85,7 +85,7 @@ namespace MelsaRa.DiskStat.FileSystem
                 this.VirtualFiles = new VirtualFiles(this.Parent, this.ReadAhead);
             VirtualFile? nf = this.VirtualFiles.Find();
             if (nf == null) return null;
-            AbstractFile af = new AbstractFile((AbstractObjectType)(nf.IsDirectory ? AbstractObjectType.Folder : AbstractObjectType.File), this.Parent, nf);
+            AbstractFile af = new AbstractFile(nf.IsDirectory ? AbstractObjectType.Folder : AbstractObjectType.File, this.Parent, nf);
             return af;
         }
 
@@ -95,7 +95,7 @@ namespace MelsaRa.DiskStat.FileSystem
                 this.DiskImageFiles = new DiskImageFiles(this.Parent);
             DiskImageFile? nf = this.DiskImageFiles.Find();
             if (nf == null) return null;
-            AbstractFile af = new AbstractFile((AbstractObjectType)(nf.IsDirectory ? AbstractObjectType.Folder : AbstractObjectType.File), this.Parent, nf);
+            AbstractFile af = new AbstractFile(nf.IsDirectory ? AbstractObjectType.Folder : AbstractObjectType.File, this.Parent, nf);
             return af;
         }
 
@@ -105,7 +105,7 @@ namespace MelsaRa.DiskStat.FileSystem
                 this.DiskBackupFiles = new DiskBackupFiles(this.Parent);
             DiskBackupFile? nf = this.DiskBackupFiles.Find();
             if (nf == null) return null;
-            AbstractFile af = new AbstractFile((AbstractObjectType)(nf.IsDirectory ? AbstractObjectType.Folder : AbstractObjectType.File), this.Parent, nf);
+            AbstractFile af = new AbstractFile(nf.IsDirectory ? AbstractObjectType.Folder : AbstractObjectType.File, this.Parent, nf);
             return af;
         }
 
@@ -117,7 +117,7 @@ namespace MelsaRa.DiskStat.FileSystem
         {
             NativeFile nf = NativeFiles.FindOneFile(fullPath, useGetFileInformationByHandleEx);
             if (nf == null) return null;
-            AbstractFile af = new AbstractFile((AbstractObjectType)(nf.IsDirectory ? AbstractObjectType.Folder : AbstractObjectType.File), parent, nf);
+            AbstractFile af = new AbstractFile(nf.IsDirectory ? AbstractObjectType.Folder : AbstractObjectType.File, parent, nf);
             return af;
         }
     }

@@ -156,9 +156,9 @@ namespace MelsaRa.DiskStat.FileSystem
             {
                 // Backups are loaded in one call, and their drives get no parent volume.
                 List<DiskBackupDrive>? vds = DiskBackupDrives.GetAllDrives(analysisFilePaths, password);
-                foreach (DiskBackupDrive diskImageDrive in vds)
+                foreach (DiskBackupDrive diskBackupDrive in vds)
                 {
-                    AbstractVolume vol = new AbstractVolume(null, diskImageDrive) { ID = ++ID };
+                    AbstractVolume vol = new AbstractVolume(null, diskBackupDrive) { ID = ++ID };
                     Add(vol);
                 }
             }

@@ -26,11 +26,11 @@ namespace MelsaRa.DiskStat.FileSystem
 
                 // Each file is loaded on its own. An exception from one file is swallowed so the
                 // remaining files still load.
-                foreach (var diskantalysisFileItem in analysisFilePaths)
+                foreach (var diskBackupFileItem in analysisFilePaths)
                 {
                     try
                     {
-                        var drivelist = LoadOneBackup( diskantalysisFileItem, password);
+                        var drivelist = LoadOneBackup( diskBackupFileItem, password);
 
                         if (drivelist != null && drivelist.Count > 0)
                         {
@@ -60,14 +60,14 @@ namespace MelsaRa.DiskStat.FileSystem
         {
             Internals.Log?.Debug($"Image file: {fullPath}");
 
-            List<DiskBackupDrive> diskImageDriveList = new List<DiskBackupDrive>();
+            List<DiskBackupDrive> diskBackupDriveList = new List<DiskBackupDrive>();
 
             try
             {
                 if (!System.IO.File.Exists(fullPath))
                 {
                     Internals.Log?.Error($"LoadOneImage", new Exception($"File not found: {fullPath}"));
-                    return diskImageDriveList;
+                    return diskBackupDriveList;
                 }
 
                 // The engine has to be running before BackupInformation.Create. Start blocks until
@@ -82,7 +82,7 @@ namespace MelsaRa.DiskStat.FileSystem
                 if (backupInformation == null)
                 {
                     Internals.Log?.Error($"LoadOneImage", new Exception($"BackupInformation.Create failed"));
-                    return diskImageDriveList;
+                    return diskBackupDriveList;
                 }
 
                 var backupParentList = backupInformation.GetBackupParentList();
@@ -114,13 +114,13 @@ namespace MelsaRa.DiskStat.FileSystem
                         string model = drive.GetModel();
 
                         BackupDriveVolumeList backupDriveVolumeList = new BackupDriveVolumeList(drive);
-                        ReadVolumeList(diskImageDriveList, backupDriveVolumeList, fullPath, dateCreated, backupInformation, password);
+                        ReadVolumeList(diskBackupDriveList, backupDriveVolumeList, fullPath, dateCreated, backupInformation, password);
                     }
                 }
                 else
                 {
                     BackupDriveVolumeList backupDriveVolumeList = new BackupDriveVolumeList(backupInformation);
-                    ReadVolumeList(diskImageDriveList, backupDriveVolumeList, fullPath, dateCreated, backupInformation, password);
+                    ReadVolumeList(diskBackupDriveList, backupDriveVolumeList, fullPath, dateCreated, backupInformation, password);
 
                 }
             }
@@ -130,18 +130,18 @@ namespace MelsaRa.DiskStat.FileSystem
             }
 
 
-            return diskImageDriveList;
+            return diskBackupDriveList;
         }
 
         /// <summary>
         /// Reads the volume list.
         /// </summary>
-        /// <param name="diskImageDriveList">The disk image drive list.</param>
+        /// <param name="diskBackupDriveList">The disk backup drive list.</param>
         /// <param name="volumeList">The volume list.</param>
         /// <param name="fullPath">The full path.</param>
         /// <param name="dateCreated">The date created.</param>
         /// <param name="backupInformation">The backup information.</param>
-        private static void ReadVolumeList(List<DiskBackupDrive> diskImageDriveList, BackupDriveVolumeList volumeList,
+        private static void ReadVolumeList(List<DiskBackupDrive> diskBackupDriveList, BackupDriveVolumeList volumeList,
             string fullPath, DateTime? dateCreated, BackupInformation backupInformation, SecureString? password = null )
         { 
             uint volumeCount = volumeList.GetCount();
@@ -180,7 +180,7 @@ namespace MelsaRa.DiskStat.FileSystem
                     image.DateCreated = dateCreated;
                 }
 
-                diskImageDriveList.Add(image);
+                diskBackupDriveList.Add(image);
             }
         }
     }

@@ -82,11 +82,11 @@ namespace MelsaRa.DiskStat.FileSystem
         /// <summary>
         /// Both timestamps have to differ from the epoch for HasValidDates to be true.
         /// </summary>
-        private bool IsPlaceholder(DateTime creationTime)
+        private bool IsPlaceholder(DateTime timestamp)
         {
             // Local and unspecified times are converted to UTC first, so a local time that maps to
             // the epoch also counts as a placeholder.
-            DateTime normalized = creationTime.Kind == DateTimeKind.Utc ? creationTime : creationTime.ToUniversalTime();
+            DateTime normalized = timestamp.Kind == DateTimeKind.Utc ? timestamp : timestamp.ToUniversalTime();
             return normalized == FileTimeEpochUtc;
         }
         #endregion 

@@ -13,7 +13,7 @@ namespace MelsaRa.DiskStat.FileSystem
         private readonly AbstractObject Parent;
         private bool Disposed = false;
 
-        private Stack<DiskBackupFile> DiskImageFileList = null!;
+        private Stack<DiskBackupFile> DiskBackupFileList = null!;
 
         /// <summary>
         /// Initializes a new instance of the <see cref="DiskBackupFiles"/> class.
@@ -47,9 +47,9 @@ namespace MelsaRa.DiskStat.FileSystem
 
             if (disposing)
             {
-                if (DiskImageFileList != null)
+                if (DiskBackupFileList != null)
                 {
-                    DiskImageFileList = null!;
+                    DiskBackupFileList = null!;
                 }
             }
 
@@ -64,23 +64,23 @@ namespace MelsaRa.DiskStat.FileSystem
         {
             // The folder is read once, on the first call, and later calls only pop. If the parent
             // or its file system is null, the list stays null and every call returns null.
-            if ((DiskImageFileList == null) && (Parent?.RootVolume?.VolumeFilesystem != null))
+            if ((DiskBackupFileList == null) && (Parent?.RootVolume?.VolumeFilesystem != null))
             {
                 var processing = new DiskBackupProcessing(Parent.RootVolume.VolumeFilesystem);
-                DiskImageFileList = processing.ReadFolder(Parent.ObjectID);
+                DiskBackupFileList = processing.ReadFolder(Parent.ObjectID);
             }
 
-            DiskBackupFile? diskImageFile = null;
+            DiskBackupFile? diskBackupFile = null;
 
-            if (DiskImageFileList?.Count > 0)
+            if (DiskBackupFileList?.Count > 0)
             {
                 // Each entry is removed as it is returned, so one instance walks the folder only
                 // once.
-                diskImageFile = DiskImageFileList.Pop();
+                diskBackupFile = DiskBackupFileList.Pop();
             }
 
             // Null signals that the folder is exhausted or that there was nothing to read.
-            return diskImageFile!;
+            return diskBackupFile!;
         }
     }
 }

@@ -13,7 +13,7 @@ namespace MelsaRa.DiskStat.FileSystem
         /// Holds the cluster size per root path, filled on first request. A failed lookup is cached
         /// as 1 (sizes are then not rounded), so that path is not queried again.
         /// </summary>
-        private static ConcurrentDictionary<string, uint> CluserSizeMapping = new ConcurrentDictionary<string, uint>();
+        private static ConcurrentDictionary<string, uint> ClusterSizeMapping = new ConcurrentDictionary<string, uint>();
         //======================================================================
 
         private static uint GetClusterSize(string drive)
@@ -25,7 +25,7 @@ namespace MelsaRa.DiskStat.FileSystem
             }
 
             uint clusterSize;
-            if (!CluserSizeMapping.TryGetValue(drive, out clusterSize))
+            if (!ClusterSizeMapping.TryGetValue(drive, out clusterSize))
             {
                 int result = GetDiskFreeSpaceW(drive, out uint sectorsPerCluster, out uint bytesPerSector, out _, out _);
                 // Cluster size is sectors per cluster times bytes per sector, for example 8 × 512
@@ -34,7 +34,7 @@ namespace MelsaRa.DiskStat.FileSystem
 
                 // If another thread added the path first, its value is kept and this one is only
                 // returned to the current caller.
-                CluserSizeMapping.TryAdd(drive, clusterSize);
+                ClusterSizeMapping.TryAdd(drive, clusterSize);
             }
 
             return clusterSize;
@@ -44,27 +44,27 @@ namespace MelsaRa.DiskStat.FileSystem
         /// <summary>
         /// Gets the size the specified file occupies on disk.
         /// </summary>
-        /// <param name="abstractFile">The file.</param>
+        /// <param name="nativeFile">The file.</param>
         /// <param name="useGetFileInformationByHandleEx">Whether small files are measured through their file handle.</param>
         /// <returns>The size on disk in bytes.</returns>
-        public static long Get(NativeFile abstractFile, bool useGetFileInformationByHandleEx)
+        public static long Get(NativeFile nativeFile, bool useGetFileInformationByHandleEx)
         {             
             try
             {    
                 // Files whose content is held online only, and zero-length files, count as 0.
-                if (abstractFile == null || abstractFile.IsAvailableOnlineOnly || abstractFile.Size == 0)
+                if (nativeFile == null || nativeFile.IsAvailableOnlineOnly || nativeFile.Size == 0)
                 {
                     return 0;
                 }  
                   
-                uint clusterSize = GetClusterSize(abstractFile.RootPath);
+                uint clusterSize = GetClusterSize(nativeFile.RootPath);
 
                 // For compressed or sparse files the logical size overstates the space used.
                 // Windows is asked for the size actually stored, which is then rounded up to whole
                 // clusters.
-                if (abstractFile.IsCompressed || abstractFile.IsSparseFile)
+                if (nativeFile.IsCompressed || nativeFile.IsSparseFile)
                 {
-                    uint low = GetCompressedFileSizeW(abstractFile.FullPath, out uint high);
+                    uint low = GetCompressedFileSizeW(nativeFile.FullPath, out uint high);
                     // The size comes back split into two 32-bit halves and is joined here into one
                     // 64-bit value.
                     long size = ((long)high << 32) | low;
@@ -76,12 +76,12 @@ namespace MelsaRa.DiskStat.FileSystem
                 {
                     // Files under 900 bytes take a separate path. If
                     // useGetFileInformationByHandleEx is false, they fall through and report 0.
-                    if (abstractFile.Size < 900)
+                    if (nativeFile.Size < 900)
                     {
                         long size;
                         if (useGetFileInformationByHandleEx)
                         {
-                            using SafeFileHandle shareFileHandle = GetFileHandle(abstractFile.FullPath);
+                            using SafeFileHandle shareFileHandle = GetFileHandle(nativeFile.FullPath);
                             size = 0;
 
                             if (GetFileInformationByHandleEx(shareFileHandle.DangerousGetHandle(), FILE_INFO_BY_HANDLE_CLASS.FileStandardInfo,
@@ -96,7 +96,7 @@ namespace MelsaRa.DiskStat.FileSystem
                             {
                                 // If the handle query fails, the logical size is rounded up to
                                 // whole clusters instead, so 300 bytes becomes 4096.
-                                size = abstractFile.Size;
+                                size = nativeFile.Size;
                                 size = (size + clusterSize - 1) / clusterSize * clusterSize;
                             }
 
@@ -107,7 +107,7 @@ namespace MelsaRa.DiskStat.FileSystem
                     {
                         // From 900 bytes up, the logical size is rounded up to whole clusters. For
                         // example, 10000 bytes at 4096 gives 12288.
-                        var fileSize = abstractFile.Size;
+                        var fileSize = nativeFile.Size;
                         return (fileSize + clusterSize - 1) / clusterSize * clusterSize;
                     }
                     

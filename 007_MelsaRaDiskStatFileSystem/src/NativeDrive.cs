@@ -268,9 +268,9 @@ namespace MelsaRa.DiskStat.FileSystem
                         if (buf != IntPtr.Zero)
                         {
                             // Marshal the returned pointer to a UNIVERSAL_NAME_INFO structure
-                            object objPtr = Marshal.PtrToStructure(buf, typeof(NativeMethods.UNIVERSAL_NAME_INFO));
-                            if (objPtr != null)
-                                uni = (NativeMethods.UNIVERSAL_NAME_INFO)objPtr;
+                            object nameInfo = Marshal.PtrToStructure(buf, typeof(NativeMethods.UNIVERSAL_NAME_INFO));
+                            if (nameInfo != null)
+                                uni = (NativeMethods.UNIVERSAL_NAME_INFO)nameInfo;
                         }
 
                         string uncPath = uni.lpUniversalName; // Your UNCPath

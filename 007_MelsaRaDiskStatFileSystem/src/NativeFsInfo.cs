@@ -27,14 +27,14 @@ public readonly struct NativeFsInfo
     {
         FileAttributes = findData.dwFileAttributes;
 
-        long hFT2 = findData.ftLastWriteTime.dwHighDateTime;
-        hFT2 <<= 32;
+        long fileTime = findData.ftLastWriteTime.dwHighDateTime;
+        fileTime <<= 32;
         // The low half is cast to uint, so a value with its top bit set is added as 4294967295
         // rather than subtracted as -1.
-        LastWriteTime = DateTime.FromFileTimeUtc(hFT2 + (uint)findData.ftLastWriteTime.dwLowDateTime);
-        hFT2 = findData.ftCreationTime.dwHighDateTime;
-        hFT2 <<= 32;
-        CreationTime = DateTime.FromFileTimeUtc(hFT2 + (uint)findData.ftCreationTime.dwLowDateTime);
+        LastWriteTime = DateTime.FromFileTimeUtc(fileTime + (uint)findData.ftLastWriteTime.dwLowDateTime);
+        fileTime = findData.ftCreationTime.dwHighDateTime;
+        fileTime <<= 32;
+        CreationTime = DateTime.FromFileTimeUtc(fileTime + (uint)findData.ftCreationTime.dwLowDateTime);
     }
 
     /// <summary>
@@ -42,8 +42,7 @@ public readonly struct NativeFsInfo
     /// </summary>
     public NativeFsInfo(string path)
     {
-        var fileAttributes = File.GetAttributes(path);
-        FileAttributes = fileAttributes;
+        FileAttributes = File.GetAttributes(path);
         CreationTime = File.GetCreationTimeUtc(path);
         LastWriteTime = File.GetLastWriteTimeUtc(path);
     }

@@ -105,8 +105,7 @@ public class VirtualFiles : IDisposable
 
         // FileIndex advances on every call, including calls that return null. When Parent or its
         // RootVolume is missing, memoryDatabase is null and the result is null.
-        var file = memoryDatabase?.ReadFile(FolderID, FileIndex++);
-        return file;
+        return memoryDatabase?.ReadFile(FolderID, FileIndex++);
     }
 
     public static void ReleaseMemoryDatabase(AbstractVolume abstractVolume)
