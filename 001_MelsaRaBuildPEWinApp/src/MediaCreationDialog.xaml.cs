@@ -134,12 +134,12 @@ namespace MelsaRa.BuildPE.WinApp
         {
             if (msg == WM_DEVICECHANGE)
             {
-                int intValue = (int)wParam;
-                if (intValue == DBT_DEVICEARRIVAL)
+                int deviceEvent = (int)wParam;
+                if (deviceEvent == DBT_DEVICEARRIVAL)
                 {
                     Usb_DeviceAdded();
                 }
-                else if (intValue == DBT_DEVICEREMOVECOMPLETE)
+                else if (deviceEvent == DBT_DEVICEREMOVECOMPLETE)
                 {
                     Usb_DeviceRemoved();
                 }

@@ -185,16 +185,16 @@ namespace MelsaRa.BuildPE.WinApp
 
             // Synchronous Invoke blocks the worker until the expert dialog closes, so any choices
             // made there are in place before the profile and step list are read below.
-            this.Dispatcher.Invoke(new Action(() =>
+            this.Dispatcher.Invoke(() =>
             {
                 if (Settings.Default.ExpertMode)
                 {
                     new ExpertWindow().ShowDialog();
                 }
-            }));
+            });
 
             // Invoke waits for the media dialog, so StartMedia is set before the ISO step check.
-            this.Dispatcher.Invoke(new Action(() =>
+            this.Dispatcher.Invoke(() =>
             {
                 if (Canceled)
                 {
@@ -221,7 +221,7 @@ namespace MelsaRa.BuildPE.WinApp
                         }
                     }
                 }
-            }));
+            });
                        
 
             
@@ -274,7 +274,7 @@ namespace MelsaRa.BuildPE.WinApp
                         // Invoke waits so the step text is shown before RunStep begins;
                         // iCurrentProgress is captured and read on the UI thread while the worker
                         // is blocked.
-                        this.Dispatcher.Invoke(new Action(() =>
+                        this.Dispatcher.Invoke(() =>
                         {
                             SetProgressBar(iCurrentProgress, PEHelper.Steps.Count());
                             switch (s.Name)
@@ -346,7 +346,7 @@ namespace MelsaRa.BuildPE.WinApp
                                     break;
                             }
                             StatusStep.Text = $"{Properties.Resources.Step} {iCurrentProgress} {Properties.Resources.Of} {PEHelper.Steps.Count}";
-                        }));
+                        });
 
                         // ExpectedReturn of -1 accepts any return code; any other mismatch is
                         // treated as a failure and goes to the catch block.
@@ -501,10 +501,10 @@ namespace MelsaRa.BuildPE.WinApp
 
         private void S_BuildStepStatusChangedEvent(object sender, ProgressChangedEventArgs args)
         {
-            this.Dispatcher.Invoke(new Action(() =>
+            this.Dispatcher.Invoke(() =>
             {
                 StatusPercent.Text = " (" + args.ProgressPercentage + "%) ";
-            }));
+            });
         }
 
         private bool BurnMedia(string isoPath, DriveInfoEx info)
@@ -529,10 +529,10 @@ namespace MelsaRa.BuildPE.WinApp
 
         private void Dc_CopyStatusChangedEvent(object sender, ProgressChangedEventArgs args)
         {
-            this.Dispatcher.Invoke(new Action(() =>
+            this.Dispatcher.Invoke(() =>
             {
                 StatusPercent.Text = " (" + args.ProgressPercentage + "%) ";
-            }));
+            });
         }
 
         /// <summary>

@@ -94,13 +94,13 @@ namespace MelsaRa.DiskImage.TrayApp
         private void ShowFortressModeLogPathError(LogPathValidator.ValidationResult validationResult, string attemptedPath)
         {
             // Fallback so the format argument is never null.
-            var errorType = validationResult.ErrorMessage ?? "Unknown error";
+            var errorText = validationResult.ErrorMessage ?? "Unknown error";
             
             // Format arguments: {0} line break, {1} error text, {2} path that was tried.
             var message = string.Format(
                 DiskImage.Resources.Properties.Errors.FORTRESS_MODE_LOG_PATH_INVALID_MESSAGE,
                 Environment.NewLine,
-                errorType,
+                errorText,
                 attemptedPath);
             
             // InitLanguage has not run yet at this point, so this uses the plain MessageBox, and
@@ -278,10 +278,10 @@ namespace MelsaRa.DiskImage.TrayApp
                 // Show user-friendly message
                 if (!_params.RunApplicationInBackground)
                 {
-                    var userMessage = $"Northwind DiskImage {Product.VersionStringComplete}";
+                    var quotaCaption = $"Northwind DiskImage {Product.VersionStringComplete}";
                     MessageBox.Show(
                         DiskImage.Resources.Properties.Resources.App_QuotaExhaustion_Error_Msg,
-                        userMessage,
+                        quotaCaption,
                         MessageBoxButton.OK,
                         MessageBoxImage.Warning
                     );
@@ -297,10 +297,10 @@ namespace MelsaRa.DiskImage.TrayApp
             Internals.Log?.Error(errMsg, e.Exception);
 
             // Show the error message to the user
-            var message = $"Northwind DiskImage {Product.VersionStringComplete}";
+            var errorCaption = $"Northwind DiskImage {Product.VersionStringComplete}";
             // Unlike the quota branch, this dialog is shown in background mode too. e.Handled
             // stays false, so WPF still treats the exception as unhandled afterwards.
-            MessageBox.Show(errMsg, message, MessageBoxButton.OK, MessageBoxImage.Error);
+            MessageBox.Show(errMsg, errorCaption, MessageBoxButton.OK, MessageBoxImage.Error);
         }
 
         /// <summary>

@@ -79,12 +79,12 @@ namespace MelsaRa.DiskImage.TrayApp.UI.Dialogs
 
 			CountdownTask = new Task(() =>
 			{
-				_InitFilesFromBackup();
+				RunCountdown();
 			});
 			CountdownTask.Start();
 		}
 
-		private void _InitFilesFromBackup()
+		private void RunCountdown()
 		{
 			while (true)
 			{
