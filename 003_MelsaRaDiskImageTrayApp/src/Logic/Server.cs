@@ -16,7 +16,7 @@ namespace MelsaRa.DiskImage.TrayApp.Logic
 		public async void Start(Action<StatusMessage> updateProgress)
 		{
 			Log?.Info("Starting server");
-			CancellationToken = new CancellationTokenSource();
+			CancellationTokenSource = new CancellationTokenSource();
 			// Created on the calling thread so updateProgress runs on that thread's
 			// synchronization context, not on the pipe loop thread.
 			var progress = new Progress<StatusMessage>(progressState =>
@@ -25,7 +25,7 @@ namespace MelsaRa.DiskImage.TrayApp.Logic
 			});
 			await Task.Run(() =>
 			{
-				DoProcessing(progress, CancellationToken);
+				DoProcessing(progress, CancellationTokenSource);
 			});
 		}
 
@@ -43,12 +43,12 @@ namespace MelsaRa.DiskImage.TrayApp.Logic
 			}
 		}
 
-		private static CancellationTokenSource? CancellationToken;
+		private static CancellationTokenSource? CancellationTokenSource;
 
 		public static void Stop()
 		{
 			Log?.Info("Stopping server");
-			CancellationToken?.Cancel();
+			CancellationTokenSource?.Cancel();
 		}
 
 		/// <summary>

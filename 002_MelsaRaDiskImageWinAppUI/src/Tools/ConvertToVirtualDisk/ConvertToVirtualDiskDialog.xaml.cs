@@ -145,7 +145,7 @@ namespace MelsaRa.DiskImage.WinApp.UI.Tools.ConvertToVirtualDisk
             if (reset)
             {
                 // Remove CancellationTokenSource
-                CancellationToken = null;
+                CancellationTokenSource = null;
 
                 // Recover button-state
                 CancelButton.IsEnabled = true;
@@ -156,7 +156,7 @@ namespace MelsaRa.DiskImage.WinApp.UI.Tools.ConvertToVirtualDisk
 
             // Convert is offered only when the paths are valid and no conversion is running (token
             // is null).
-            if (IsValid && CancellationToken == null)
+            if (IsValid && CancellationTokenSource == null)
             {
                 ConvertButton.IsEnabled = true;
                 ConvertButton.Focus();
@@ -168,7 +168,7 @@ namespace MelsaRa.DiskImage.WinApp.UI.Tools.ConvertToVirtualDisk
             }
 
             // While a run is active the same button cancels it; otherwise it closes the dialog.
-            CancelButton.Content = CancellationToken != null ? MelsaRa.Shared.Lib.UI.Properties.Resources.Button_Cancel : MelsaRa.Shared.Lib.UI.Properties.Resources.Button_Close;
+            CancelButton.Content = CancellationTokenSource != null ? MelsaRa.Shared.Lib.UI.Properties.Resources.Button_Cancel : MelsaRa.Shared.Lib.UI.Properties.Resources.Button_Close;
         }
 
         /// <summary>
@@ -193,7 +193,7 @@ namespace MelsaRa.DiskImage.WinApp.UI.Tools.ConvertToVirtualDisk
         private void CancelButton_Click(object sender, RoutedEventArgs e)
         {
             // Window is busy and do not want to get killed?
-            if (CancellationToken != null)
+            if (CancellationTokenSource != null)
             {
                 // Disabled so repeated clicks cannot cancel twice; UpdateButtons(reset: true)
                 // enables it again once the outcome is shown.
@@ -282,7 +282,7 @@ namespace MelsaRa.DiskImage.WinApp.UI.Tools.ConvertToVirtualDisk
             if (WorkerThread?.IsAlive == true)
             {
                 // Mark worker-thread as cancelled
-                CancellationToken?.Cancel(false);
+                CancellationTokenSource?.Cancel(false);
 
                 // Abort data-gathering
                 DiskImageEAL.AbortCurrentProcessing();
@@ -301,7 +301,7 @@ namespace MelsaRa.DiskImage.WinApp.UI.Tools.ConvertToVirtualDisk
 
             // Created before UpdateButtons so Convert is disabled and the cancel button reads
             // "Cancel" for the whole run.
-            CancellationToken = new CancellationTokenSource();
+            CancellationTokenSource = new CancellationTokenSource();
 
             // Manage result
             var progressResult = new Progress<(    // Tuple
@@ -316,7 +316,7 @@ namespace MelsaRa.DiskImage.WinApp.UI.Tools.ConvertToVirtualDisk
 
                     // Cancellation is checked first, so a cancelled run shows the cancelled
                     // message instead of a success or failure message.
-                    if (progressState.conversionResult != null && CancellationToken?.IsCancellationRequested == true)
+                    if (progressState.conversionResult != null && CancellationTokenSource?.IsCancellationRequested == true)
                     {
                         // - Confirm outcome with a message-box
                         MessageBoxEx.Show(Properties.Tools.ConvertToVirtualDiskDialog_Msg_ConversionCancelled, Properties.Tools.ConvertToVirtualDiskDialog_Msg_ConversionCancelled_Title, MessageBoxButton.OK, MessageBoxImage.Information);
@@ -399,7 +399,7 @@ namespace MelsaRa.DiskImage.WinApp.UI.Tools.ConvertToVirtualDisk
                 DiskImageEAL.OnReadDataFromImage = null;
 
                 // Evaluate EAL-result
-                if (CancellationToken?.IsCancellationRequested == true || (0 != result))
+                if (CancellationTokenSource?.IsCancellationRequested == true || (0 != result))
                 {
                     Internals.Log?.Info("Conversion failed: " + sourceFilename);
 
@@ -422,7 +422,7 @@ namespace MelsaRa.DiskImage.WinApp.UI.Tools.ConvertToVirtualDisk
         // Private
         private bool SourcePathTextBox_Updating = false;
         private bool TargetPathTextBox_TextChangedByUser = false;
-        private CancellationTokenSource? CancellationToken;
+        private CancellationTokenSource? CancellationTokenSource;
         private Thread? WorkerThread;
 
     }

@@ -20,7 +20,7 @@ namespace MelsaRa.DiskImage.WinApp.UI.Tools.Validate;
 
 public partial class ValidateDialog
 {
-    private CancellationTokenSource? CancellationToken;
+    private CancellationTokenSource? CancellationTokenSource;
     private Thread? WorkerThread;
     /// <summary>
     /// This check runs on every keystroke, so it touches the file system each time the path text
@@ -64,14 +64,14 @@ public partial class ValidateDialog
     {
         if (reset)
         {
-            CancellationToken = null;
+            CancellationTokenSource = null;
             CancelButton.IsEnabled = true;
             EnableProgressGrid(false);
         }
 
         // Validate is only offered for an existing path when no run is active; a non-null token
         // means a run is in progress.
-        if (IsValid && CancellationToken == null)
+        if (IsValid && CancellationTokenSource == null)
         {
             ValidateButton.IsEnabled = true;
             ValidateButton.Focus();
@@ -84,12 +84,12 @@ public partial class ValidateDialog
 
         // The same button cancels while a run is active and closes the dialog otherwise;
         // CancelButton_Click tests the token in the same way.
-        CancelButton.Content = CancellationToken != null ? UIResources.Button_Cancel : UIResources.Button_Close;
+        CancelButton.Content = CancellationTokenSource != null ? UIResources.Button_Cancel : UIResources.Button_Close;
     }
 
     private void CancelButton_Click(object sender, RoutedEventArgs e)
     {
-        if (CancellationToken != null)
+        if (CancellationTokenSource != null)
         {
             // The button stays disabled until the cancelled report comes in and
             // UpdateButtons(true) turns it back on, which stops a second abort request.
@@ -147,14 +147,14 @@ public partial class ValidateDialog
         // finished does nothing.
         if (WorkerThread?.IsAlive == true)
         {
-            CancellationToken?.Cancel();
+            CancellationTokenSource?.Cancel();
             DiskImageEAL.AbortCurrentProcessing();
         }
     }
     private void Validate(BackupFile backupFile, SecureString? password = null)
     {
         Logging.Internals.Log?.Info($"Prepare validating file: {backupFile.Filename}, Type: {backupFile.FileType}");
-        CancellationToken = new CancellationTokenSource();
+        CancellationTokenSource = new CancellationTokenSource();
         // Progress<T> captures the UI synchronization context here, so this handler runs on the UI
         // thread even though DoProcessing reports from the worker thread.
         var progress = new Progress<(int Percent, bool? resultState)>(progressState =>
@@ -164,7 +164,7 @@ public partial class ValidateDialog
 
             // A cancel request takes precedence over any result in this report, so once cancelled
             // the user sees only the cancelled message, never success or failure.
-            if (progressState.resultState.HasValue && CancellationToken?.IsCancellationRequested == true)
+            if (progressState.resultState.HasValue && CancellationTokenSource?.IsCancellationRequested == true)
             {
                 MessageBoxEx.Show(DiskImageResources.Tools.ValidateDialog_Msg_ValidationCancelled,
                     DiskImageResources.Tools.ValidateDialog_Msg_ValidationCancelled_Title,
@@ -250,7 +250,7 @@ public partial class ValidateDialog
 
             // A cancelled run is reported as failed (false), but the progress handler checks the
             // cancel flag first and shows the cancelled message instead.
-            if (CancellationToken?.IsCancellationRequested == true || result != 0)
+            if (CancellationTokenSource?.IsCancellationRequested == true || result != 0)
             {
                 Logging.Internals.Log?.Info("Validation failed: " + backupFile.Filename);
                 progress.Report((100, false));

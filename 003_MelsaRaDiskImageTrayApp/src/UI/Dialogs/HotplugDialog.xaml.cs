@@ -26,7 +26,7 @@ namespace MelsaRa.DiskImage.TrayApp.UI.Dialogs
 
 		public bool RunBackup { get; set; }
 		private IProgress<(int, bool?)>? Progress { get; set; }
-		private CancellationTokenSource? CancellationToken { get; set; }
+		private CancellationTokenSource? CancellationTokenSource { get; set; }
 
 		public HotplugDialog(BackupSet? backupSet)
 		{
@@ -54,7 +54,7 @@ namespace MelsaRa.DiskImage.TrayApp.UI.Dialogs
 				BackupDescription = viewModel.DisplayBackupTitle;
 			}
 
-			CancellationToken = new CancellationTokenSource();
+			CancellationTokenSource = new CancellationTokenSource();
 			// Item1 is seconds remaining; a non-null Item2 ends the dialog and sets RunBackup to
 			// its value.
 			Progress = new Progress<(int, bool?)>(progressState =>
@@ -91,7 +91,7 @@ namespace MelsaRa.DiskImage.TrayApp.UI.Dialogs
 				// Truncated to whole seconds, so 0.9 seconds left already counts as zero and
 				// starts the backup.
 				int secondsRemaining = (int)((EndTime - DateTime.Now)?.TotalSeconds ?? 0);
-				if ((CancellationToken?.IsCancellationRequested ?? false) || secondsRemaining <= 0)
+				if ((CancellationTokenSource?.IsCancellationRequested ?? false) || secondsRemaining <= 0)
 				{
 					// Cancel by button gives false unless OK set UserManuallyStartedBackup first;
 					// reaching zero always gives true.
@@ -116,12 +116,12 @@ namespace MelsaRa.DiskImage.TrayApp.UI.Dialogs
 			// Closed by its title bar the backup is skipped: the countdown stops and reports
 			// nothing more, so it never closes the closed window again.
 			Progress = null;
-			CancellationToken?.Cancel();
+			CancellationTokenSource?.Cancel();
 		}
 
 		private void CancelButton_Click(object sender, RoutedEventArgs e)
 		{
-			CancellationToken?.Cancel();
+			CancellationTokenSource?.Cancel();
 		}
 
 		private void OKButton_Click(object sender, RoutedEventArgs e)
@@ -129,7 +129,7 @@ namespace MelsaRa.DiskImage.TrayApp.UI.Dialogs
 			// Must be set before cancelling so the countdown loop sees it when it reports the
 			// final result.
 			UserManuallyStartedBackup = true;
-			CancellationToken?.Cancel();
+			CancellationTokenSource?.Cancel();
 		}
 	}
 }
