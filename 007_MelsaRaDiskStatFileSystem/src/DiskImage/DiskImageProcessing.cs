@@ -56,23 +56,29 @@ namespace MelsaRa.DiskStat.FileSystem.DiskImage
                 // Freed only after the name is copied, because namePtr points into this buffer.
                 MelsaRa.DiskImage.EAL.Lib.DiskImageEAL.FreeEalPointer(rootEntryPtr);
 
-                DiskImageFile file = new DiskImageFile()
+                // DateTime.FromFileTime throws for negative or out-of-range times. The catch
+                // drops only that entry, and the sibling walk still runs.
+                try
                 {
-                    Name = name,
-                    ParentFolderFullname = ParentFolder,
-                    ObjectID = entry.llObjectID,
-                    CreationTime = DateTime.FromFileTime(entry.llCreationTime),
-                    LastWriteTime = DateTime.FromFileTime(entry.llWriteTime),
-                    Size = (long)entry.ullFileSize,
-                    SizeOnDisk = (long)entry.ullFileSize,
-                    FileAttributes = Map(entry.uiFileType),
-                };
-                // A skipped entry is not pushed, but its ID still serves as the starting point for
-                // the sibling walk.
-                if (!IsIgnored(file.FullPath, file.IsDirectory))
-                {
-                    fileTree.Push(file);
+                    DiskImageFile file = new DiskImageFile()
+                    {
+                        Name = name,
+                        ParentFolderFullname = ParentFolder,
+                        ObjectID = entry.llObjectID,
+                        CreationTime = DateTime.FromFileTime(entry.llCreationTime),
+                        LastWriteTime = DateTime.FromFileTime(entry.llWriteTime),
+                        Size = (long)entry.ullFileSize,
+                        SizeOnDisk = (long)entry.ullFileSize,
+                        FileAttributes = Map(entry.uiFileType),
+                    };
+                    // A skipped entry is not pushed, but its ID still serves as the starting point
+                    // for the sibling walk.
+                    if (!IsIgnored(file.FullPath, file.IsDirectory))
+                    {
+                        fileTree.Push(file);
+                    }
                 }
+                catch (ArgumentOutOfRangeException) { }
 
                 parentObjectID = entry.llObjectID;
                 ProcessSiblings(VolumeFilesystem.fileSystem, parentObjectID, ref fileTree);
@@ -145,21 +151,25 @@ namespace MelsaRa.DiskStat.FileSystem.DiskImage
             IntPtr namePtr = new IntPtr(entryPtr.ToInt64() + entry.ulNameOffset);
             string name = Marshal.PtrToStringUni(namePtr, entry.usNameLength / 2);
 
-            DiskImageFile file = new DiskImageFile()
+            try
             {
-                Name = name,
-                ParentFolderFullname = ParentFolder,
-                ObjectID = entry.llObjectID,
-                CreationTime = DateTime.FromFileTime(entry.llCreationTime),
-                LastWriteTime = DateTime.FromFileTime(entry.llWriteTime),
-                Size = (long)entry.ullFileSize,
-                SizeOnDisk = (long)entry.ullFileSize,
-                FileAttributes = Map(entry.uiFileType),
-            };
-            if (!IsIgnored(file.FullPath, file.IsDirectory))
-            {
-                fileTree.Push(file);
+                DiskImageFile file = new DiskImageFile()
+                {
+                    Name = name,
+                    ParentFolderFullname = ParentFolder,
+                    ObjectID = entry.llObjectID,
+                    CreationTime = DateTime.FromFileTime(entry.llCreationTime),
+                    LastWriteTime = DateTime.FromFileTime(entry.llWriteTime),
+                    Size = (long)entry.ullFileSize,
+                    SizeOnDisk = (long)entry.ullFileSize,
+                    FileAttributes = Map(entry.uiFileType),
+                };
+                if (!IsIgnored(file.FullPath, file.IsDirectory))
+                {
+                    fileTree.Push(file);
+                }
             }
+            catch (ArgumentOutOfRangeException) { }
 
             // The first child is handled above, and its siblings are walked starting from its ID.
             ProcessSiblings(volumeFilesystem, entry.llObjectID, ref fileTree);
@@ -180,22 +190,26 @@ namespace MelsaRa.DiskStat.FileSystem.DiskImage
                 IntPtr namePtr = new IntPtr(entryPtr.ToInt64() + entry.ulNameOffset);
                 string name = Marshal.PtrToStringUni(namePtr, entry.usNameLength / 2);
 
-                DiskImageFile file = new DiskImageFile()
+                try
                 {
-                    Name = name,
-                    ParentFolderFullname = ParentFolder,
-                    ObjectID = entry.llObjectID,
-                    CreationTime = DateTime.FromFileTime(entry.llCreationTime),
-                    LastWriteTime = DateTime.FromFileTime(entry.llWriteTime),
-                    Size = (long)entry.ullFileSize,
-                    SizeOnDisk = (long)entry.ullFileSize,
-                    FileAttributes = Map(entry.uiFileType),
-                };
+                    DiskImageFile file = new DiskImageFile()
+                    {
+                        Name = name,
+                        ParentFolderFullname = ParentFolder,
+                        ObjectID = entry.llObjectID,
+                        CreationTime = DateTime.FromFileTime(entry.llCreationTime),
+                        LastWriteTime = DateTime.FromFileTime(entry.llWriteTime),
+                        Size = (long)entry.ullFileSize,
+                        SizeOnDisk = (long)entry.ullFileSize,
+                        FileAttributes = Map(entry.uiFileType),
+                    };
 
-                if (!IsIgnored(file.FullPath, file.IsDirectory))
-                {
-                    fileTree.Push(file);
+                    if (!IsIgnored(file.FullPath, file.IsDirectory))
+                    {
+                        fileTree.Push(file);
+                    }
                 }
+                catch (ArgumentOutOfRangeException) { }
 
                 thisObjectID = entry.llObjectID;
             }
