@@ -78,19 +78,22 @@ namespace MelsaRa.BuildPE.WinApp
 
         /// <summary>
         /// Runs on the UI thread after the worker ends. The main view is always brought back; on
-        /// cancel no result panel is shown.
+        /// cancel no result panel is shown. An error that ended the worker counts as a failure.
         /// </summary>
         private void CreateWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
+            if (e.Error != null)
+                Failed = true;
             if (MainWindow.Instance == null)
                 return;
             
             MainWindow.Instance.MainWindowControl.Visibility = System.Windows.Visibility.Visible;
             MainWindow.Instance.ProgressWindowControl.Visibility = System.Windows.Visibility.Hidden;
-            // Both success panels are hidden first so an earlier result does not stay visible. The
-            // failure panels are never reset here.
+            // All result panels are hidden first so an earlier result does not stay visible.
             MainWindow.Instance.MainWindowControl.WinRESuccess.Visibility = System.Windows.Visibility.Hidden;
             MainWindow.Instance.MainWindowControl.MediaSuccess.Visibility = System.Windows.Visibility.Hidden;
+            MainWindow.Instance.MainWindowControl.WinREFailed.Visibility = System.Windows.Visibility.Hidden;
+            MainWindow.Instance.MainWindowControl.MediaFailed.Visibility = System.Windows.Visibility.Hidden;
             
             if (!Canceled)
             {
@@ -175,7 +178,7 @@ namespace MelsaRa.BuildPE.WinApp
         /// <summary>
         /// Runs on the worker thread, so every UI touch goes through the Dispatcher. An exception
         /// thrown outside the per-step try (config load, PEHelper setup) ends the worker with an
-        /// error that RunWorkerCompleted does not check, and Failed stays false.
+        /// error, which RunWorkerCompleted shows as a failed build.
         /// </summary>
         private void CreateWorker_DoWork(object sender, DoWorkEventArgs e)
         {

@@ -155,16 +155,23 @@ namespace MelsaRa.DiskImage.WinApp.UI.Tools.ConvertToVirtualDisk
             }
 
             // Convert is offered only when the paths are valid and no conversion is running (token
-            // is null).
+            // is null). Focus stays in a path box while the user types into it.
+            bool typingPath = SourcePathTextBox.IsKeyboardFocused || TargetPathTextBox.IsKeyboardFocused;
             if (IsValid && CancellationTokenSource == null)
             {
                 ConvertButton.IsEnabled = true;
-                ConvertButton.Focus();
+                if (!typingPath)
+                {
+                    ConvertButton.Focus();
+                }
             }
             else
             {
                 ConvertButton.IsEnabled = false;
-                CancelButton.Focus();
+                if (!typingPath)
+                {
+                    CancelButton.Focus();
+                }
             }
 
             // While a run is active the same button cancels it; otherwise it closes the dialog.

@@ -70,16 +70,22 @@ public partial class ValidateDialog
         }
 
         // Validate is only offered for an existing path when no run is active; a non-null token
-        // means a run is in progress.
+        // means a run is in progress. Focus stays in the path box while the user types into it.
         if (IsValid && CancellationTokenSource == null)
         {
             ValidateButton.IsEnabled = true;
-            ValidateButton.Focus();
+            if (!PathTextBox.IsKeyboardFocused)
+            {
+                ValidateButton.Focus();
+            }
         }
         else
         {
             ValidateButton.IsEnabled = false;
-            CancelButton.Focus();
+            if (!PathTextBox.IsKeyboardFocused)
+            {
+                CancelButton.Focus();
+            }
         }
 
         // The same button cancels while a run is active and closes the dialog otherwise;
